@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class oneSignalWrapper : MonoBehaviour {
+    private static OneSignal.NotificationReceived m_HandleNotification;
+
+    private static OneSignal.NotificationOpened handleNotifactionOpened;
+
+    private void Start()
+    {
+        // Registers both handlers once at startup; in-focus notifications are still shown to the
+        // player rather than only passed to the handler.
+        OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER").HandleNotificationReceived(HandleNotification).HandleNotificationOpened(HandleNotificationOpened).InFocusDisplaying(OneSignal.OSInFocusDisplayOption.Notification).EndInit();
+    }
+
+    /// <summary>
+    /// Runs for each received notification; it only logs, and a payload with a null title would
+    /// throw here.
+    /// </summary>
+    private static void HandleNotification(OSNotification notification)
+    {
+        Debug.Log("OneSignal Says " + notification.ToString() + " : " + notification.payload.title.ToString());
+        Debug.LogWarning ("OneSignal code required");
+    }
+
+    private static void HandleNotificationOpened(OSNotificationOpenedResult result)
+    {
+        Debug.LogWarning("HandleNotificationOpened : " + result.ToString());
+    }
+	
+}
