@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using BestHTTP;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using TMPro;
-using UnityEngine.Networking;
 
 public class UpdateVideoFiles_panel : MonoBehaviour
 {

@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.IO;
 
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using System.Xml.Serialization;
