@@ -2963,7 +2963,7 @@ public class GeneralData : MonoBehaviour
 			string[] versionTexts1 = GameDataJSON_Data.data.min_app_version.Split(delimiters);
 			string[] versionTexts2 = Instance.courseDataLoader.min_app_version.Split(delimiters);
 
-			if (versionTexts1.Length != versionTexts2.Length)
+			if (versionTexts1.Length == versionTexts2.Length)
 			{
 				int indexA1 = int.Parse(versionTexts1[0]);
 				int indexA2 = int.Parse(versionTexts2[0]);
