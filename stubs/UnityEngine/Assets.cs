@@ -1,0 +1,212 @@
+// Stands in for the engine's assets: Resources, ScriptableObject, TextAsset, Texture2D, Sprite, Font, AudioClip.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml", ".md", ".srt" };
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        // The path has no extension and is relative to the Resources folder beside the build.
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir))
+            {
+                return null;
+            }
+            string assetName = Path.GetFileName(full);
+            foreach (string file in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == assetName).OrderBy(f => f))
+            {
+                Object asset = LoadFile(file, systemTypeInstance);
+                if (asset != null && systemTypeInstance.IsInstanceOfType(asset))
+                {
+                    asset.name = assetName;
+                    return asset;
+                }
+            }
+            return null;
+        }
+
+        static Object LoadFile(string file, Type wanted)
+        {
+            string ext = Path.GetExtension(file).ToLowerInvariant();
+            byte[] bytes = File.ReadAllBytes(file);
+            if (textExtensions.Contains(ext))
+            {
+                return new TextAsset(bytes);
+            }
+            if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
+            {
+                Texture2D tex = new Texture2D(2, 2);
+                tex.LoadImage(bytes);
+                if (wanted == typeof(Sprite))
+                {
+                    return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                }
+                return tex;
+            }
+            return null;
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return EngineHost.FindAll(typeof(T), true).Cast<T>().ToArray();
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = string.Empty;
+            return so;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset() : this(string.Empty)
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            data = Encoding.UTF8.GetBytes(text);
+            name = string.Empty;
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            data = bytes;
+        }
+
+        public byte[] bytes
+        {
+            get { return data; }
+        }
+
+        public string text
+        {
+            get { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            name = string.Empty;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
+        {
+        }
+
+        // Takes the size from a PNG or JPEG header; other data is refused.
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24)
+            {
+                return false;
+            }
+            if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                width = BigEndian(data, 16);
+                height = BigEndian(data, 20);
+                return true;
+            }
+            if (data[0] != 0xFF || data[1] != 0xD8)
+            {
+                return false;
+            }
+            int i = 2;
+            while (i + 9 < data.Length && data[i] == 0xFF)
+            {
+                byte marker = data[i + 1];
+                int length = (data[i + 2] << 8) | data[i + 3];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    height = (data[i + 5] << 8) | data[i + 6];
+                    width = (data[i + 7] << 8) | data[i + 8];
+                    return true;
+                }
+                i += 2 + length;
+            }
+            return false;
+        }
+
+        static int BigEndian(byte[] d, int at)
+        {
+            return (d[at] << 24) | (d[at + 1] << 16) | (d[at + 2] << 8) | d[at + 3];
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+        }
+    }
+
+    public partial class Font : Object
+    {
+        public Font()
+        {
+            name = string.Empty;
+        }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+    }
+}

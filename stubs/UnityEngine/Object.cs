@@ -1,0 +1,572 @@
+// Stands in for UnityEngine.Object, GameObject, Component, Behaviour and MonoBehaviour (scene objects and their messages).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int lastId;
+        readonly int instanceId = System.Threading.Interlocked.Increment(ref lastId);
+        string objName;
+        internal bool destroyed;
+
+        public int GetInstanceID()
+        {
+            return instanceId;
+        }
+
+        public virtual string name
+        {
+            get { return objName; }
+            set { objName = value; }
+        }
+
+        // A destroyed object compares equal to null, as in the engine.
+        static bool IsNull(Object o)
+        {
+            return o is null || o.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            if (IsNull(a) || IsNull(b))
+            {
+                return IsNull(a) && IsNull(b);
+            }
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !IsNull(o);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Object o ? this == o : other == null && destroyed;
+        }
+
+        public override int GetHashCode()
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Cloner.Clone(original, null, true);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return Cloner.Clone(original, null, true);
+        }
+
+        // Destroyed at the end of the frame, as the engine does.
+        public static void Destroy(Object obj)
+        {
+            if (obj)
+            {
+                EngineHost.pendingDestroy.Add(obj);
+            }
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            EngineHost.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go)
+            {
+                go.keptOnLoad = true;
+            }
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            return EngineHost.FindAll(type, false).FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return EngineHost.FindAll(typeof(T), false).Cast<T>().ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            return EngineHost.FindAll(type, false).ToArray();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfValue = true;
+        internal bool keptOnLoad;
+        string tagValue = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            EngineHost.objects.Add(this);
+            this.components.Add(new RectTransform { gameObject = this });
+            foreach (Type t in components)
+            {
+                AddComponent(t);
+            }
+        }
+
+        // For Instantiate: registered by the cloner once the whole copy is built.
+        internal GameObject(string name, bool register)
+        {
+            this.name = name;
+        }
+
+        public Transform transform
+        {
+            get { return (Transform)components[0]; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public string tag
+        {
+            get { return tagValue; }
+            set { tagValue = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return tagValue == tag;
+        }
+
+        public bool activeSelf
+        {
+            get { return activeSelfValue; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || !activeSelfValue)
+                {
+                    return false;
+                }
+                Transform parent = transform.parentTransform;
+                return parent is null || parent.gameObject.activeInHierarchy;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value || destroyed)
+            {
+                return;
+            }
+            activeSelfValue = value;
+            EngineHost.SyncTree(this);
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                return transform;
+            }
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.gameObject = this;
+            components.Add(c);
+            EngineHost.SyncComponent(c);
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in components)
+            {
+                if (c is T t)
+                {
+                    return t;
+                }
+            }
+            return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return components.FirstOrDefault(c => type.IsInstanceOfType(c));
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            List<T> found = new List<T>();
+            CollectInChildren(this, includeInactive, found);
+            return found.ToArray();
+        }
+
+        static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy)
+            {
+                return;
+            }
+            found.AddRange(go.components.OfType<T>());
+            foreach (Transform child in go.transform.children)
+            {
+                CollectInChildren(child.gameObject, includeInactive, found);
+            }
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            for (Transform t = transform; !(t is null); t = t.parentTransform)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    T c = t.gameObject.GetComponent<T>();
+                    if (c != null)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return default(T);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; !(t is null); t = t.parentTransform)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    found.AddRange(t.gameObject.components.OfType<T>());
+                }
+            }
+            return found.ToArray();
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
+            {
+                received |= mb.Message(methodName, value, true);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (GameObject go in EngineHost.Tree(this).ToArray())
+            {
+                if (!go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
+                {
+                    received |= mb.Message(methodName, parameter, true);
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                foreach (GameObject root in EngineHost.objects.Where(o => o.transform.parentTransform is null && o.name == parts[0] && o.activeInHierarchy))
+                {
+                    Transform t = root.transform.Find(parts[1]);
+                    if (t && t.gameObject.activeInHierarchy)
+                    {
+                        return t.gameObject;
+                    }
+                }
+                return null;
+            }
+            return EngineHost.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectsWithTag(tag).FirstOrDefault();
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return FindWithTag(tag);
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return EngineHost.objects.Where(o => o.tagValue == tag && o.activeInHierarchy).ToArray();
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+
+        public GameObject gameObject
+        {
+            get { return go; }
+            internal set { go = value; }
+        }
+
+        public Transform transform
+        {
+            get { return go.transform; }
+        }
+
+        public override string name
+        {
+            get { return go.name; }
+            set { go.name = value; }
+        }
+
+        public string tag
+        {
+            get { return go.tag; }
+            set { go.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return go.CompareTag(tag);
+        }
+
+        public T GetComponent<T>()
+        {
+            return go.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return go.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return go.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return go.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return go.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            return go.GetComponentInParent<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            return go.GetComponentsInParent<T>(includeInactive);
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            go.SendMessage(methodName, value, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            go.BroadcastMessage(methodName, parameter, options);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool enabledValue = true;
+        // True between the OnEnable and the OnDisable this behaviour was sent.
+        internal bool live;
+
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (enabledValue != value)
+                {
+                    enabledValue = value;
+                    EngineHost.SyncComponent(this);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return live; }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awakened;
+        internal bool started;
+
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        // The most derived declaration of a message method, private ones included.
+        internal static MethodInfo FindMessage(Type type, string name)
+        {
+            lock (methods)
+            {
+                if (!methods.TryGetValue((type, name), out MethodInfo found))
+                {
+                    for (Type t = type; found == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                    {
+                        found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                            .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+                            .OrderByDescending(m => m.GetParameters().Length)
+                            .FirstOrDefault();
+                    }
+                    methods[(type, name)] = found;
+                }
+                return found;
+            }
+        }
+
+        // Calls the message if the class has it; an exception is logged, as the engine does.
+        internal bool Message(string name, object arg = null, bool passArg = false)
+        {
+            MethodInfo m = FindMessage(GetType(), name);
+            if (m == null)
+            {
+                return false;
+            }
+            ParameterInfo[] ps = m.GetParameters();
+            try
+            {
+                m.Invoke(this, ps.Length == 1 ? new[] { arg } : null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+            catch (ArgumentException e)
+            {
+                Debug.LogException(e);
+            }
+            return true;
+        }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            Coroutine c = new Coroutine(this, routine);
+            EngineHost.coroutines.Add(c);
+            c.Step();
+            return c;
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                routine.Stop();
+            }
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this && c.Runs(routine)).ToArray())
+            {
+                c.Stop();
+            }
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this).ToArray())
+            {
+                c.Stop();
+            }
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+}

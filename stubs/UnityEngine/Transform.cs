@@ -1,0 +1,168 @@
+// Stands in for UnityEngine.Transform and RectTransform (the object tree and positions; nothing is laid out).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+        public Vector3 localPosition;
+        public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localScale = Vector3.one;
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            set { SetParent(value); }
+        }
+
+        public Transform root
+        {
+            get { return parentTransform is null ? this : parentTransform.root; }
+        }
+
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToArray().GetEnumerator();
+        }
+
+        // A path of direct children, "a/b".
+        public Transform Find(string n)
+        {
+            Transform t = this;
+            foreach (string part in n.Split('/'))
+            {
+                t = t.children.Find(c => c.name == part);
+                if (t is null)
+                {
+                    return null;
+                }
+            }
+            return t;
+        }
+
+        public void SetParent(Transform p)
+        {
+            SetParent(p, true);
+        }
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (ReferenceEquals(p, parentTransform))
+            {
+                return;
+            }
+            Vector3 pos = position;
+            Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
+            if (!(parentTransform is null))
+            {
+                parentTransform.children.Remove(this);
+            }
+            parentTransform = p;
+            if (!(p is null))
+            {
+                p.children.Add(this);
+            }
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                Vector3 ps = p is null ? Vector3.one : p.lossyScale;
+                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            EngineHost.SyncTree(gameObject);
+        }
+
+        static float Div(float a, float b)
+        {
+            return b == 0 ? 0 : a / b;
+        }
+
+        public int GetSiblingIndex()
+        {
+            return parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            if (!(parentTransform is null))
+            {
+                List<Transform> list = parentTransform.children;
+                list.Remove(this);
+                list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+            }
+        }
+
+        public void SetAsFirstSibling()
+        {
+            SetSiblingIndex(0);
+        }
+
+        public void SetAsLastSibling()
+        {
+            SetSiblingIndex(int.MaxValue);
+        }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, p);
+            return parentTransform is null ? local : parentTransform.TransformPoint(local);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 inParent = parentTransform is null ? p : parentTransform.InverseTransformPoint(p);
+            Vector3 v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
+            return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
+        }
+
+        public Vector3 position
+        {
+            get { return parentTransform is null ? localPosition : parentTransform.TransformPoint(localPosition); }
+            set { localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return parentTransform is null ? localRotation : parentTransform.rotation * localRotation; }
+            set { localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return parentTransform is null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
+        }
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 sizeDelta;
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+
+        public Rect rect
+        {
+            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+        }
+    }
+}
