@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -172,6 +173,11 @@ namespace UnityEngine
             if (!done)
             {
                 Stop();
+                // A routine waiting on this one goes on in the same frame.
+                foreach (Coroutine waiter in EngineHost.coroutines.Where(c => c.waitOn == this).ToArray())
+                {
+                    waiter.Step();
+                }
             }
         }
     }

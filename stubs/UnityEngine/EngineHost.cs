@@ -63,13 +63,6 @@ namespace UnityEngine
                 }
             }
             RunCoroutines(false);
-            foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.started).ToArray())
-            {
-                if (mb.live)
-                {
-                    mb.Message("LateUpdate");
-                }
-            }
             endOfFramePhase = true;
             RunCoroutines(true);
             endOfFramePhase = false;
@@ -139,7 +132,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in LiveBehaviours().ToArray())
             {
-                mb.Message("OnApplicationPause", paused, true);
+                mb.Message("OnApplicationPause", paused);
             }
         }
 

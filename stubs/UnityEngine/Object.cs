@@ -311,7 +311,7 @@ namespace UnityEngine
             bool received = false;
             foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
             {
-                received |= mb.Message(methodName, value, true);
+                received |= mb.Message(methodName, value);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
@@ -330,7 +330,7 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
                 {
-                    received |= mb.Message(methodName, parameter, true);
+                    received |= mb.Message(methodName, parameter);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
@@ -504,7 +504,7 @@ namespace UnityEngine
         }
 
         // Calls the message if the class has it; an exception is logged, as the engine does.
-        internal bool Message(string name, object arg = null, bool passArg = false)
+        internal bool Message(string name, object arg = null)
         {
             MethodInfo m = FindMessage(GetType(), name);
             if (m == null)
