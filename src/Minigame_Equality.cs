@@ -59,7 +59,31 @@ public class Minigame_Equality : MonoBehaviour
 
     private void StartOrEnable()
     {
+        Minigame_Equality_Data data = new Minigame_Equality_Data().LoadJSON();
+        SpriteNameMapping sprites = FindObjectOfType<SpriteNameMapping>();
 
+        foreach (Minigame_Equality_Question question in data.questions)
+        {
+            GameObject panel = Instantiate(dummyPanel, DIEQ_vLayout);
+            Minigame_MediaPanel mediaPanel = panel.GetComponent<Minigame_MediaPanel>();
+            mediaPanel.SetSpriteLookup(sprites);
+            mediaPanel.SetQuestion(question);
+            minigamePanels.Add(panel);
+        }
+
+        // An empty marker below the posts, which stays while they slide out: Update sizes the
+        // content to its depth.
+        lastPanel = new GameObject("LastPanel");
+        lastPanel.transform.SetParent(DIEQ_vLayout);
+
+        questionsToAsk = minigamePanels.Count;
+        pointsScored = correctAnswers = wrongAnswers = 0;
+        roundTime = 0.0f;
+        gameover = false;
+        selectedPanel = null;
+        summary.Hide(true);
+        countDown.SetCountDownAmount(countdownTime);
+        tutorial.Open(false);
     }
 
     private void OnEnable()

@@ -331,10 +331,39 @@ public class infobox : MonoBehaviour
 
     public void OpenCSVOk2()
     {
+        ImportQuestions("questions.csv", ",");
     }
 
     public void OpenTXTOk2()
     {
+        ImportQuestions("questions.txt", "\t");
+    }
+
+    /// <summary>
+    /// Reads the file from the export folder into rows keyed by its header line (cells missing at
+    /// a row's end read as empty) and replaces the quiz with them.
+    /// </summary>
+    void ImportQuestions(string name, string delimiter)
+    {
+        string filename = "Output/" + GeneralData.CourseMnemonic + "/" + name;
+        List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+
+        using (Microsoft.VisualBasic.FileIO.TextFieldParser parser = new Microsoft.VisualBasic.FileIO.TextFieldParser(filename, System.Text.Encoding.UTF8))
+        {
+            parser.SetDelimiters(delimiter);
+            string[] header = parser.ReadFields();
+            while (!parser.EndOfData)
+            {
+                string[] fields = parser.ReadFields();
+                Dictionary<string, object> row = new Dictionary<string, object>();
+                for (int i = 0; i < header.Length; i++)
+                    row[header[i]] = i < fields.Length ? fields[i] : string.Empty;
+                rows.Add(row);
+            }
+        }
+
+        ProcessCSVFile(rows);
+        popupDialog.SetOK("Questions imported from " + filename);
     }
 
     /// <summary>
