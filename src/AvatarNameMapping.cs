@@ -1,11 +1,14 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The player avatars by name: the scene's mapping, or an empty one made when the scene has none.
 /// </summary>
-public class AvatarNameMapping : SpriteNameMapping
+public class AvatarNameMapping : MonoBehaviour
 {
 	static AvatarNameMapping instance;
+
+	public List<Sprite> sprites = new List<Sprite>();
 
 	public static AvatarNameMapping Instance
 	{
@@ -21,5 +24,13 @@ public class AvatarNameMapping : SpriteNameMapping
 			}
 			return instance;
 		}
+	}
+
+	/// <summary>
+	/// Null when no avatar has that name.
+	/// </summary>
+	public Sprite FindSpriteFromName(string name)
+	{
+		return sprites.Find(s => s.name == name);
 	}
 }
