@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class Branding
+{
+	public bool gameOverScreen = false;
+}
