@@ -11,43 +11,48 @@ public class LeaderboardScores
 	[Serializable]
 	public class Entry
 	{
+		public string public_id;
 		public string player_name;
 		public int score;
 		public float app_duration;
-		// The player's own entry
-		public bool me;
 	}
 
 	public static int MaxNumberOfScores = 10;
 
 	public List<Entry> scores = new List<Entry>();
 
-	public void SetMyScore(string playerName, int score, float time)
+	public void SetMyScore(int score, float time)
 	{
-		scores.RemoveAll(e => e.me);
-		scores.Add(new Entry { player_name = playerName, score = score, app_duration = time, me = true });
+		scores.RemoveAll(IsMine);
+		scores.Add(new Entry { public_id = GeneralData.public_id, player_name = GeneralData.localOnlySavedData.UserName, score = score, app_duration = time });
 		SortAndCap();
 	}
 
 	/// <summary>
-	/// The server's board replaces the other players' entries. The player's own entry stays the
-	/// local one when there is one, else the server's.
+	/// The server's board replaces this one; the player's own entry is kept, the better of the
+	/// local one and the server's.
 	/// </summary>
 	public void SetServerScores(List<Entry> serverScores)
 	{
-		Entry mine = scores.Find(e => e.me);
+		Entry mine = scores.Find(IsMine);
 		scores = serverScores;
 		if (mine != null)
 		{
-			scores.RemoveAll(e => e.me);
 			scores.Add(mine);
 		}
 		SortAndCap();
 	}
 
+	static bool IsMine(Entry entry)
+	{
+		return entry.public_id == GeneralData.public_id;
+	}
+
 	void SortAndCap()
 	{
 		scores.Sort((a, b) => a.score != b.score ? b.score.CompareTo(a.score) : a.app_duration.CompareTo(b.app_duration));
+		Entry best = scores.Find(IsMine);
+		scores.RemoveAll(e => IsMine(e) && e != best);
 		if (scores.Count > MaxNumberOfScores)
 		{
 			scores.RemoveRange(MaxNumberOfScores, scores.Count - MaxNumberOfScores);

@@ -31,7 +31,7 @@ public static class Leaderboards
 
 	public static void AddMyScore(uint topicID, int score, float time)
 	{
-		GetLeaderboardFromTopicID(topicID).SetMyScore(GeneralData.localOnlySavedData.UserName, score, time);
+		GetLeaderboardFromTopicID(topicID).SetMyScore(score, time);
 	}
 
 	public static void AddMyGlobalScore(int score, float time)

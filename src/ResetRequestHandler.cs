@@ -17,7 +17,7 @@ public static class ResetRequestHandler
 	class ResetAnswer
 	{
 		public bool reset;
-		public string reset_id;
+		public int reset_id;
 	}
 
 	public static bool checkingReset = false;
@@ -62,7 +62,7 @@ public static class ResetRequestHandler
 		}
 		checkingReset = false;
 
-		List<string> applied = LoadConfirmations();
+		List<int> applied = LoadConfirmations();
 		if (answer.reset && !applied.Contains(answer.reset_id))
 		{
 			Debug.Log("The server reset this device (reset " + answer.reset_id + ")");
@@ -71,19 +71,19 @@ public static class ResetRequestHandler
 			GeneralData.LoggedIn = false;
 			GeneralData.SaveLocalOnlyData();
 			applied.Add(answer.reset_id);
-			playerPrefsLoadSave.Save<List<string>>(confirmationsKey, applied);
+			playerPrefsLoadSave.Save<List<int>>(confirmationsKey, applied);
 			PlayerPrefs.Save();
 		}
 	}
 
 	public static void ResetRequest_SendAllConfirmations()
 	{
-		foreach (string resetID in LoadConfirmations())
+		foreach (int resetID in LoadConfirmations())
 		{
 			HTTPRequest request = new HTTPRequest(new Uri(GeneralData.ackResetSettingsURL), HTTPMethods.Post, OnConfirmationSent);
 			request.Tag = resetID;
 			request.AddField("uid", GeneralData.UniqueID);
-			request.AddField("reset_id", resetID);
+			request.AddField("reset_id", resetID.ToString());
 			request.Send();
 		}
 	}
@@ -92,17 +92,17 @@ public static class ResetRequestHandler
 	{
 		if (request.State == HTTPRequestStates.Finished && response.IsSuccess)
 		{
-			List<string> applied = LoadConfirmations();
-			applied.Remove((string)request.Tag);
-			playerPrefsLoadSave.Save<List<string>>(confirmationsKey, applied);
+			List<int> applied = LoadConfirmations();
+			applied.Remove((int)request.Tag);
+			playerPrefsLoadSave.Save<List<int>>(confirmationsKey, applied);
 			return;
 		}
 		GeneralData.ReportFail(request, response);
 	}
 
-	static List<string> LoadConfirmations()
+	static List<int> LoadConfirmations()
 	{
-		List<string> applied = playerPrefsLoadSave.Load<List<string>>(confirmationsKey);
-		return applied != null ? applied : new List<string>();
+		List<int> applied = playerPrefsLoadSave.Load<List<int>>(confirmationsKey);
+		return applied != null ? applied : new List<int>();
 	}
 }
