@@ -1,4 +1,4 @@
-// Stands in for the engine's assets: Resources, ScriptableObject, TextAsset, Texture2D, Sprite, Font, AudioClip.
+// Stands in for the engine's assets: Resources, ScriptableObject, TextAsset, Texture2D, Sprite.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml", ".md", ".srt" };
+        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml" };
 
         public static Object Load(string path)
         {
@@ -30,37 +30,13 @@ namespace UnityEngine
                 return null;
             }
             string assetName = Path.GetFileName(full);
-            foreach (string file in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == assetName).OrderBy(f => f))
+            // Text files are the only assets the game loads.
+            string file = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == assetName && textExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
+            if (file == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
-                Object asset = LoadFile(file, systemTypeInstance);
-                if (asset != null && systemTypeInstance.IsInstanceOfType(asset))
-                {
-                    asset.name = assetName;
-                    return asset;
-                }
+                return null;
             }
-            return null;
-        }
-
-        static Object LoadFile(string file, Type wanted)
-        {
-            string ext = Path.GetExtension(file).ToLowerInvariant();
-            byte[] bytes = File.ReadAllBytes(file);
-            if (textExtensions.Contains(ext))
-            {
-                return new TextAsset(bytes);
-            }
-            if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
-            {
-                Texture2D tex = new Texture2D(2, 2);
-                tex.LoadImage(bytes);
-                if (wanted == typeof(Sprite))
-                {
-                    return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                }
-                return tex;
-            }
-            return null;
+            return new TextAsset(File.ReadAllBytes(file)) { name = assetName };
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
@@ -127,14 +103,11 @@ namespace UnityEngine
         ARGB32 = 5
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+        public int width { get; private set; }
+        public int height { get; private set; }
 
-    public class Texture2D : Texture
-    {
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -194,19 +167,6 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
-        }
-    }
-
-    public partial class Font : Object
-    {
-        public Font()
-        {
-            name = string.Empty;
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
         }
     }
 }

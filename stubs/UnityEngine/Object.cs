@@ -362,11 +362,6 @@ namespace UnityEngine
             return FindGameObjectsWithTag(tag).FirstOrDefault();
         }
 
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return EngineHost.objects.Where(o => o.tagValue == tag && o.activeInHierarchy).ToArray();

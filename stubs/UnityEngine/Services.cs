@@ -15,27 +15,23 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
 
         // Counted by the frames the host runs, as the game's clock is.
         public static float realtimeSinceStartup { get; private set; }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0;
+            time = deltaTime = realtimeSinceStartup = 0;
             frameCount = 0;
-            timeScale = 1f;
         }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             realtimeSinceStartup += dt;
-            deltaTime = dt * timeScale;
-            time += deltaTime;
+            deltaTime = dt;
+            time += dt;
         }
     }
 
@@ -44,11 +40,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             EngineHost.Log(message?.ToString() ?? "Null");
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
         }
 
         public static void LogWarning(object message)
@@ -154,7 +145,6 @@ namespace UnityEngine
 
         public static string persistentDataPath => persistentDataPathValue;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
         public static string version => EngineHost.AppVersion;
         public static bool isEditor => false;
 
@@ -271,10 +261,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, new JValue(value));
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
-        public static void SetFloat(string key, float value) => Set(key, new JValue((double)value));
         public static string GetString(string key, string defaultValue = "") => Get(key, JTokenType.String, defaultValue);
         public static int GetInt(string key, int defaultValue = 0) => Get(key, JTokenType.Integer, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, JTokenType.Float, defaultValue);
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
 
         public static void DeleteKey(string key)

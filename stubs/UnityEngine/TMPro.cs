@@ -1,29 +1,10 @@
-// Stands in for TextMesh Pro's text components as data (nothing is drawn).
-using UnityEngine;
+// Stands in for TextMesh Pro's UI text component as data (nothing is drawn).
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract class TMP_Text : MaskableGraphic
+    public class TextMeshProUGUI : MaskableGraphic
     {
         public string text = string.Empty;
-        public float fontSize = 36f;
-        public FontStyles fontStyle;
-    }
-
-    public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
-    {
-    }
-
-    public enum FontStyles
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        Underline = 4
     }
 }

@@ -18,11 +18,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root
-        {
-            get { return parentTransform is null ? this : parentTransform.root; }
-        }
-
         public int childCount
         {
             get { return children.Count; }
@@ -91,29 +86,13 @@ namespace UnityEngine
             return b == 0 ? 0 : a / b;
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
+        public void SetAsFirstSibling()
         {
             if (!(parentTransform is null))
             {
-                List<Transform> list = parentTransform.children;
-                list.Remove(this);
-                list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+                parentTransform.children.Remove(this);
+                parentTransform.children.Insert(0, this);
             }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -150,19 +129,5 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Rect rect
-        {
-            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
-        }
     }
 }

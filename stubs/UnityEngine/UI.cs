@@ -1,5 +1,4 @@
 // Stands in for UnityEngine.UI: the uGUI components as data (nothing is drawn or laid out).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -9,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -18,23 +16,8 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     public class Text : MaskableGraphic
@@ -45,14 +28,10 @@ namespace UnityEngine.UI
         public FontStyle fontStyle;
     }
 
-    public class Shadow : MonoBehaviour
+    public class Outline : MonoBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
-    }
-
-    public class Outline : Shadow
-    {
     }
 
     public class Selectable : MonoBehaviour
@@ -82,106 +61,43 @@ namespace UnityEngine.UI
         }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group;
         bool value;
 
-        // Setting a new value tells the listeners, and turns the group's other toggles off.
+        // Setting a new value tells the listeners.
         public bool isOn
         {
             get { return value; }
             set
             {
-                if (this.value == value)
+                if (this.value != value)
                 {
-                    return;
+                    this.value = value;
+                    onValueChanged.Invoke(value);
                 }
-                this.value = value;
-                if (value && group)
-                {
-                    foreach (Toggle other in group.GetComponentsInChildren<Toggle>(true).Where(t => t != this && t.group == group && t.isOn))
-                    {
-                        other.isOn = false;
-                    }
-                }
-                onValueChanged.Invoke(value);
             }
         }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            this.value = value;
-        }
-    }
-
-    public class ToggleGroup : MonoBehaviour
-    {
-        public bool allowSwitchOff;
     }
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        string value = string.Empty;
-
-        public string text
-        {
-            get { return value; }
-            set
-            {
-                string v = value ?? string.Empty;
-                if (this.value != v)
-                {
-                    this.value = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
+        public string text = string.Empty;
     }
 
     public class LayoutElement : MonoBehaviour
     {
-        public bool ignoreLayout;
         public float minWidth = -1f;
         public float minHeight = -1f;
-        public float preferredWidth = -1f;
-        public float preferredHeight = -1f;
-        public float flexibleWidth = -1f;
-        public float flexibleHeight = -1f;
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : MonoBehaviour
+    public class VerticalLayoutGroup : MonoBehaviour
     {
-        public float spacing;
-        public bool childControlWidth = true;
         public bool childControlHeight = true;
-        public bool childForceExpandWidth = true;
         public bool childForceExpandHeight = true;
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
     }
 
     public class ScrollRect : MonoBehaviour
     {
-        public RectTransform content;
-        public bool vertical = true;
-        public bool horizontal = true;
         public float verticalNormalizedPosition = 1f;
-        public float horizontalNormalizedPosition;
     }
 }
 
@@ -202,7 +118,7 @@ namespace UnityEngine
         public FontStyle style;
     }
 
-    public partial class Font
+    public class Font : Object
     {
         public CharacterInfo[] characterInfo = new CharacterInfo[0];
 
