@@ -39,13 +39,7 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
-        public float length { get; private set; }
-
-        // Not engine API: clips come from the host, as the engine imports them from files.
-        public static AnimationClip CreateForHost(string name, float length)
-        {
-            return new AnimationClip { name = name, length = length };
-        }
+        public float length;
     }
 
     public sealed class Animation : Behaviour

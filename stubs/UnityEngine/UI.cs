@@ -61,26 +61,44 @@ namespace UnityEngine.UI
         }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         bool value;
 
-        // Setting a new value tells the listeners.
+        // Setting a new value tells the listeners; turning one on turns its group's others off.
         public bool isOn
         {
             get { return value; }
             set
             {
-                if (this.value != value)
+                if (this.value == value)
                 {
-                    this.value = value;
-                    onValueChanged.Invoke(value);
+                    return;
                 }
+                this.value = value;
+                if (value && group)
+                {
+                    foreach (Toggle other in FindObjectsOfType<Toggle>().Where(t => t != this && t.group == group))
+                    {
+                        other.isOn = false;
+                    }
+                }
+                onValueChanged.Invoke(value);
             }
         }
     }
 
+    public class ToggleGroup : MonoBehaviour
+    {
+    }
+
     public class InputField : Selectable
     {
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
         public string text = string.Empty;
+        public SubmitEvent onEndEdit = new SubmitEvent();
     }
 
     public class LayoutElement : MonoBehaviour
@@ -97,6 +115,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : MonoBehaviour
     {
+        public RectTransform content;
         public float verticalNormalizedPosition = 1f;
     }
 }
