@@ -128,6 +128,27 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 sizeDelta;
+        Vector2 size;
+
+        // A new size is told to the object's active behaviours, as a layout change is.
+        public Vector2 sizeDelta
+        {
+            get { return size; }
+            set
+            {
+                if (size == value)
+                {
+                    return;
+                }
+                size = value;
+                foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+                {
+                    if (mb.live)
+                    {
+                        mb.Message("OnRectTransformDimensionsChange");
+                    }
+                }
+            }
+        }
     }
 }
