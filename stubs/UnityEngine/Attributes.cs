@@ -18,5 +18,4 @@ namespace UnityEngine
             this.header = header;
         }
     }
-
 }

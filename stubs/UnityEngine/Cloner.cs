@@ -19,7 +19,7 @@ namespace UnityEngine
             if (source is null)
             {
                 Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-                CopyFields(original, copy, new Dictionary<Object, Object>(), typeof(object));
+                CopyFields(original, copy, new Dictionary<Object, Object>(), typeof(Object));
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -26,11 +26,20 @@ namespace UnityEngine
             Logged?.Invoke(line);
         }
 
+        // Objects left from before are dropped without messages, as a new start of the app would.
         public static void Init(string persistentDataPath)
         {
-            foreach (GameObject go in objects.ToArray())
+            foreach (GameObject go in objects)
             {
-                DestroyNow(go);
+                foreach (Component c in go.components)
+                {
+                    c.destroyed = true;
+                    if (c is Behaviour b)
+                    {
+                        b.live = false;
+                    }
+                }
+                go.destroyed = true;
             }
             objects.Clear();
             coroutines.Clear();

@@ -10,12 +10,17 @@ namespace UnityEngine
     public class Object
     {
         static int lastId;
-        readonly int instanceId = System.Threading.Interlocked.Increment(ref lastId);
+        int instanceId;
         string objName;
         internal bool destroyed;
 
+        // Given on first use, so copies made by Instantiate get their own.
         public int GetInstanceID()
         {
+            if (instanceId == 0)
+            {
+                instanceId = System.Threading.Interlocked.Increment(ref lastId);
+            }
             return instanceId;
         }
 
