@@ -22,7 +22,8 @@ namespace CourseServer
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly string[] UrlFields = { "video_download_url", "video_download_HQ_url", "video_stream_url", "subtitles_url" };
 
-        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON found in src/Resources above the working or program folder.
+        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON found in src/Resources above the working or program folder;
+        // mediaRoot null = the "media" folder beside the course file, if there is one.
         public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null, string courseFile = null)
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
@@ -56,6 +57,11 @@ namespace CourseServer
             app.Start();
             state.Url = app.Urls.First().TrimEnd('/');
             LoadCourse(state, courseFile ?? FindCourse());
+            // Without a media folder named, the course's own "media" folder beside it serves.
+            if (mediaRoot == null && state.CourseFile != null && Directory.Exists(Path.Combine(Path.GetDirectoryName(state.CourseFile), "media")))
+            {
+                state.MediaRoot = Path.Combine(Path.GetDirectoryName(state.CourseFile), "media");
+            }
             return (app, state.Url, state);
         }
 

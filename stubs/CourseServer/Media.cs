@@ -1,4 +1,4 @@
-// The course server stand-in's media files: from the media folder when one is given, otherwise made from the name.
+// The course server stand-in's media files: from the media folder when it holds the name, otherwise made from the name.
 using System;
 using System.Buffers.Binary;
 using System.IO;
@@ -9,7 +9,7 @@ namespace CourseServer
 {
     public static class Media
     {
-        // Null means the server answers 404.
+        // Null means the server answers 404 (a name the test switch /test/missing named).
         public static byte[] Get(CourseState state, string name)
         {
             lock (state.Lock)
@@ -19,10 +19,9 @@ namespace CourseServer
                     return null;
                 }
             }
-            if (state.MediaRoot != null)
+            if (state.MediaRoot != null && File.Exists(Path.Combine(state.MediaRoot, Path.GetFileName(name))))
             {
-                string path = Path.Combine(state.MediaRoot, Path.GetFileName(name));
-                return File.Exists(path) ? File.ReadAllBytes(path) : null;
+                return File.ReadAllBytes(Path.Combine(state.MediaRoot, Path.GetFileName(name)));
             }
             switch (Path.GetExtension(name).ToLowerInvariant())
             {

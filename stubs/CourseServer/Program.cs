@@ -30,7 +30,7 @@ namespace CourseServer
             var (app, url, state) = CourseServerHost.Start(port, media, course);
             Console.WriteLine("Listening on " + url);
             Console.WriteLine(state.CourseFile == null ? "No course loaded: the questions stay empty until the editor sends some" : "Course " + state.CourseFile + ", version " + state.Version);
-            Console.WriteLine(media == null ? "Media files are made from their names" : "Media files from " + media);
+            Console.WriteLine("Media files from " + (state.MediaRoot ?? "nowhere") + ", the others made from their names");
             app.WaitForShutdown();
         }
     }
