@@ -8,7 +8,7 @@ public class CourseData : ScriptableObject
 	public TextAsset json;
 	// Its name is also the Resources name the minigame data loads from.
 	public TextAsset minigameJson;
-	public Color headerColor = Color.clear;
+	public Color headerColor;
 	public string minigameName;
 	public string CourseMnemonic;
 	public int internalVersionNumber;
