@@ -140,7 +140,8 @@ public static class ServerDataSender
 			Save();
 			return;
 		}
-		GeneralData.ReportFail(request, response);
+		string answer = response != null ? response.StatusCode + " " + response.DataAsText : request.State.ToString();
+		Debug.LogWarning("ServerDataSender: " + item.kind + " not taken by " + request.CurrentUri + " (" + answer + "), kept for the next try");
 	}
 
 	public static void Load()
