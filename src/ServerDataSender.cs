@@ -12,7 +12,7 @@ public static class ServerDataSender
 {
 	const string saveKey = "ServerDataSender";
 
-	public enum Kind
+	enum Kind
 	{
 		Progress,
 		Leaderboard,
@@ -20,7 +20,7 @@ public static class ServerDataSender
 	}
 
 	[Serializable]
-	public class Item
+	class Item
 	{
 		public Kind kind;
 		public GeneralData.sendData score;
