@@ -62,7 +62,6 @@ public class MinigameSummary : MonoBehaviour
         EMOpenCloseMotion motion = GetComponent<EMOpenCloseMotion>();
         if (motion)
             motion.Close(instant);
-        else
-            gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 }

@@ -25,8 +25,7 @@ public class PlaceholderPanel : MonoBehaviour
     {
         if (motion)
             motion.Close(false);
-        else
-            gameObject.SetActive(false);
+        gameObject.SetActive(false);
 
         nextObject.SetActive(true);
     }

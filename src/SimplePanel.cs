@@ -24,8 +24,7 @@ public class SimplePanel : MonoBehaviour
     {
         if (motion)
             motion.Close(false);
-        else
-            gameObject.SetActive(false);
+        gameObject.SetActive(false);
 
         if (next == null)
             next = nextPanel;
