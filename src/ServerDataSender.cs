@@ -12,7 +12,7 @@ public static class ServerDataSender
 {
 	const string saveKey = "ServerDataSender";
 
-	public enum Kind
+	enum Kind
 	{
 		Progress,
 		Leaderboard,
@@ -20,7 +20,7 @@ public static class ServerDataSender
 	}
 
 	[Serializable]
-	public class Item
+	class Item
 	{
 		public Kind kind;
 		public GeneralData.sendData score;
@@ -140,7 +140,8 @@ public static class ServerDataSender
 			Save();
 			return;
 		}
-		GeneralData.ReportFail(request, response);
+		string answer = response != null ? response.StatusCode + " " + response.DataAsText : request.State.ToString();
+		Debug.LogWarning("ServerDataSender: " + item.kind + " not taken by " + request.CurrentUri + " (" + answer + "), kept for the next try");
 	}
 
 	public static void Load()
