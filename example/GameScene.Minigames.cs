@@ -13,6 +13,8 @@ public static partial class GameScene
         MinigameIntro introPanel = intro.AddComponent<MinigameIntro>();
         Label(intro, "Title", "Minigame: " + s.Loader.courseData.minigameName);
         Btn(intro, "Play", "[Continue]", introPanel.PanelButtonPressed);
+        // The topic screens are not in the commit: the main panel opens the minigame directly.
+        Btn(s.Panel("Main"), "Minigame", s.Loader.courseData.minigameName, Go(s.Panel("Main"), intro));
 
         GameObject panel = Panel(s, "Minigame");
         introPanel.nextObject = panel;
@@ -53,6 +55,7 @@ public static partial class GameScene
         Minigame_DAPR.MinigameDAPRSpeechBubble speech = new Minigame_DAPR.MinigameDAPRSpeechBubble();
         speech.bubble = bubble.AddComponent<EMOpenCloseMotion>();
         speech.speechText = Tmp(bubble, "Text", string.Empty);
+        speech.bubble.Close(true);
         d.speechBubble = new[] { speech };
 
         d.answers = new EMOpenCloseMotion[2];
@@ -64,6 +67,7 @@ public static partial class GameScene
             Button b = Btn(slot, "Answer" + (i + 1), null, () => d.AnswerButton(answer));
             b.gameObject.AddComponent<ColourPingPongImage>();
             Tmp(b.gameObject, "Text", string.Empty);
+            d.answers[i].Close(true);
         }
 
         GameObject countdown = d.countDownBar = Obj("Countdown", game);
@@ -125,6 +129,8 @@ public static partial class GameScene
         e.countdownTime = 15.0f;
         e.minimumPointsPerQuestion = 100;
         e.socialTabs = new[] { Obj("TabFeed", game), Obj("TabMessages", game) };
+        // The posts' faces and pictures by name (no art is shipped, so none is found).
+        game.AddComponent<SpriteNameMapping>();
 
         GameObject countdown = Obj("Countdown", game);
         e.countDown = countdown.AddComponent<CountdownBar>();

@@ -90,6 +90,7 @@ public static partial class GameScene
         audio.correct = Obj("SoundCorrect", gd).AddComponent<AudioSource>();
         audio.wrong = Obj("SoundWrong", gd).AddComponent<AudioSource>();
         audio.neutral = Obj("SoundNeutral", gd).AddComponent<AudioSource>();
+        gd.AddComponent<AvatarNameMapping>();
         s.General = gd.AddComponent<GeneralData>();
         s.General.courseDataLoader = s.Loader;
         s.General.buttonAudio = audio;

@@ -61,8 +61,8 @@ public class Scene
     }
 
     /// <summary>
-    /// A component by its object's name or the end of its path ("Main/Play"); active ones first.
-    /// "Accept#2" is the second active one of that name.
+    /// A component by its object's name or the end of its path ("Main/Play"); visible ones first,
+    /// then active ones. "Accept#2" is the second visible one of that name.
     /// </summary>
     public T Find<T>(string nameOrPath) where T : Component
     {
@@ -73,6 +73,7 @@ public class Scene
             nth = n;
             nameOrPath = nameOrPath.Substring(0, hash);
         }
+        T active = null;
         T found = null;
         foreach (GameObject root in Roots)
         {
@@ -83,13 +84,15 @@ public class Scene
                 string path = PathOf(c.transform);
                 if (path != nameOrPath && !path.EndsWith("/" + nameOrPath, StringComparison.OrdinalIgnoreCase) && !string.Equals(c.gameObject.name, nameOrPath, StringComparison.OrdinalIgnoreCase))
                     continue;
-                if (c.gameObject.activeInHierarchy && --nth == 0)
+                if (c.gameObject.activeInHierarchy && !Hidden(c.transform) && --nth == 0)
                     return c;
+                if (c.gameObject.activeInHierarchy && active == null)
+                    active = c;
                 if (found == null)
                     found = c;
             }
         }
-        return found;
+        return active ?? found;
     }
 
     public static string PathOf(Transform t)
@@ -127,7 +130,7 @@ public class Scene
                 else if (c is Button b && b.interactable)
                     line = "  button " + c.gameObject.name + Label(b);
                 if (line != null && line.Trim().Length > 0)
-                    sb.Append(line).Append('\n');
+                    sb.Append(line.TrimEnd().Replace("\n", "\n    ")).Append('\n');
             }
         }
         return sb.ToString();
