@@ -228,7 +228,7 @@ public static partial class GameScene
         for (int i = 0; i < 2; i++)
         {
             // Active at load: each element hides itself in Awake until the tutorial shows it.
-            GameObject el = Obj("Step" + (i + 1), root);
+            GameObject el = aml.minigameTutorial.elements[i] = Obj("Step" + (i + 1), root);
             Tutorial t = el.AddComponent<Tutorial>();
             t.good = i == 0;
             t.time = 1.0f;
