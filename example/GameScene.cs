@@ -179,6 +179,7 @@ public static partial class GameScene
 
         GameObject popup = Panel(s, "Popup");
         popup.AddComponent<EMOpenCloseMotion>();
+        popup.AddComponent<UIAnimResetForce>();
         s.Popup = popup.AddComponent<QG_PopupDialog>();
         s.Popup.headingText = Tmp(popup, "Heading", string.Empty);
         s.Popup.explanationText = Tmp(popup, "Explanation", string.Empty);
