@@ -9,24 +9,24 @@ using TMPro;
 /// </summary>
 public class TopicList : MonoBehaviour
 {
-    public Text text;
+	public Text text;
 
-    void Update()
-    {
-        if (GameDataJSON_Data.data == null)
-            return;
-        string s = string.Empty;
-        for (int i = 0; i < GeneralData.GetScoreDataEntryLength(); i++)
-        {
-            uint id = GeneralData.ScoreEntry_GetScoreEntryTopicID(i);
-            s += GeneralData.GetScoreEntryTopic(i) + " (topic " + id + "): stars " + GeneralData.GetScoreEntryStars(i)
-                + ", score " + GeneralData.ScoreEntry_GetTotalScore(i) + (GeneralData.ScoreEntry_IsPassed(i) ? ", passed" : string.Empty) + "\n";
-        }
-        uint next = ComplianceGame.GetCurrentTopicID();
-        QD_Topic topic = QuizQuestionsData.GetTopicFromTopicID(next);
-        s += "Next topic: " + (topic != null ? topic.heading : "minigame") + " (" + next + ")";
-        text.text = s;
-    }
+	void Update()
+	{
+		if (GameDataJSON_Data.data == null)
+			return;
+		string s = string.Empty;
+		for (int i = 0; i < GeneralData.GetScoreDataEntryLength(); i++)
+		{
+			uint id = GeneralData.ScoreEntry_GetScoreEntryTopicID(i);
+			s += GeneralData.GetScoreEntryTopic(i) + " (topic " + id + "): stars " + GeneralData.GetScoreEntryStars(i)
+				+ ", score " + GeneralData.ScoreEntry_GetTotalScore(i) + (GeneralData.ScoreEntry_IsPassed(i) ? ", passed" : string.Empty) + "\n";
+		}
+		uint next = ComplianceGame.GetCurrentTopicID();
+		QD_Topic topic = QuizQuestionsData.GetTopicFromTopicID(next);
+		s += "Next topic: " + (topic != null ? topic.heading : "minigame") + " (" + next + ")";
+		text.text = s;
+	}
 }
 
 /// <summary>
@@ -35,22 +35,22 @@ public class TopicList : MonoBehaviour
 /// </summary>
 public class OverlayEnd : MonoBehaviour
 {
-    public Minigame_DAPR minigame;
-    public EMOpenCloseMotion motion;
-    EMBaseMotion.MotionState last;
+	public Minigame_DAPR minigame;
+	public EMOpenCloseMotion motion;
+	EMBaseMotion.MotionState last;
 
-    void Awake()
-    {
-        last = motion.motionState;
-    }
+	void Awake()
+	{
+		last = motion.motionState;
+	}
 
-    void Update()
-    {
-        EMBaseMotion.MotionState now = motion.motionState;
-        if (now != last && now == EMBaseMotion.MotionState.Open)
-            minigame.GotoNextQuestion();
-        last = now;
-    }
+	void Update()
+	{
+		EMBaseMotion.MotionState now = motion.motionState;
+		if (now != last && now == EMBaseMotion.MotionState.Open)
+			minigame.GotoNextQuestion();
+		last = now;
+	}
 }
 
 /// <summary>
@@ -58,20 +58,20 @@ public class OverlayEnd : MonoBehaviour
 /// </summary>
 public class EndAfter : MonoBehaviour
 {
-    public float seconds = 1.5f;
-    float timer;
+	public float seconds = 1.5f;
+	float timer;
 
-    void OnEnable()
-    {
-        timer = 0.0f;
-    }
+	void OnEnable()
+	{
+		timer = 0.0f;
+	}
 
-    void Update()
-    {
-        timer += Time.deltaTime;
-        if (timer >= seconds)
-            Destroy(gameObject);
-    }
+	void Update()
+	{
+		timer += Time.deltaTime;
+		if (timer >= seconds)
+			Destroy(gameObject);
+	}
 }
 
 /// <summary>
@@ -80,27 +80,27 @@ public class EndAfter : MonoBehaviour
 /// </summary>
 public class PostButton : MonoBehaviour
 {
-    public enum Kind { Accept, Ignore, Report }
-    public Kind kind;
-    public Minigame_MediaPanel post;
+	public enum Kind { Accept, Ignore, Report }
+	public Kind kind;
+	public Minigame_MediaPanel post;
 
-    void Awake()
-    {
-        Button b = GetComponent<Button>();
-        b.onClick = new Button.ButtonClickedEvent();
-        b.onClick.AddListener(Press);
-    }
+	void Awake()
+	{
+		Button b = GetComponent<Button>();
+		b.onClick = new Button.ButtonClickedEvent();
+		b.onClick.AddListener(Press);
+	}
 
-    void Press()
-    {
-        Minigame_Equality feed = GetComponentInParent<Minigame_Equality>();
-        if (kind == Kind.Accept)
-            feed.Equality_AcceptButton(post);
-        else if (kind == Kind.Ignore)
-            feed.Equality_IgnoreButton(post);
-        else
-            feed.Equality_ReportButton(post);
-    }
+	void Press()
+	{
+		Minigame_Equality feed = GetComponentInParent<Minigame_Equality>();
+		if (kind == Kind.Accept)
+			feed.Equality_AcceptButton(post);
+		else if (kind == Kind.Ignore)
+			feed.Equality_IgnoreButton(post);
+		else
+			feed.Equality_ReportButton(post);
+	}
 }
 
 /// <summary>
@@ -108,11 +108,11 @@ public class PostButton : MonoBehaviour
 /// </summary>
 public class SendingPanel : MonoBehaviour
 {
-    void Update()
-    {
-        if (!GeneralData.UpdateHandler_IsThereUnsentData() && GeneralData.PassFail_SentOK())
-            gameObject.SetActive(false);
-    }
+	void Update()
+	{
+		if (!GeneralData.UpdateHandler_IsThereUnsentData() && GeneralData.PassFail_SentOK())
+			gameObject.SetActive(false);
+	}
 }
 
 /// <summary>
@@ -120,24 +120,24 @@ public class SendingPanel : MonoBehaviour
 /// </summary>
 public class RoundPane : MonoBehaviour
 {
-    public int round;
-    public Text text;
+	public int round;
+	public Text text;
 
-    void Update()
-    {
-        if (GameDataJSON_Data.data == null)
-            return;
-        string s = string.Empty;
-        foreach (QD_Topic topic in GameDataJSON_Data.data.quiz.topic)
-        {
-            if (round >= topic.round.Length)
-                continue;
-            Round r = topic.round[round];
-            s += topic.heading + ": " + r.questionGroup.Count + " groups, " + r.CountQuestionsIncludingAlts() + " questions";
-            if (r.questionGroup.Count > 0 && r.questionGroup[0].question.Count > 0)
-                s += " (" + r.questionGroup[0].question[0].question + ")";
-            s += "\n";
-        }
-        text.text = s;
-    }
+	void Update()
+	{
+		if (GameDataJSON_Data.data == null)
+			return;
+		string s = string.Empty;
+		foreach (QD_Topic topic in GameDataJSON_Data.data.quiz.topic)
+		{
+			if (round >= topic.round.Length)
+				continue;
+			Round r = topic.round[round];
+			s += topic.heading + ": " + r.questionGroup.Count + " groups, " + r.CountQuestionsIncludingAlts() + " questions";
+			if (r.questionGroup.Count > 0 && r.questionGroup[0].question.Count > 0)
+				s += " (" + r.questionGroup[0].question[0].question + ")";
+			s += "\n";
+		}
+		text.text = s;
+	}
 }
