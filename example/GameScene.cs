@@ -35,7 +35,8 @@ public static partial class GameScene
 		BuildEditor(s, o);
 		BuildDebug(s, o);
 
-		GameObject first = s.Panels[o.FirstPanel];
+		if (!s.Panels.TryGetValue(o.FirstPanel, out GameObject first))
+			throw new ArgumentException("No panel " + o.FirstPanel + "; panels: " + string.Join(", ", s.Panels.Keys));
 		first.SetActive(true);
 		for (Transform t = first.transform.parent; t != null && t.gameObject != s.Canvas; t = t.parent)
 			t.gameObject.SetActive(true);
@@ -126,7 +127,7 @@ public static partial class GameScene
 		g.headerScore = Obj("Score", header);
 		Tmp(g.headerScore, "Text", "0");
 		g.header = header;
-		s.Header.LogOut_Button = Btn(header, "LogOut", "[Logout]", g.Logout_OnClick).gameObject;
+		s.Header.LogOut_Button = Btn(header, "HeaderLogOut", "[Logout]", g.Logout_OnClick).gameObject;
 		s.Header.progressUpdata = Label(header, "ProgressUpdate", "[Sending]").gameObject;
 
 		// The loading panel; the sign-in screen is not in the commit, an empty panel stands for it.
@@ -144,6 +145,7 @@ public static partial class GameScene
 		s.Loading.nextPanel = main;
 		Label(main, "Title", "[Welcome]");
 		Obj("Topics", main).AddComponent<TopicList>().text = Label(main, "TopicList", string.Empty);
+		Btn(main, "Logout", "[Logout]", g.Logout_OnClick);
 		GameObject quiz = Panel(s, "Quiz");
 		Label(quiz, "Title", "The quiz screen is not in the commit.");
 		Btn(quiz, "Back", "[Back]", Go(quiz, main));

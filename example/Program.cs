@@ -41,7 +41,16 @@ public static class Program
 		}
 
 		EngineHost.Init(Path.GetFullPath(data));
-		Scene scene = GameScene.Build(o);
+		Scene scene;
+		try
+		{
+			scene = GameScene.Build(o);
+		}
+		catch (ArgumentException e)
+		{
+			Console.WriteLine(e.Message);
+			return 1;
+		}
 
 		Thread reader = new Thread(() =>
 		{
