@@ -95,6 +95,11 @@ public class Scene
 		return active ?? found;
 	}
 
+	public bool Click(string nameOrPath)
+	{
+		return EngineHost.Click(Find<Button>(nameOrPath));
+	}
+
 	public static string PathOf(Transform t)
 	{
 		string path = t.gameObject.name;
