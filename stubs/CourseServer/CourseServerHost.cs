@@ -22,7 +22,7 @@ namespace CourseServer
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly string[] UrlFields = { "video_download_url", "video_download_HQ_url", "video_stream_url", "subtitles_url" };
 
-        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON found in src/Resources above the working or program folder;
+        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON FindCourse finds;
         // mediaRoot null = the "media" folder beside the course file, if there is one.
         public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null, string courseFile = null)
         {
@@ -491,29 +491,30 @@ namespace CourseServer
             }
         }
 
+        // The game's Resources copied beside this program (as in a build that references the game), else src/Resources above the working or program folder.
         static string FindCourse()
         {
+            List<string> folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
                 for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    string resources = Path.Combine(dir.FullName, "src", "Resources");
-                    if (!Directory.Exists(resources))
+                    folders.Add(Path.Combine(dir.FullName, "src", "Resources"));
+                }
+            }
+            foreach (string resources in folders.Where(Directory.Exists))
+            {
+                foreach (string file in Directory.GetFiles(resources).Where(f => f.EndsWith(".json") || f.EndsWith(".txt")).OrderBy(f => f))
+                {
+                    try
                     {
-                        continue;
+                        if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null || o["topic"] is JsonArray))
+                        {
+                            return file;
+                        }
                     }
-                    foreach (string file in Directory.GetFiles(resources).Where(f => f.EndsWith(".json") || f.EndsWith(".txt")).OrderBy(f => f))
+                    catch (JsonException)
                     {
-                        try
-                        {
-                            if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null || o["topic"] is JsonArray))
-                            {
-                                return file;
-                            }
-                        }
-                        catch (JsonException)
-                        {
-                        }
                     }
                 }
             }
