@@ -348,6 +348,7 @@ namespace CourseServer
             });
             app.MapPost("/test/delay", (string route, double seconds) =>
             {
+                route = "/" + route.TrimStart('/');
                 lock (state.Lock)
                 {
                     if (seconds > 0)
