@@ -31,8 +31,11 @@ namespace CourseServer
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             WebApplication app = builder.Build();
             CourseState state = new CourseState { MediaRoot = mediaRoot };
+            // Requests wait until the course is loaded, which needs the address the server got.
+            TaskCompletionSource ready = new TaskCompletionSource();
             app.Use(async (context, next) =>
             {
+                await ready.Task;
                 double delay = 0;
                 lock (state.Lock)
                 {
@@ -62,6 +65,7 @@ namespace CourseServer
             {
                 state.MediaRoot = Path.Combine(Path.GetDirectoryName(state.CourseFile), "media");
             }
+            ready.SetResult();
             return (app, state.Url, state);
         }
 
