@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         public bool Equals(Vector2 other) => this == other;
         public override bool Equals(object obj) => obj is Vector2 v && this == v;
@@ -135,7 +133,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Floor(float f) => (float)Math.Floor(f);
     }
 

@@ -85,11 +85,6 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, true);
-        }
-
         // Destroyed at the end of the frame, as the engine does.
         public static void Destroy(Object obj)
         {
@@ -127,11 +122,6 @@ namespace UnityEngine
         {
             return EngineHost.FindAll(typeof(T), false).Cast<T>().ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return EngineHost.FindAll(type, false).ToArray();
-        }
     }
 
     public enum SendMessageOptions
@@ -163,7 +153,7 @@ namespace UnityEngine
         }
 
         // For Instantiate: registered by the cloner once the whole copy is built.
-        internal GameObject(string name, bool register)
+        internal GameObject(string name, bool forCopy)
         {
             this.name = name;
         }
