@@ -58,21 +58,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -159,7 +144,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                // A nested routine (WaitUntil and WaitWhile too) runs at once, then each frame.
+                // A nested routine (WaitUntil too) runs at once, then each frame.
                 if (y is IEnumerator nested)
                 {
                     stack.Push(nested);

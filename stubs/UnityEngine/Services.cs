@@ -119,15 +119,11 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17,
         WSAPlayerARM = 20,
         tvOS = 31
     }
@@ -146,7 +142,6 @@ namespace UnityEngine
         public static string persistentDataPath => persistentDataPathValue;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version => EngineHost.AppVersion;
-        public static bool isEditor => false;
 
         public static NetworkReachability internetReachability =>
             EngineHost.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
