@@ -96,7 +96,43 @@ namespace UnityEngine
                 {
                     p.ObjectCreationHandling = ObjectCreationHandling.Replace;
                 }
+                if (p.PropertyType == typeof(string) || p.PropertyType.IsArray || typeof(IList).IsAssignableFrom(p.PropertyType))
+                {
+                    p.ValueProvider = new NoNulls(p.ValueProvider, p.PropertyType);
+                }
                 return p;
+            }
+
+            // As the engine writes them, a null string is empty and a null array or list has no items.
+            sealed class NoNulls : IValueProvider
+            {
+                readonly IValueProvider inner;
+                readonly Type type;
+
+                public NoNulls(IValueProvider inner, Type type)
+                {
+                    this.inner = inner;
+                    this.type = type;
+                }
+
+                public object GetValue(object target)
+                {
+                    object value = inner.GetValue(target);
+                    if (value != null)
+                    {
+                        return value;
+                    }
+                    if (type == typeof(string))
+                    {
+                        return string.Empty;
+                    }
+                    return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+                }
+
+                public void SetValue(object target, object value)
+                {
+                    inner.SetValue(target, value);
+                }
             }
 
             static bool Serializable(Type t)
