@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI: the uGUI components as data (nothing is drawn or laid out).
+// Stands in for UnityEngine.UI: the uGUI components as data, and the Font a Text uses (nothing is drawn or laid out).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
