@@ -9,7 +9,7 @@ using Xunit;
 
 public abstract class TestBase : IDisposable
 {
-	readonly string dir;
+	protected readonly string dir;
 
 	protected TestBase()
 	{

@@ -1,0 +1,198 @@
+using System;
+using System.Linq;
+using BestHTTP;
+using CourseServer;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+using static GeneralData;
+
+// Starting the game offline and online against the course server stand-in, and signing in.
+public class StartTests : TestBase, IDisposable
+{
+	readonly WebApplication app;
+	readonly string url;
+	readonly CourseState server;
+	Scene scene;
+
+	public StartTests()
+	{
+		(app, url, server) = CourseServerHost.Start();
+	}
+
+	void IDisposable.Dispose()
+	{
+		app.DisposeAsync().AsTask().Wait();
+		Dispose();
+	}
+
+	// Starts (or restarts, keeping the saved data) the game, online unless offline.
+	void Start(bool offline = false)
+	{
+		EngineHost.Init(dir);
+		scene = GameScene.Build(new SceneOptions { Offline = offline, Server = offline ? null : url });
+	}
+
+	bool Active(string panel)
+	{
+		return scene.Panel(panel).activeInHierarchy;
+	}
+
+	// Sends the request and runs frames until its answer has been handled.
+	static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
+	{
+		HTTPResponse answer = null;
+		bool done = false;
+		send((request, response) => { answer = response; done = true; });
+		Assert.True(EngineHost.RunUntil(() => done, 200f));
+		return answer;
+	}
+
+	void SignIn(string email = "ann@example.com")
+	{
+		localOnlySavedData.UserEmailAddress = email;
+		Assert.True(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
+		localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor(email);
+		HTTPResponse answer = Answer(SendPinCode);
+		Assert.Equal(201, answer.StatusCode);
+		Assert.True(DecodePinCodeResponse(answer.DataAsText));
+	}
+
+	[Fact]
+	public void Offline_LoadsTheBundledCourseAndHandsOver()
+	{
+		Start(true);
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 10f));
+		Assert.False(Active("Loading"));
+		uint[] topics = GameDataJSON_Data.data.quiz.topic.Select(t => t.topicID).ToArray();
+		Assert.Equal(topics.Append(GameDataJSON_Data.data.minigame.topicID), savedData.scoresList.Select(e => e.topicID));
+		Assert.Equal(topics[0], ComplianceGame.GetCurrentTopicID());
+	}
+
+	[Fact]
+	public void Online_NobodySignedIn_GoesToSignIn()
+	{
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 10f));
+		Assert.False(Active("Loading"));
+	}
+
+	[Fact]
+	public void SignIn_RegistrationThenPin()
+	{
+		Start();
+		localOnlySavedData.UserEmailAddress = "ann@example.com";
+		server.CourseStartsAt = DateTime.UtcNow.AddMinutes(90);
+		HTTPResponse answer = Answer(SendLoginRequest);
+		Assert.Equal(403, answer.StatusCode);
+		Assert.True(DecodeLoginRequest_CantStart(answer.DataAsText));
+		Assert.InRange(TimeUntilCanStartCourse(), 89, 90);
+
+		server.CourseStartsAt = null;
+		Assert.True(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
+		CourseState.Player player = server.FindByEmail("ann@example.com");
+		Assert.Equal(player.PublicId, public_id);
+		Assert.Equal(player.LicenceExpiry.Date, serverRegistrationData.licenseExpiryDate.Date);
+
+		localOnlySavedData.UserEnteredPin = "000000";
+		Assert.Equal(422, Answer(SendPinCode).StatusCode);
+		Assert.False(LoggedIn);
+
+		localOnlySavedData.UserEnteredPin = player.ConfirmationCode;
+		answer = Answer(SendPinCode);
+		Assert.Equal(201, answer.StatusCode);
+		Assert.True(DecodePinCodeResponse(answer.DataAsText));
+		Assert.True(LoggedIn);
+
+		Start();
+		Assert.True(LoggedIn);
+		Assert.Equal(player.PublicId, public_id);
+	}
+
+	// Loading again, as the sign-in screen (not in the commit) does once the player is in.
+	void LoadAfterSignIn()
+	{
+		scene.Panel("SignIn").SetActive(false);
+		scene.Panel("Loading").SetActive(true);
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+	}
+
+	// Signs in, plays on with the server out of reach so that a score stays unsent, and quits.
+	CourseState.Player SignedInWithUnsentScore()
+	{
+		Start();
+		SignIn();
+		LoadAfterSignIn();
+		URL_HEADER = "http://127.0.0.1:1";
+		ServerDataSender.Add_Leaderboard(0, 500, 60);
+		Application.Quit();
+		return server.FindByEmail("ann@example.com");
+	}
+
+	// Progress saved on the server later than on this device.
+	static string NewerSession
+	{
+		get { return "{\"showSubtitles\":true,\"dateTimeSaved\":\"" + DateTime.Now.AddDays(1).ToString("O") + "\"}"; }
+	}
+
+	[Fact]
+	public void Online_SignedIn_LoadsAllStagesAndHandsOver()
+	{
+		CourseState.Player player = SignedInWithUnsentScore();
+		player.Session = NewerSession;
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+		Assert.Equal(server.Version, GameDataJSON_Data.data.version);
+		Assert.Equal(500, server.Boards[0][player.PublicId].score);
+		Assert.True(savedData.showSubtitles);
+		Assert.NotEqual(0u, MinigameQuestionsData.Instance.GetQuestionCount());
+	}
+
+	[Fact]
+	public void Online_SessionUnknown_LogsOut()
+	{
+		CourseState.Player player = SignedInWithUnsentScore();
+		server.Players.Remove(player.PublicId);
+		Start();
+		Assert.True(EngineHost.RunUntil(() => !Active("Loading"), 200f));
+		Assert.False(LoggedIn);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void Online_SessionTimesOut_ErrorDialogRetriesOrGoesOn(bool retry)
+	{
+		CourseState.Player player = SignedInWithUnsentScore();
+		HTTPManager.RequestTimeout = TimeSpan.FromSeconds(1);
+		server.Delays["/session"] = 3;
+		try
+		{
+			Start();
+			Assert.True(EngineHost.RunUntil(() => Active("ServerError"), 400f));
+			server.Delays.Clear();
+			player.Session = NewerSession;
+			Assert.True(scene.Click(retry ? "Retry" : "Cancel"));
+			Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+			Assert.Equal(retry, savedData.showSubtitles);
+		}
+		finally
+		{
+			HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+		}
+	}
+
+	[Fact]
+	public void Online_ResetHeldByServer_WipesSignsInAgainAndAcknowledges()
+	{
+		SignedInWithUnsentScore();
+		server.Resets[UniqueID] = 7;
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 200f));
+		Assert.Empty(savedData.scoresList);
+		Assert.False(LoggedIn);
+		SignIn();
+		LoadAfterSignIn();
+		Assert.Empty(server.Resets);
+	}
+}
