@@ -156,6 +156,9 @@ public class StartTests : TestBase, IDisposable
 		Start();
 		Assert.True(EngineHost.RunUntil(() => !Active("Loading"), 200f));
 		Assert.False(LoggedIn);
+		Application.Quit();
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 200f));
 	}
 
 	[Theory]
@@ -170,6 +173,7 @@ public class StartTests : TestBase, IDisposable
 		{
 			Start();
 			Assert.True(EngineHost.RunUntil(() => Active("ServerError"), 400f));
+			Assert.Contains("timed out", scene.ServerError.messageText.text);
 			server.Delays.Clear();
 			player.Session = NewerSession;
 			Assert.True(scene.Click(retry ? "Retry" : "Cancel"));
@@ -194,5 +198,6 @@ public class StartTests : TestBase, IDisposable
 		SignIn();
 		LoadAfterSignIn();
 		Assert.Empty(server.Resets);
+		Assert.False(server.Boards.ContainsKey(0));
 	}
 }
