@@ -81,6 +81,10 @@ public class StartTests : TestBase, IDisposable
 	public void SignIn_RegistrationThenPin()
 	{
 		Start();
+		localOnlySavedData.UserEmailAddress = string.Empty;
+		Assert.False(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
+		Assert.True(string.IsNullOrEmpty(public_id));
+
 		localOnlySavedData.UserEmailAddress = "ann@example.com";
 		server.CourseStartsAt = DateTime.UtcNow.AddMinutes(90);
 		HTTPResponse answer = Answer(SendLoginRequest);
@@ -146,6 +150,18 @@ public class StartTests : TestBase, IDisposable
 		Assert.Equal(500, server.Boards[0][player.PublicId].score);
 		Assert.True(savedData.showSubtitles);
 		Assert.NotEqual(0u, MinigameQuestionsData.Instance.GetQuestionCount());
+	}
+
+	[Fact]
+	public void Online_NoQuestionsFromServer_TheBundledCourseIsUsed()
+	{
+		SignedInWithUnsentScore();
+		server.Course = null;
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+		GameDataJSON bundled = new GameDataJSON();
+		JsonUtility.FromJsonOverwrite(scene.Loader.courseData.json.text, bundled);
+		Assert.Equal(bundled.quiz.topic.Select(t => t.heading), GameDataJSON_Data.data.quiz.topic.Select(t => t.heading));
 	}
 
 	[Fact]
