@@ -208,10 +208,15 @@ public static partial class GameScene
 			h.Title = Tmp(tab, "Title", titles[i]);
 			h.Image = Obj("Picture", tab).AddComponent<Image>();
 			h.Text = Tmp(tab, "Text", "Accept or reject this item.");
-			h.acceptIcon = Obj("AcceptIcon", tab, false);
-			h.rejectIcon = Obj("RejectIcon", tab, false);
-			h.points = Obj("Points", tab, false);
-			Tmp(h.points, "Text", string.Empty).gameObject.AddComponent<Outline>();
+			h.acceptIcon = Tmp(tab, "AcceptIcon", "(accepted)").gameObject;
+			h.acceptIcon.SetActive(false);
+			h.rejectIcon = Tmp(tab, "RejectIcon", "(rejected)").gameObject;
+			h.rejectIcon.SetActive(false);
+			// The points text is hidden while DisplayScore finds it: the text and its Outline are on
+			// the points object itself.
+			h.points = Tmp(tab, "Points", string.Empty).gameObject;
+			h.points.AddComponent<Outline>();
+			h.points.SetActive(false);
 			h.buttonGood = Btn(tab, "Accept" + (i + 1), "[Accept]", h.OnClickedToggleGood).gameObject;
 			h.buttonGood.AddComponent<ColourPingPongImage>();
 			h.buttonNo = Btn(tab, "Reject" + (i + 1), "Reject", h.OnClickedToggle).gameObject;

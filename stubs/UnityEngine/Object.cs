@@ -247,9 +247,10 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
+        // The object itself is searched whether it is active or not, as the engine does.
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            return components.OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
