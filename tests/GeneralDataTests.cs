@@ -3,9 +3,10 @@ using static GeneralData;
 
 public class GeneralDataTests : TestBase
 {
-	static ScoreEntry Entry(int score, float time)
+	static ScoreEntry Entry(string name, int score, float time)
 	{
 		ScoreEntry e = new ScoreEntry(1);
+		e.topic = name;
 		e.correctAnswers[0] = 1;
 		e.roundScores[0] = score;
 		e.roundTimes[0] = time;
@@ -16,20 +17,19 @@ public class GeneralDataTests : TestBase
 	[InlineData(0, 5f, 0, 0f, true)]     // an empty best is always replaced
 	[InlineData(20, 90f, 10, 30f, true)] // higher score
 	[InlineData(10, 20f, 10, 30f, true)] // equal score, shorter time
-	[InlineData(10, 40f, 10, 30f, false)]
+	[InlineData(10, 30f, 10, 30f, false)]  // equal score and time
 	[InlineData(5, 10f, 10, 30f, false)]
 	public void UpdateToLastIfBetter_KeepsTheBetterEntry(int lastScore, float lastTime, int bestScore, float bestTime, bool replaced)
 	{
-		ScoreEntry last = Entry(lastScore, lastTime);
+		ScoreEntry last = Entry("last", lastScore, lastTime);
 		savedData.lastPlayedScoresList.Add(last);
-		savedData.scoresList.Add(Entry(bestScore, bestTime));
+		savedData.scoresList.Add(Entry("best", bestScore, bestTime));
 
 		ScoreEntry_UpdateToLastIfBetter(1);
 
 		ScoreEntry best = savedData.scoresList[0];
 		Assert.NotSame(last, best);
-		Assert.Equal(replaced ? lastScore : bestScore, best.roundScores[0]);
-		Assert.Equal(replaced ? lastTime : bestTime, best.roundTimes[0]);
+		Assert.Equal(replaced ? "last" : "best", best.topic);
 	}
 
 	const string Early = "2026-01-01T10:00:00.0000000Z";
