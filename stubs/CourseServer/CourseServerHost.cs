@@ -22,7 +22,8 @@ namespace CourseServer
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly string[] UrlFields = { "video_download_url", "video_download_HQ_url", "video_stream_url", "subtitles_url" };
 
-        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON found in src/Resources above the working or program folder.
+        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON FindCourse finds;
+        // mediaRoot null = the "media" folder beside the course file, if there is one.
         public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null, string courseFile = null)
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
@@ -30,8 +31,11 @@ namespace CourseServer
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             WebApplication app = builder.Build();
             CourseState state = new CourseState { MediaRoot = mediaRoot };
+            // Requests wait until the course is loaded, which needs the address the server got.
+            TaskCompletionSource ready = new TaskCompletionSource();
             app.Use(async (context, next) =>
             {
+                await ready.Task;
                 double delay = 0;
                 lock (state.Lock)
                 {
@@ -56,6 +60,12 @@ namespace CourseServer
             app.Start();
             state.Url = app.Urls.First().TrimEnd('/');
             LoadCourse(state, courseFile ?? FindCourse());
+            // Without a media folder named, the course's own "media" folder beside it serves.
+            if (mediaRoot == null && state.CourseFile != null && Directory.Exists(Path.Combine(Path.GetDirectoryName(state.CourseFile), "media")))
+            {
+                state.MediaRoot = Path.Combine(Path.GetDirectoryName(state.CourseFile), "media");
+            }
+            ready.SetResult();
             return (app, state.Url, state);
         }
 
@@ -342,6 +352,7 @@ namespace CourseServer
             });
             app.MapPost("/test/delay", (string route, double seconds) =>
             {
+                route = "/" + route.TrimStart('/');
                 lock (state.Lock)
                 {
                     if (seconds > 0)
@@ -485,29 +496,30 @@ namespace CourseServer
             }
         }
 
+        // The game's Resources copied beside this program (as in a build that references the game), else src/Resources above the working or program folder.
         static string FindCourse()
         {
+            List<string> folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
                 for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    string resources = Path.Combine(dir.FullName, "src", "Resources");
-                    if (!Directory.Exists(resources))
+                    folders.Add(Path.Combine(dir.FullName, "src", "Resources"));
+                }
+            }
+            foreach (string resources in folders.Where(Directory.Exists))
+            {
+                foreach (string file in Directory.GetFiles(resources).Where(f => f.EndsWith(".json") || f.EndsWith(".txt")).OrderBy(f => f))
+                {
+                    try
                     {
-                        continue;
+                        if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null || o["topic"] is JsonArray))
+                        {
+                            return file;
+                        }
                     }
-                    foreach (string file in Directory.GetFiles(resources).Where(f => f.EndsWith(".json") || f.EndsWith(".txt")).OrderBy(f => f))
+                    catch (JsonException)
                     {
-                        try
-                        {
-                            if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null || o["topic"] is JsonArray))
-                            {
-                                return file;
-                            }
-                        }
-                        catch (JsonException)
-                        {
-                        }
                     }
                 }
             }
