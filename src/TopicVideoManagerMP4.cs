@@ -931,8 +931,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
     }
 
     /// <summary>
-    /// Requires both kinds to be Downloaded. A subtitle left at FileNotFound keeps this false even
-    /// though NeedToDownloadSubtitles calls it done.
+    /// Requires the videos to be Downloaded and the subtitles done: a subtitle left at FileNotFound
+    /// counts as none, as NeedToDownloadSubtitles says.
     /// </summary>
     public bool AreAllDownloaded()
     {
@@ -942,7 +942,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         {
             if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState != DownloadState.Downloaded)
                 return false;
-            if (topicAnimationsData.topicAnimations[topicAnimationIndex].subtitleDownloadState != DownloadState.Downloaded)
+            if (topicAnimationsData.topicAnimations[topicAnimationIndex].NeedToDownloadSubtitles())
                 return false;
         }
 

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CourseServer;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+
+public class MediaDownloadTests : TestBase, IDisposable
+{
+	readonly WebApplication app;
+	readonly string url;
+	readonly CourseState server;
+	readonly List<string> log = new List<string>();
+	Scene scene;
+
+	public MediaDownloadTests()
+	{
+		(app, url, server) = CourseServerHost.Start();
+		EngineHost.Logged += log.Add;
+		EngineHost.InternetReachable = true;
+		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+	}
+
+	public new void Dispose()
+	{
+		EngineHost.Logged -= log.Add;
+		EngineHost.InternetReachable = true;
+		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+		app.StopAsync().Wait();
+		base.Dispose();
+	}
+
+	static string Saved(string name)
+	{
+		return Path.Combine(Application.persistentDataPath, name);
+	}
+
+	// A start of the app: the scene, the course from the server, the saved download state (loading stage 7).
+	void Start()
+	{
+		EngineHost.Init(Application.persistentDataPath);
+		scene = GameScene.Build(new SceneOptions { Server = url, FirstPanel = "SignIn" });
+		Assert.True(GameDataJSON_Data.Load() || EngineHost.RunUntil(() => !QuizQuestionsData.bIsLoading, 100));
+		scene.Videos.LoadVideoData();
+		log.Clear();
+	}
+
+	// Opens the download panel and starts the download, as a screen would; the callback closes the panel.
+	(bool ok, bool noNetwork) Download(List<float> bar = null)
+	{
+		(bool, bool)? result = null;
+		GameObject panel = scene.Panel("VideoDownload");
+		panel.SetActive(true);
+		scene.VideoDownload.StartDownload((ok, noNetwork) =>
+		{
+			result = (ok, noNetwork);
+			panel.SetActive(false);
+		});
+		Assert.True(EngineHost.RunUntil(() =>
+		{
+			bar?.Add(scene.VideoDownload.progressBar.fillAmount);
+			return result != null;
+		}, 300));
+		return result.Value;
+	}
+
+	int Fetches(string what)
+	{
+		return log.Count(l => l.StartsWith(what));
+	}
+
+	[Fact]
+	public void StartDownload_FetchesEachTopicsVideoAndSubtitles()
+	{
+		Start();
+		List<float> bar = new List<float>();
+		Assert.Equal((true, false), Download(bar));
+
+		foreach (QD_Topic topic in GameDataJSON_Data.data.quiz.topic)
+		{
+			foreach (string name in new[] { topic.mediaAssets[0].video_url, topic.mediaAssets[0].subtitles_url }.Select(Path.GetFileName))
+			{
+				Assert.Equal(Media.Get(server, name), File.ReadAllBytes(Saved(name)));
+			}
+		}
+		// Each video (1.0 to 1.4 MB) comes in 512 KB fragments; the bar rises to 1.
+		Assert.True(Fetches("VideoPartDownloaded - state is Processing") >= 3);
+		float[] shown = bar.Where(f => !float.IsNaN(f)).ToArray();
+		Assert.Equal(shown.OrderBy(f => f), shown);
+		Assert.Equal(1.0f, shown.Last());
+		var saved = playerPrefsLoadSave.Load<TopicVideoManagerMP4.TopicAnimations>("TopicAnimationsData_bin", true);
+		Assert.All(saved.topicAnimations, t => Assert.False(t.NeedToDownloadData()));
+	}
+
+	[Fact]
+	public void Restart_FetchesOnlyAChangedUrlOrSize()
+	{
+		Start();
+		Download();
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.Equal(0, Fetches("Downloading video from") + Fetches("Download subtitles at"));
+
+		// The server now names another video for topic 1 and serves topic 2's video at another size.
+		string media = Directory.CreateDirectory(Saved("server")).FullName;
+		byte[] resized = new byte[700000];
+		File.WriteAllBytes(Path.Combine(media, "anti_bribery.mp4"), resized);
+		lock (server.Lock)
+		{
+			server.MediaRoot = media;
+			server.Course["quiz"]["topic"][0]["mediaAssets"][0]["video_download_url"] = url + "/media/data_protection_v2.mp4";
+		}
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.Equal(2, Fetches("Downloading video from"));
+		Assert.False(File.Exists(Saved("data_protection.mp4")));
+		Assert.Equal(Media.Get(server, "data_protection_v2.mp4"), File.ReadAllBytes(Saved("data_protection_v2.mp4")));
+		Assert.Equal(resized, File.ReadAllBytes(Saved("anti_bribery.mp4")));
+	}
+
+	[Fact]
+	public void Subtitle404_CountsAsNone()
+	{
+		server.MissingMedia.Add("speaking_up.srt");
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.False(File.Exists(Saved("speaking_up.srt")));
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.Equal(0, Fetches("Download subtitles at"));
+	}
+
+	[Fact]
+	public void VideoThatFails_ReportsFailure()
+	{
+		server.Delays["/media/anti_bribery.mp4"] = 5;
+		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(1);
+		Start();
+		Assert.Equal((false, false), Download());
+		Assert.Contains("timed out", scene.Videos.GetLastError());
+	}
+
+	[Fact]
+	public void NoNetwork_SuccessOnlyWhenNothingIsLeft()
+	{
+		Start();
+		EngineHost.InternetReachable = false;
+		Assert.Equal((false, true), Download());
+		EngineHost.InternetReachable = true;
+		Start();
+		Download();
+		Start();
+		EngineHost.InternetReachable = false;
+		Assert.Equal((true, true), Download());
+	}
+
+	[Fact]
+	public void LoadTexture_FetchesOnceThenUsesTheCache()
+	{
+		Start();
+		string logo = url + "/media/course_logo.png";
+		bool? ok = null;
+		TextureFromWeb web = new TextureFromWeb();
+		web.LoadTexture(logo, (b, tex) => ok = b);
+		Assert.True(EngineHost.RunUntil(() => ok != null, 100));
+		Assert.True(web.IsTextureLoaded());
+		Assert.Equal(4, web.texture.width);
+		Assert.Equal(Media.Get(server, "course_logo.png"), File.ReadAllBytes(Saved("course_logo.png")));
+
+		// The server has it no more: the second load is from the device.
+		server.MissingMedia.Add("course_logo.png");
+		TextureFromWeb cached = new TextureFromWeb();
+		cached.LoadTexture(logo, (b, tex) => ok = b && tex.height == 4);
+		Assert.True(ok);
+		Assert.True(cached.IsTextureLoaded());
+		Assert.Contains("loaded from speedy local cache.", log);
+	}
+
+	[Fact]
+	public void TestScript_ParsesTheDownloadedSubRip()
+	{
+		Start();
+		Download();
+		string srt = Saved("speaking_up.srt");
+		GameObject go = new GameObject("test");
+		go.AddComponent<test>().pathToSrtFile = srt;
+		EngineHost.Frame(0.1f);
+		Assert.Contains(log, l => l.StartsWith("Output "));
+		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+
+		var cues = new SubtitlesParser.Classes.Parsers.SubParser().ParseStream(File.OpenRead(srt));
+		string[] blocks = File.ReadAllText(srt).Trim().Split("\n\n");
+		Assert.Equal(blocks.Length, cues.Count);
+		Assert.Equal(0, cues[0].StartTime);
+		Assert.Equal(3000, cues[0].EndTime);
+		Assert.Equal(new[] { "If something feels wrong, speak up." }, cues[0].Lines);
+		Assert.Equal(3200, cues[1].StartTime);
+	}
+}
