@@ -112,6 +112,9 @@ public class ReviewTests : TestBase
 		Assert.Equal(dapr.GetQuestion().part[0].question, fcac.GetQuestion().part[0].question);
 		Minigame_Equality_Data eq = Load<Minigame_Equality_Data>(s, "MinigameEquality", d => d.LoadJSON());
 		Assert.True(eq.NumberOfQuestions > 0 && eq.GetQuestion().messageText.Length > 0);
+		// A course whose minigame JSON is not there: nothing to load yet (LoadJSON tries again).
+		s.Loader.courseData.minigameJson = new TextAsset(string.Empty) { name = "NoSuchMinigame" };
+		Assert.Null(new Minigame_Equality_Data().LoadJSONEx(ref stage));
 
 		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "MinigameAMLTest.json");
 		File.WriteAllText(file, "{\"topicID\":7,\"questions\":[{\"QuestionId\":\"q1\",\"Name\":\"A. Client\",\"CorrectResult\":\"reject\","
