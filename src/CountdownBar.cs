@@ -14,6 +14,7 @@ public class CountdownBar : MonoBehaviour
     float countDownAmount;
     float timeLeft;
     bool running;
+    int score;
 
     public bool IsStopped
     {
@@ -36,19 +37,22 @@ public class CountdownBar : MonoBehaviour
         running = timeLeft > 0.0f;
     }
 
+    /// <summary>
+    /// Stops and keeps the time bonus of the time left: the feed reads it after it has set up
+    /// the next post's countdown.
+    /// </summary>
     public void StopCountDown()
     {
         running = false;
+        score = countDownAmount > 0.0f ? (int)(maxBonus * timeLeft / countDownAmount) : 0;
     }
 
     /// <summary>
-    /// The bonus is maxBonus for an answer at once, falling to 0 as the time runs out.
+    /// The bonus of the last stop: maxBonus for an answer at once, falling to 0 as the time runs out.
     /// </summary>
     public int GetCountDownScore()
     {
-        if (countDownAmount <= 0.0f)
-            return 0;
-        return (int)(maxBonus * timeLeft / countDownAmount);
+        return score;
     }
 
     void Update()

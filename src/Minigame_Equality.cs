@@ -273,6 +273,9 @@ public class Minigame_Equality : MonoBehaviour
     {
         MoveToNextPanel(panel, false);
         countDown.StopCountDown();
+        questionsToAsk--;
+        if (wrongAnswers + correctAnswers >= questionsToAsk)
+            Trigger_AllAnswered_Dialog();
     }
 
     public void OnClick_GameOverOK()
