@@ -13,8 +13,8 @@ public static partial class GameScene
 		MinigameIntro introPanel = intro.AddComponent<MinigameIntro>();
 		Label(intro, "Title", "Minigame: " + s.Loader.courseData.minigameName);
 		Btn(intro, "Play", "[Continue]", introPanel.PanelButtonPressed);
-		// The topic screens are not in the commit: the main panel opens the minigame directly, with
-		// its topic chosen as a topic screen would (the result is recorded under the current topic).
+		// The topic screens are not in the commit: the main panel opens the minigame directly, as
+		// the topic being played (its score goes to that topic).
 		UnityEngine.Events.UnityAction open = Go(s.Panel("Main"), intro);
 		Btn(s.Panel("Main"), "Minigame", s.Loader.courseData.minigameName, () =>
 		{

@@ -82,6 +82,7 @@ public class EqualityTests : TestBase
 		Assert.Equal(1, best.wrongAnswers[0]);
 		Assert.Equal(2, best.numStars);
 		Assert.InRange(best.roundScores[0], 4 * Score(10), 4 * Score(0));
+		Assert.InRange(best.roundTimes[0], 3.5f, 4.5f);
 		Assert.Equal(GeneralData.ScoreEntry_GetTotalScoreByTopicID(9), Leaderboards.GetLeaderboardFromTopicID(9).scores.Single().score);
 	}
 
