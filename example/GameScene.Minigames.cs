@@ -13,8 +13,14 @@ public static partial class GameScene
 		MinigameIntro introPanel = intro.AddComponent<MinigameIntro>();
 		Label(intro, "Title", "Minigame: " + s.Loader.courseData.minigameName);
 		Btn(intro, "Play", "[Continue]", introPanel.PanelButtonPressed);
-		// The topic screens are not in the commit: the main panel opens the minigame directly.
-		Btn(s.Panel("Main"), "Minigame", s.Loader.courseData.minigameName, Go(s.Panel("Main"), intro));
+		// The topic screens are not in the commit: the main panel opens the minigame directly, as
+		// the topic being played (its score goes to that topic).
+		UnityEngine.Events.UnityAction open = Go(s.Panel("Main"), intro);
+		Btn(s.Panel("Main"), "Minigame", s.Loader.courseData.minigameName, () =>
+		{
+			ComplianceGame.SetTopicByID(GameDataJSON_Data.data.minigame.topicID);
+			open();
+		});
 
 		GameObject panel = Panel(s, "Minigame");
 		introPanel.nextObject = panel;

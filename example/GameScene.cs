@@ -49,6 +49,9 @@ public static partial class GameScene
 				LoadCourseForFirstPanel();
 			root.SetActive(true);
 		}
+		// Opened at the minigame, it is the topic being played.
+		if (first == s.Panel("MinigameIntro") || first == s.Panel("Minigame"))
+			ComplianceGame.SetTopicByID(GameDataJSON_Data.data.minigame.topicID);
 		return s;
 	}
 
