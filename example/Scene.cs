@@ -134,6 +134,10 @@ public class Scene
 					line = "  toggle " + c.gameObject.name + ": " + (g.isOn ? "on" : "off");
 				else if (c is Button b && b.interactable)
 					line = "  button " + c.gameObject.name + Label(b);
+				else if (c is PanelHeader h)
+					line = "  colour " + h.header.color;
+				else if (c is ScoreBarIcon i && i.line[2])
+					line = "  marker " + c.gameObject.name + " at x " + i.line[2].localPosition.x;
 				if (line != null && line.Trim().Length > 0)
 					sb.Append(line.TrimEnd().Replace("\n", "\n    ")).Append('\n');
 			}
