@@ -356,7 +356,9 @@ public class infobox : MonoBehaviour
                 string[] fields = parser.ReadFields();
                 Dictionary<string, object> row = new Dictionary<string, object>();
                 for (int i = 0; i < header.Length; i++)
+                {
                     row[header[i]] = i < fields.Length ? fields[i] : string.Empty;
+                }
                 rows.Add(row);
             }
         }
