@@ -2505,7 +2505,7 @@ public class GeneralData : MonoBehaviour
 	/// Replaces any earlier queued entry for the same topic. Only the latest result per topic is
 	/// kept, then sent.
 	/// </summary>
-	private static void UpdateHandle_SendActualData(sendData data)
+	public static void UpdateHandle_SendActualData(sendData data)
 	{
 		sentScores[data.uTopicID] = data;
 		sentScores[data.uTopicID].bSent = false;

@@ -37,6 +37,7 @@ public static class Leaderboards
 	public static void AddMyGlobalScore(int score, float time)
 	{
 		AddMyScore(0, score, time);
+		ServerDataSender.Add_Leaderboard(0, score, time);
 	}
 
 	/// <summary>

@@ -80,6 +80,7 @@ public class Panel_Failed : PlaceholderPanel
 		GeneralData.savedData.passFailPanelActive = true;
 
 		ServerDataSender.AddPlayerProgress ();
+		GeneralData.PassFailData_SendResult();
 	}
 	
 	/// <summary>

@@ -4,9 +4,10 @@ using BestHTTP;
 using UnityEngine;
 
 /// <summary>
-/// The saved queue of what goes to the server: the progress, the scores and the minigame stats.
-/// Each item is sent when it is added and again after ClearListRetryCounters (loading stage 8);
-/// it leaves the queue only when the server takes it (2xx). Offline builds queue nothing.
+/// The saved queue of what goes to the server: the progress and the minigame stats. Each item is
+/// sent when it is added and again after ClearListRetryCounters (loading stage 8); it leaves the
+/// queue only when the server takes it (2xx). Offline builds queue nothing. The scores go to
+/// GeneralData's own queue (UpdateHandler_*).
 /// </summary>
 public static class ServerDataSender
 {
@@ -15,7 +16,6 @@ public static class ServerDataSender
 	enum Kind
 	{
 		Progress,
-		Leaderboard,
 		MinigameStats
 	}
 
@@ -23,7 +23,6 @@ public static class ServerDataSender
 	class Item
 	{
 		public Kind kind;
-		public GeneralData.sendData score;
 		public string minigameStats;
 		// Answers received since the counters were last cleared
 		[NonSerialized]
@@ -43,8 +42,8 @@ public static class ServerDataSender
 	}
 
 	/// <summary>
-	/// The score of a topic, or with topic 0 the total; it replaces one for the same topic that is
-	/// still queued.
+	/// The score of a topic, or with topic 0 the total, with the fields SendToServer_Leaderboard
+	/// sends; it replaces one for the same topic that is still queued.
 	/// </summary>
 	public static void Add_Leaderboard(uint topicID, int score, float time)
 	{
@@ -58,8 +57,7 @@ public static class ServerDataSender
 			data = new GeneralData.sendData(topicID, score, (int)time, GeneralData.ScoreEntry_IsPassed_BytopicID(topicID), GeneralData.IsNinjaMode(),
 				GeneralData.GetScoreEntryStars_BytopicID(topicID), GeneralData.GetExtraTopicDataJSON(topicID));
 		}
-		items.RemoveAll(i => i.kind == Kind.Leaderboard && i.score.uTopicID == topicID);
-		Add(new Item { kind = Kind.Leaderboard, score = data });
+		GeneralData.UpdateHandle_SendActualData(data);
 	}
 
 	public static void AddMinigameStats(string json)
@@ -101,33 +99,9 @@ public static class ServerDataSender
 			return;
 		}
 
-		HTTPRequest sendRequest;
-		if (item.kind == Kind.MinigameStats)
-		{
-			sendRequest = new HTTPRequest(new Uri(GeneralData.minigame_stats_URL), HTTPMethods.Post, callback);
-			sendRequest.AddField("public_id", GeneralData.public_id);
-			sendRequest.AddField("minigame_stats", item.minigameStats);
-		}
-		else
-		{
-			// The fields of GeneralData.SendToServer_Leaderboard
-			GeneralData.sendData data = item.score;
-			sendRequest = new HTTPRequest(new Uri(data.uTopicID == 0 ? GeneralData.HighScore_URL : GeneralData.TopicScore_URL), HTTPMethods.Put, callback);
-			sendRequest.AddField("public_id", GeneralData.public_id);
-			if (data.uTopicID != 0)
-			{
-				sendRequest.AddField("topic_id", data.uTopicID.ToString());
-			}
-			sendRequest.AddField("score", data.nScore.ToString());
-			sendRequest.AddField("app_duration", data.nTime.ToString());
-			sendRequest.AddField("passed", data.bPassed.ToString());
-			sendRequest.AddField("ninja", data.bNinja.ToString());
-			if (data.uTopicID != 0)
-			{
-				sendRequest.AddField("star_count", data.starCount.ToString());
-				sendRequest.AddField("topic_stats", data.extraJSONData);
-			}
-		}
+		HTTPRequest sendRequest = new HTTPRequest(new Uri(GeneralData.minigame_stats_URL), HTTPMethods.Post, callback);
+		sendRequest.AddField("public_id", GeneralData.public_id);
+		sendRequest.AddField("minigame_stats", item.minigameStats);
 		sendRequest.Send();
 	}
 
