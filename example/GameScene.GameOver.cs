@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 // Game over (Panel_Failed) with its next panels: passed, failed, failed in ninja mode, the replay
 // panel for retry, the branding screen, and the sending and no-internet panels.
@@ -7,6 +8,7 @@ public static partial class GameScene
 	static partial void BuildGameOver(Scene s, SceneOptions o)
 	{
 		GameObject main = s.Panel("Main");
+		GeneralData g = s.General;
 		GameObject gameOver = Panel(s, "GameOver");
 		Panel_Failed f = s.GameOver = gameOver.AddComponent<Panel_Failed>();
 		f.gameOver = Tmp(gameOver, "Title", "[GameOver]");
@@ -19,6 +21,25 @@ public static partial class GameScene
 		f.NextObjectPassed = Ending(s, "Passed", "[Passed]", main);
 		f.NextObjectFailed = Ending(s, "Failed", "[Failed]", main);
 		f.NextObjectFailedNinja = Ending(s, "FailedNinja", "[Failed]", main);
+
+		// The topic screens are not in the commit: the main panel replays the minigame topic as they
+		// replay a played topic, and leaving the failed panel (where a replay ends) brings the
+		// remembered topic back.
+		Btn(main, "Replay", "Replay " + s.Loader.courseData.minigameName, () =>
+		{
+			ComplianceGame.RememberCurrentTopicID();
+			ComplianceGame.SetTopicByID(GameDataJSON_Data.data.minigame.topicID);
+			main.SetActive(false);
+			g.panelMinigame.SetActive(true);
+		});
+		f.NextObjectFailed.GetComponentInChildren<Button>(true).onClick.AddListener(() =>
+		{
+			if (ComplianceGame.ReplayingTopic())
+			{
+				ComplianceGame.SetTopicByID(ComplianceGame.GetRemeberedTopicID());
+				ComplianceGame.RememberTopicID(uint.MaxValue);
+			}
+		});
 
 		GameObject branding = Panel(s, "Branding");
 		Label(branding, "Title", "Brought to you by the Compliance Team");
