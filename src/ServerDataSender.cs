@@ -43,7 +43,8 @@ public static class ServerDataSender
 
 	/// <summary>
 	/// The score of a topic, or with topic 0 the total, with the fields SendToServer_Leaderboard
-	/// sends; it replaces one for the same topic that is still queued.
+	/// sends; it replaces one for the same topic that is still queued, and the queue is saved as
+	/// this one's items are.
 	/// </summary>
 	public static void Add_Leaderboard(uint topicID, int score, float time)
 	{
@@ -58,6 +59,10 @@ public static class ServerDataSender
 				GeneralData.GetScoreEntryStars_BytopicID(topicID), GeneralData.GetExtraTopicDataJSON(topicID));
 		}
 		GeneralData.UpdateHandle_SendActualData(data);
+		if (!GeneralData.DontAccessInternet())
+		{
+			GeneralData.UpdateHandler_Save();
+		}
 	}
 
 	public static void AddMinigameStats(string json)

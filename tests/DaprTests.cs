@@ -97,7 +97,7 @@ public class DaprTests : TestBase
 		Assert.Equal(3, e.numStars);
 		Assert.True(e.bTopicPassed);
 		Assert.Equal(e.roundScores[0], savedData.scoresList.Single(x => x.topicID == Data.topicID).roundScores[0]);
-		string queued = PlayerPrefs.GetString("ServerDataSender");
+		string queued = PlayerPrefs.GetString("sentScores");
 		Assert.Contains("\"uTopicID\":" + Data.topicID + ",", queued);
 		Assert.Contains("\"nScore\":" + e.GetTotalScore() + ",", queued);
 

@@ -15,15 +15,22 @@ public class GameOverTests : TestBase, System.IDisposable
 
 	public GameOverTests()
 	{
+		Reset();
+	}
+
+	// The queues and the replay are statics: none is left for the next test.
+	static void Reset()
+	{
 		ServerDataSender.Delete_Save();
+		Delete_UpdateHandler_Save();
 		UpdateHandler_Load();
 		ComplianceGame.RememberTopicID(uint.MaxValue);
-		EngineHost.InternetReachable = true;
 	}
 
 	public new void Dispose()
 	{
 		app?.StopAsync().Wait();
+		Reset();
 		base.Dispose();
 	}
 
@@ -180,6 +187,8 @@ public class GameOverTests : TestBase, System.IDisposable
 		SignIn();
 		StartOnline();
 		Assert.Null(state.Players[public_id].Session);
+		// The result's answer is held back a second, so the sending panel is seen first.
+		state.Delays["/player_registration_results"] = 1;
 		PlayAll(true);
 		Assert.True(Active("Sending"));
 
