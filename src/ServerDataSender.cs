@@ -43,8 +43,8 @@ public static class ServerDataSender
 
 	/// <summary>
 	/// The score of a topic, or with topic 0 the total, with the fields SendToServer_Leaderboard
-	/// sends; it replaces one for the same topic that is still queued, and the queue is saved as
-	/// this one's items are.
+	/// sends, into GeneralData's queue; it replaces one for the same topic that is still queued. The
+	/// queue is saved at once, as this class saves its own items.
 	/// </summary>
 	public static void Add_Leaderboard(uint topicID, int score, float time)
 	{
