@@ -21,6 +21,12 @@ public class GameDataJSON
 	/// </summary>
 	public void CreateMinigameQuestionsList()
 	{
+		// A course just decoded holds only the minigame's topicID; its questions are needed before
+		// the score entries are checked against the minigame.
+		if (minigame.PlayerNotAllowedToPlayMinigame() && GeneralData.Instance.courseDataLoader.courseData.minigameJson)
+		{
+			minigame.DecodeJSON(GeneralData.Instance.courseDataLoader.courseData.minigameJson.text);
+		}
 		int count = (int)minigame.NumberOfQuestions;
 		int[] saved = GeneralData.savedData.MG_questionIndexes;
 

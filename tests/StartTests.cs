@@ -152,6 +152,27 @@ public class StartTests : TestBase, IDisposable
 		Assert.NotEqual(0u, MinigameQuestionsData.Instance.GetQuestionCount());
 	}
 
+	// The minigame's result saved at quit is there after loading again.
+	[Fact]
+	public void Online_Restart_KeepsTheMinigameScore()
+	{
+		Start();
+		SignIn();
+		LoadAfterSignIn();
+		uint minigame = GameDataJSON_Data.data.minigame.topicID;
+		ComplianceGame.SetTopicByID(minigame);
+		ScoreEntry_SetStats_Minigame(minigame, 1399, 10, 0, 0, 60);
+		ScoreEntry_RecalculateAllValues();
+		UpdateLeaderboardsAndScore();
+		int score = ScoreEntry_GetTotalScoreByTopicID(minigame);
+		Application.Quit();
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+		ScoreEntry entry = savedData.scoresList.Single(e => e.topicID == minigame);
+		Assert.Equal(score, entry.GetTotalScore());
+		Assert.Equal(3, entry.numStars);
+	}
+
 	[Fact]
 	public void Online_NoQuestionsFromServer_TheBundledCourseIsUsed()
 	{
