@@ -142,22 +142,6 @@ public static partial class GameScene
 		GameObject signIn = Panel(s, "SignIn");
 		Label(signIn, "Title", "[SignIn]");
 		g.signInPanel = signIn;
-		// Two fields stand for the missing screen: the email, then the code the server mails.
-		Field(signIn, "Email").onEndEdit.AddListener(text =>
-		{
-			GeneralData.localOnlySavedData.UserEmailAddress = text;
-			GeneralData.SendLoginRequest((request, response) => GeneralData.DecodeLoginRequest(response.DataAsText));
-		});
-		Field(signIn, "Code").onEndEdit.AddListener(text =>
-		{
-			GeneralData.localOnlySavedData.UserEnteredPin = text;
-			GeneralData.SendPinCode((request, response) =>
-			{
-				if (response.StatusCode == 201 && GeneralData.DecodePinCodeResponse(response.DataAsText))
-					Go(signIn, loading)();
-			});
-		});
-
 		GameObject main = Panel(s, "Main");
 		g.panelContinueWelcome = main;
 		s.Loading.nextPanel = main;
