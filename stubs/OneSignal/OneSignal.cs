@@ -7,7 +7,6 @@ public class OneSignal
 
     public enum OSInFocusDisplayOption
     {
-        None,
         InAppAlert,
         Notification
     }

@@ -11,10 +11,5 @@ namespace SubtitlesParser.Classes
         public int EndTime { get; set; }
 
         public List<string> Lines { get; set; } = new List<string>();
-
-        public override string ToString()
-        {
-            return StartTime + " --> " + EndTime + ": " + string.Join(" ", Lines);
-        }
     }
 }

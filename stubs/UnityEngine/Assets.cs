@@ -10,11 +10,6 @@ namespace UnityEngine
     {
         static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml" };
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
@@ -64,10 +59,6 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
         public TextAsset(string text)
         {
             data = Encoding.UTF8.GetBytes(text);
@@ -77,11 +68,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes)
         {
             data = bytes;
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
 
         public string text
@@ -97,9 +83,6 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5
     }
 
@@ -160,13 +143,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
-        }
+        public Texture2D texture { get; }
     }
 }

@@ -13,16 +13,9 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Clone(Object original, Transform parent)
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source is null)
-            {
-                Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-                CopyFields(original, copy, new Dictionary<Object, Object>(), typeof(Object));
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CopyTree(source, map);
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
@@ -37,26 +30,8 @@ namespace UnityEngine
             {
                 EngineHost.objects.Add(go);
             }
-            Transform t = root.transform;
-            if (parent is null)
-            {
-                t.localPosition = source.transform.position;
-                t.localRotation = source.transform.rotation;
-            }
-            else if (worldPositionStays)
-            {
-                Vector3 pos = source.transform.position;
-                Quaternion rot = source.transform.rotation;
-                t.parentTransform = parent;
-                parent.children.Add(t);
-                t.position = pos;
-                t.rotation = rot;
-            }
-            else
-            {
-                t.parentTransform = parent;
-                parent.children.Add(t);
-            }
+            root.transform.parentTransform = parent;
+            parent.children.Add(root.transform);
             EngineHost.SyncTree(root);
             return map[original];
         }

@@ -74,21 +74,11 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool Runs(IEnumerator routine)
-        {
-            return stack.Contains(routine);
-        }
-
         internal void Stop()
         {
             done = true;
             stack.Clear();
             EngineHost.coroutines.Remove(this);
-        }
-
-        internal bool WaitsForEndOfFrame
-        {
-            get { return waitOn is WaitForEndOfFrame; }
         }
 
         internal bool Ready(bool endOfFrame)

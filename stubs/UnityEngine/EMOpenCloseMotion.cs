@@ -6,9 +6,7 @@ public class EMBaseMotion : MonoBehaviour
     public enum MotionState
     {
         Open,
-        Opening,
-        Closed,
-        Closing
+        Closed
     }
 
     public MotionState motionState = MotionState.Open;

@@ -12,11 +12,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         // For Instantiate: the copy's own listener list, calls on copied objects re-pointed.
         internal UnityEventBase CopyFor(Dictionary<Object, Object> map)
         {
@@ -34,11 +29,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())
@@ -53,11 +43,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void Invoke(T0 arg0)

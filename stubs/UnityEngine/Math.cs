@@ -1,9 +1,9 @@
-// Stands in for the engine's math types: Vector2, Vector3, Quaternion, Color, Rect, Mathf and Random.
+// Stands in for the engine's math types: Vector2, Vector3, Quaternion, Color, Mathf and Random.
 using System;
 
 namespace UnityEngine
 {
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float x;
         public float y;
@@ -17,13 +17,11 @@ namespace UnityEngine
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
-        public bool Equals(Vector2 other) => this == other;
         public override bool Equals(object obj) => obj is Vector2 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")";
     }
 
-    public struct Vector3 : IEquatable<Vector3>
+    public struct Vector3
     {
         public float x;
         public float y;
@@ -41,16 +39,8 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-        public bool Equals(Vector3 other) => this == other;
-        public override bool Equals(object obj) => obj is Vector3 v && this == v;
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")";
     }
 
     public struct Quaternion
@@ -85,7 +75,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -108,26 +98,9 @@ namespace UnityEngine
         public static bool operator ==(Color c, Color d) => c.r == d.r && c.g == d.g && c.b == d.b && c.a == d.a;
         public static bool operator !=(Color c, Color d) => !(c == d);
 
-        public bool Equals(Color other) => this == other;
         public override bool Equals(object obj) => obj is Color c && this == c;
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")";
-    }
-
-    public struct Rect
-    {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
-        public Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public static class Mathf
@@ -145,16 +118,10 @@ namespace UnityEngine
             rng = new System.Random(seed);
         }
 
-        // The int form excludes max; the float form includes it.
+        // Excludes max, as the engine's int form does.
         public static int Range(int min, int max)
         {
             return max <= min ? min : rng.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            double d = rng.Next(0, 16777217) / 16777216.0;
-            return min + (float)d * (max - min);
         }
     }
 }

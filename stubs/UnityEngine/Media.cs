@@ -30,11 +30,6 @@ namespace UnityEngine
             playing = clip;
             playStart = Time.time;
         }
-
-        public void Stop()
-        {
-            playing = null;
-        }
     }
 
     public sealed class AnimationClip : Object

@@ -70,19 +70,9 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, true);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Cloner.Clone(original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
+            return (T)Cloner.Clone(original, parent);
         }
 
         // Destroyed at the end of the frame, as the engine does.
@@ -137,10 +127,6 @@ namespace UnityEngine
         internal bool keptOnLoad;
         string tagValue = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -172,11 +158,6 @@ namespace UnityEngine
         {
             get { return tagValue; }
             set { tagValue = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
         }
 
         public bool activeSelf
@@ -235,11 +216,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(c => type.IsInstanceOfType(c));
         }
 
         public T[] GetComponents<T>()
@@ -302,19 +278,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray())
-            {
-                received |= mb.Message(methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
@@ -333,34 +296,6 @@ namespace UnityEngine
             {
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
             }
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-                foreach (GameObject root in EngineHost.objects.Where(o => o.transform.parentTransform is null && o.name == parts[0] && o.activeInHierarchy))
-                {
-                    Transform t = root.transform.Find(parts[1]);
-                    if (t && t.gameObject.activeInHierarchy)
-                    {
-                        return t.gameObject;
-                    }
-                }
-                return null;
-            }
-            return EngineHost.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineHost.objects.Where(o => o.tagValue == tag && o.activeInHierarchy).ToArray();
         }
     }
 
@@ -391,24 +326,9 @@ namespace UnityEngine
             set { go.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return go.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return go.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -429,11 +349,6 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             return go.GetComponentsInParent<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            go.SendMessage(methodName, value, options);
         }
 
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -459,11 +374,6 @@ namespace UnityEngine
                     EngineHost.SyncComponent(this);
                 }
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return live; }
         }
     }
 
@@ -531,33 +441,12 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this && c.Runs(routine)).ToArray())
-            {
-                c.Stop();
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this).ToArray())
             {
                 c.Stop();
             }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

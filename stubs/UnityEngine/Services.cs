@@ -76,12 +76,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     public static class Input
@@ -131,7 +126,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -164,9 +158,6 @@ namespace UnityEngine
 
     public enum DeviceType
     {
-        Unknown,
-        Handheld,
-        Console,
         Desktop
     }
 

@@ -1,10 +1,9 @@
 // Stands in for UnityEngine.Transform and RectTransform (the object tree and positions; nothing is laid out).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -15,37 +14,11 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value); }
         }
 
         public int childCount
         {
             get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
-        }
-
-        // A path of direct children, "a/b".
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t is null)
-                {
-                    return null;
-                }
-            }
-            return t;
         }
 
         public void SetParent(Transform p)
