@@ -22,9 +22,9 @@ namespace CourseServer
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly string[] UrlFields = { "video_download_url", "video_download_HQ_url", "video_stream_url", "subtitles_url" };
 
-        // Listens on http://127.0.0.1:<port> (0 = a free port); courseFile null = the first course JSON FindCourse finds;
+        // Listens on http://127.0.0.1:<port> (0 = a free port) with the first course JSON FindCourse finds;
         // mediaRoot null = the "media" folder beside the course file, if there is one.
-        public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null, string courseFile = null)
+        public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null)
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
@@ -59,7 +59,7 @@ namespace CourseServer
             MapRoutes(app, state);
             app.Start();
             state.Url = app.Urls.First().TrimEnd('/');
-            LoadCourse(state, courseFile ?? FindCourse());
+            LoadCourse(state, FindCourse());
             // Without a media folder named, the course's own "media" folder beside it serves.
             if (mediaRoot == null && state.CourseFile != null && Directory.Exists(Path.Combine(Path.GetDirectoryName(state.CourseFile), "media")))
             {
@@ -79,20 +79,13 @@ namespace CourseServer
             return Json(new { status = "error", error }, status);
         }
 
-        // The form fields sent (BestHTTP's AddField) and the query's parameters (UV.Url's AddField).
+        // The form fields sent (BestHTTP's AddField).
         static async Task<Dictionary<string, string>> Fields(HttpRequest request)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
-            if (request.HasFormContentType)
+            foreach (var field in await request.ReadFormAsync())
             {
-                foreach (var field in await request.ReadFormAsync())
-                {
-                    fields[field.Key] = field.Value.ToString();
-                }
-            }
-            foreach (var parameter in request.Query)
-            {
-                fields.TryAdd(parameter.Key, parameter.Value.ToString());
+                fields[field.Key] = field.Value.ToString();
             }
             return fields;
         }
@@ -146,20 +139,18 @@ namespace CourseServer
                     Player player = state.FindByEmail(email);
                     if (player == null)
                     {
-                        string mnemonic = Field(fields, "course_mnemonic") ?? "course";
                         player = new Player
                         {
                             PublicId = Guid.NewGuid().ToString("N").Substring(0, 16),
                             Email = email,
                             Name = email.Split('@')[0],
-                            LicenceCode = mnemonic.ToUpperInvariant() + "-" + Random.Shared.Next(100000, 1000000),
+                            LicenceCode = Field(fields, "course_mnemonic").ToUpperInvariant() + "-" + Random.Shared.Next(100000, 1000000),
                             RapidResponseCode = Random.Shared.Next(1000, 10000).ToString(),
                             LicenceExpiry = DateTime.UtcNow.AddDays(365),
                             TargetCompletedAt = DateTime.UtcNow.AddDays(90)
                         };
                         state.Players[player.PublicId] = player;
                     }
-                    player.DeviceId = Field(fields, "uid");
                     player.ConfirmationCode = Random.Shared.Next(100000, 1000000).ToString();
                     Console.WriteLine("Mail to " + email + ": your confirmation code is " + player.ConfirmationCode);
                     return Json(Registration(player));
@@ -178,7 +169,6 @@ namespace CourseServer
                     {
                         return Error(422, "The confirmation code is not right");
                     }
-                    player.Confirmed = true;
                     return Json(Registration(player), 201);
                 }
             });
@@ -203,10 +193,6 @@ namespace CourseServer
                     if (!state.Players.TryGetValue(publicId, out Player player))
                     {
                         return Error(404, "Unknown player");
-                    }
-                    if (session == null)
-                    {
-                        return Error(422, "No session sent");
                     }
                     player.Session = session;
                     return Json(new { status = "ok" });
@@ -236,18 +222,7 @@ namespace CourseServer
             app.MapPut("/questions/{id}/{publicId?}", async (string id, HttpRequest request) =>
             {
                 var fields = await Fields(request);
-                JsonObject quiz = null;
-                try
-                {
-                    quiz = JsonNode.Parse(Field(fields, "question[quiz]") ?? string.Empty) as JsonObject;
-                }
-                catch (JsonException)
-                {
-                }
-                if (quiz == null)
-                {
-                    return Error(422, "question[quiz] is not a quiz");
-                }
+                JsonObject quiz = JsonNode.Parse(Field(fields, "question[quiz]")).AsObject();
                 lock (state.Lock)
                 {
                     state.Course ??= new JsonObject();
@@ -279,25 +254,10 @@ namespace CourseServer
                     return Json(new { status = "ok", course_complete = passed });
                 }
             });
-            app.MapGet("/player_registration_results/{publicId}", (string publicId) =>
-            {
-                lock (state.Lock)
-                {
-                    if (!state.Players.TryGetValue(publicId, out Player player))
-                    {
-                        return Error(404, "Unknown player");
-                    }
-                    return Json(new { course_complete = player.CourseComplete ?? false });
-                }
-            });
 
-            app.MapMethods("/minigame_stats", new[] { "POST", "PUT" }, async (HttpRequest request) =>
+            app.MapPost("/minigame_stats", async (HttpRequest request) =>
             {
                 var fields = await Fields(request);
-                if (!request.HasFormContentType)
-                {
-                    fields["body"] = await new StreamReader(request.Body).ReadToEndAsync();
-                }
                 lock (state.Lock)
                 {
                     state.MinigameStats.Add(fields);
@@ -306,73 +266,29 @@ namespace CourseServer
             });
 
             // Resets: a device asks whether one waits for it, and acknowledges it once applied.
-            app.MapGet("/device_reset/{uid?}", (string uid, HttpRequest request) =>
+            app.MapGet("/device_reset", (string uid) =>
             {
-                uid ??= request.Query["uid"].ToString();
                 lock (state.Lock)
                 {
                     bool pending = state.Resets.TryGetValue(uid, out int resetId);
                     return Json(new { reset = pending, reset_id = resetId });
                 }
             });
-            app.MapMethods("/clearReset", new[] { "POST", "PUT" }, async (HttpRequest request) =>
+            app.MapPost("/clearReset", async (HttpRequest request) =>
             {
                 var fields = await Fields(request);
-                string uid = Field(fields, "uid") ?? string.Empty;
-                string sentId = Field(fields, "reset_id");
+                string uid = Field(fields, "uid");
                 lock (state.Lock)
                 {
-                    bool cleared = state.Resets.TryGetValue(uid, out int resetId) && (sentId == null || Number(sentId) == resetId) && state.Resets.Remove(uid);
+                    bool cleared = state.Resets.TryGetValue(uid, out int resetId) && Number(Field(fields, "reset_id")) == resetId && state.Resets.Remove(uid);
                     return Json(new { status = "ok", cleared });
                 }
             });
 
-            app.MapMethods("/media/{*name}", new[] { "GET", "HEAD" }, (string name) =>
+            app.MapGet("/media/{*name}", (string name) =>
             {
                 byte[] data = Media.Get(state, name);
-                return data == null ? Error(404, "No such file") : Results.Bytes(data, Media.ContentType(name));
-            });
-
-            // Test and host switches.
-            app.MapPost("/test/schedule_reset", (string device) =>
-            {
-                lock (state.Lock)
-                {
-                    state.Resets[device] = ++state.LastResetId;
-                    return Json(new { device, reset_id = state.LastResetId });
-                }
-            });
-            app.MapPost("/test/course_start", (double minutes) =>
-            {
-                lock (state.Lock)
-                {
-                    state.CourseStartsAt = minutes > 0 ? DateTime.UtcNow.AddMinutes(minutes) : null;
-                    return Json(new { course_starts_in = minutes });
-                }
-            });
-            app.MapPost("/test/delay", (string route, double seconds) =>
-            {
-                route = "/" + route.TrimStart('/');
-                lock (state.Lock)
-                {
-                    if (seconds > 0)
-                    {
-                        state.Delays[route] = seconds;
-                    }
-                    else
-                    {
-                        state.Delays.Remove(route);
-                    }
-                    return Json(new { route, seconds });
-                }
-            });
-            app.MapPost("/test/missing", (string name) =>
-            {
-                lock (state.Lock)
-                {
-                    state.MissingMedia.Add(name);
-                    return Json(new { missing = name });
-                }
+                return data == null ? Error(404, "No such file") : Results.Bytes(data);
             });
         }
 
@@ -384,10 +300,6 @@ namespace CourseServer
                 if (!state.Players.TryGetValue(Field(fields, "public_id") ?? string.Empty, out Player player))
                 {
                     return Error(401, "Not signed in");
-                }
-                if (!overall && Field(fields, "topic_id") == null)
-                {
-                    return Error(422, "topic_id is needed");
                 }
                 uint topic = overall ? 0 : (uint)Number(Field(fields, "topic_id"));
                 Score score = new Score

@@ -13,11 +13,9 @@ namespace CourseServer
             public string PublicId;
             public string Email;
             public string Name;
-            public string DeviceId;
             public string LicenceCode;
             public string RapidResponseCode;
             public string ConfirmationCode;
-            public bool Confirmed;
             public DateTime LicenceExpiry;
             public DateTime TargetCompletedAt;
             public string Session;
@@ -51,7 +49,6 @@ namespace CourseServer
 
         // Device id -> id of the reset waiting for it.
         public readonly Dictionary<string, int> Resets = new Dictionary<string, int>();
-        public int LastResetId;
 
         // Test switches: when the course opens, answers held back per path prefix, media answered 404.
         public DateTime? CourseStartsAt;
