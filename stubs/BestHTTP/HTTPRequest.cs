@@ -79,18 +79,14 @@ namespace BestHTTP
         {
             HttpMethod method = MethodType == HTTPMethods.Post ? HttpMethod.Post : MethodType == HTTPMethods.Put ? HttpMethod.Put : HttpMethod.Get;
             HttpRequestMessage message = new HttpRequestMessage(method, Uri);
-            // Fields go as a url-encoded form, which sets the Content-Type whatever SetHeader said, as the real library's form does.
+            // Fields go as a url-encoded form, whose Content-Type wins over one given to SetHeader, as the real library's form does.
             if (fields != null)
             {
                 message.Content = new FormUrlEncodedContent(fields);
             }
             foreach (KeyValuePair<string, string> header in headers)
             {
-                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null
-                    && !header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                {
-                    message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                }
+                message.Headers.TryAddWithoutValidation(header.Key, header.Value);
             }
             return message;
         }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -91,15 +90,7 @@ namespace UnityEngine
             {
                 return endOfFrame && yieldFrame <= Time.frameCount;
             }
-            if (endOfFrame)
-            {
-                return false;
-            }
-            if (waitOn is Coroutine inner)
-            {
-                return inner.done;
-            }
-            if (Time.frameCount <= yieldFrame)
+            if (endOfFrame || Time.frameCount <= yieldFrame)
             {
                 return false;
             }
@@ -148,11 +139,6 @@ namespace UnityEngine
             if (!done)
             {
                 Stop();
-                // A routine waiting on this one goes on in the same frame.
-                foreach (Coroutine waiter in EngineHost.coroutines.Where(c => c.waitOn == this).ToArray())
-                {
-                    waiter.Step();
-                }
             }
         }
     }

@@ -148,10 +148,6 @@ namespace UnityEngine
         internal static void Quit()
         {
             QuitRequested = true;
-            foreach (MonoBehaviour mb in LiveBehaviours().ToArray())
-            {
-                mb.Message("OnApplicationQuit");
-            }
             foreach (GameObject go in objects.Where(o => o.transform.parentTransform is null).ToArray())
             {
                 DestroyNow(go);
@@ -177,10 +173,6 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
-            if (type == typeof(GameObject))
-            {
-                return objects.Where(o => includeInactive || o.activeInHierarchy).ToArray();
-            }
             return objects.Where(o => includeInactive || o.activeInHierarchy)
                 .SelectMany(o => o.components)
                 .Where(c => type.IsInstanceOfType(c))
@@ -237,71 +229,48 @@ namespace UnityEngine
             }
         }
 
+        // The game destroys whole objects only: OnDisable goes to the whole tree before any OnDestroy.
         internal static void DestroyNow(Object obj)
         {
-            if (obj is null || obj.destroyed)
+            GameObject go = (GameObject)obj;
+            if (go is null || go.destroyed)
             {
                 return;
             }
-            if (obj is GameObject go)
+            GameObject[] tree = Tree(go).ToArray();
+            foreach (GameObject g in tree)
             {
-                GameObject[] tree = Tree(go).ToArray();
-                foreach (GameObject g in tree)
+                foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray())
                 {
-                    foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray())
+                    if (b.live)
                     {
-                        if (b.live)
+                        b.live = false;
+                        (b as MonoBehaviour)?.Message("OnDisable");
+                    }
+                }
+            }
+            foreach (GameObject g in tree)
+            {
+                foreach (Component c in g.components.ToArray())
+                {
+                    if (c is MonoBehaviour mb)
+                    {
+                        mb.StopAllCoroutines();
+                        if (mb.awakened)
                         {
-                            b.live = false;
-                            (b as MonoBehaviour)?.Message("OnDisable");
+                            mb.Message("OnDestroy");
                         }
                     }
+                    c.destroyed = true;
                 }
-                foreach (GameObject g in tree)
-                {
-                    foreach (Component c in g.components.ToArray())
-                    {
-                        DestroyComponent(c);
-                    }
-                    g.destroyed = true;
-                    objects.Remove(g);
-                }
-                Transform parent = go.transform.parentTransform;
-                if (!(parent is null))
-                {
-                    parent.children.Remove(go.transform);
-                }
+                g.destroyed = true;
+                objects.Remove(g);
             }
-            else if (obj is Component c)
+            Transform parent = go.transform.parentTransform;
+            if (!(parent is null))
             {
-                if (!(c is Transform))
-                {
-                    DestroyComponent(c);
-                    c.gameObject.components.Remove(c);
-                }
+                parent.children.Remove(go.transform);
             }
-            else
-            {
-                obj.destroyed = true;
-            }
-        }
-
-        static void DestroyComponent(Component c)
-        {
-            if (c is Behaviour b && b.live)
-            {
-                b.live = false;
-                (b as MonoBehaviour)?.Message("OnDisable");
-            }
-            if (c is MonoBehaviour mb)
-            {
-                mb.StopAllCoroutines();
-                if (mb.awakened)
-                {
-                    mb.Message("OnDestroy");
-                }
-            }
-            c.destroyed = true;
         }
     }
 }

@@ -116,7 +116,6 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 
@@ -277,26 +276,6 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (GameObject go in EngineHost.Tree(this).ToArray())
-            {
-                if (!go.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
-                {
-                    received |= mb.Message(methodName, parameter);
-                }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
     }
 
     public class Component : Object
@@ -351,9 +330,18 @@ namespace UnityEngine
             return go.GetComponentsInParent<T>(includeInactive);
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
-            go.BroadcastMessage(methodName, parameter, options);
+            foreach (GameObject g in EngineHost.Tree(go).ToArray())
+            {
+                if (g.activeInHierarchy)
+                {
+                    foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
+                    {
+                        mb.Message(methodName, parameter);
+                    }
+                }
+            }
         }
     }
 
@@ -405,12 +393,12 @@ namespace UnityEngine
         }
 
         // Calls the message if the class has it; an exception is logged, as the engine does.
-        internal bool Message(string name, object arg = null)
+        internal void Message(string name, object arg = null)
         {
             MethodInfo m = FindMessage(GetType(), name);
             if (m == null)
             {
-                return false;
+                return;
             }
             ParameterInfo[] ps = m.GetParameters();
             try
@@ -421,11 +409,6 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
-            catch (ArgumentException e)
-            {
-                Debug.LogException(e);
-            }
-            return true;
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
