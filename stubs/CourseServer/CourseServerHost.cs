@@ -374,7 +374,7 @@ namespace CourseServer
             return topics.OfType<JsonObject>().SelectMany(t => (t["mediaAssets"] as JsonArray)?.OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>());
         }
 
-        // Loads a course file (a GameDataJSON, or a bare quiz with its topics); its media addresses are pointed at this server's /media/.
+        // Loads a course file (a GameDataJSON); its media addresses are pointed at this server's /media/.
         static void LoadCourse(CourseState state, string file)
         {
             string url = state.Url;
@@ -383,10 +383,6 @@ namespace CourseServer
                 return;
             }
             JsonObject course = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-            if (course["quiz"] == null)
-            {
-                course = new JsonObject { ["quiz"] = course };
-            }
             foreach (JsonObject asset in Assets(course))
             {
                 foreach (string field in UrlFields)
@@ -401,9 +397,8 @@ namespace CourseServer
             lock (state.Lock)
             {
                 state.Course = course;
-                state.Version = Math.Max(1, course["version"]?.GetValue<int>() ?? 1);
-                state.Date = course["date"]?.GetValue<string>() ?? File.GetLastWriteTime(file).ToString("yyyy-MM-dd HH:mm:ss");
-                course["id"] ??= 1;
+                state.Version = course["version"].GetValue<int>();
+                state.Date = course["date"].GetValue<string>();
                 state.CourseFile = file;
             }
         }
@@ -425,7 +420,7 @@ namespace CourseServer
                 {
                     try
                     {
-                        if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null || o["topic"] is JsonArray))
+                        if (JsonNode.Parse(File.ReadAllText(file)) is JsonObject o && (o["quiz"] != null))
                         {
                             return file;
                         }

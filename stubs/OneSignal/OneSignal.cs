@@ -50,7 +50,7 @@ public class OneSignal
         }
     }
 
-    public static UnityBuilder StartInit(string appID, string googleProjectNumber = null)
+    public static UnityBuilder StartInit(string appID, string googleProjectNumber)
     {
         return new UnityBuilder { appID = appID };
     }

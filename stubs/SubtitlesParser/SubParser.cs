@@ -15,10 +15,6 @@ namespace SubtitlesParser.Classes.Parsers
         // Cues are separated by blank lines: an optional index line, "hh:mm:ss,mmm --> hh:mm:ss,mmm", then the text lines.
         public List<SubtitleItem> ParseStream(Stream stream)
         {
-            if (stream == null || !stream.CanRead)
-            {
-                throw new ArgumentException("Stream must be readable");
-            }
             List<SubtitleItem> items = new List<SubtitleItem>();
             SubtitleItem current = null;
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8, true, 1024, true))

@@ -29,7 +29,7 @@ namespace UV
 
         public static implicit operator string(Url url)
         {
-            return url?.url;
+            return url.url;
         }
     }
 }

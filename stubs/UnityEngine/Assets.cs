@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml" };
+        static readonly string[] textExtensions = { ".txt", ".json" };
 
         public static T Load<T>(string path) where T : Object
         {
@@ -102,37 +102,16 @@ namespace UnityEngine
         {
         }
 
-        // Takes the size from a PNG or JPEG header; other data is refused.
+        // Takes the size from a PNG header; other data is refused.
         public bool LoadImage(byte[] data)
         {
-            if (data == null || data.Length < 24)
+            if (data.Length < 24 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
             {
                 return false;
             }
-            if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-            {
-                width = BigEndian(data, 16);
-                height = BigEndian(data, 20);
-                return true;
-            }
-            if (data[0] != 0xFF || data[1] != 0xD8)
-            {
-                return false;
-            }
-            int i = 2;
-            while (i + 9 < data.Length && data[i] == 0xFF)
-            {
-                byte marker = data[i + 1];
-                int length = (data[i + 2] << 8) | data[i + 3];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    height = (data[i + 5] << 8) | data[i + 6];
-                    width = (data[i + 7] << 8) | data[i + 8];
-                    return true;
-                }
-                i += 2 + length;
-            }
-            return false;
+            width = BigEndian(data, 16);
+            height = BigEndian(data, 20);
+            return true;
         }
 
         static int BigEndian(byte[] d, int at)
