@@ -1,6 +1,5 @@
 // Starts the course server stand-in: dotnet run --project stubs/CourseServer -- <port> [--media <folder>]
 using System;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
 
 namespace CourseServer

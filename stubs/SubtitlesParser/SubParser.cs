@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using SubtitlesParser.Classes;
 
 namespace SubtitlesParser.Classes.Parsers
 {
