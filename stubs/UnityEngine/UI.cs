@@ -141,7 +141,7 @@ namespace UnityEngine
         // Adds the glyphs of the text that the font does not hold yet at that size and style.
         public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
         {
-            List<CharacterInfo> glyphs = new List<CharacterInfo>(characterInfo);
+            List<CharacterInfo> glyphs = new List<CharacterInfo>(characterInfo ?? new CharacterInfo[0]);
             foreach (char ch in characters.Distinct())
             {
                 if (!glyphs.Any(g => g.index == ch && g.size == size && g.style == style))
