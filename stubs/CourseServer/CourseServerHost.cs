@@ -105,7 +105,6 @@ namespace CourseServer
         {
             return new
             {
-                public_id = player.PublicId,
                 licence_expiry = player.LicenceExpiry.ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 player_name = player.Name,
                 player_registration = new
