@@ -8,10 +8,10 @@ public static partial class GameScene
 	static partial void BuildDebug(Scene s, SceneOptions o)
 	{
 		GameObject menu = Obj("DebugMenu", s.Canvas);
-		s.DebugMenu = menu.AddComponent<DebugMenu>();
+		menu.AddComponent<DebugMenu>();
 		GameObject debug = Panel(s, "Debug", menu);
 		Label(debug, "Title", "[DebugMenu]");
-		Panel2 p = s.DebugPanel = debug.AddComponent<Panel2>();
+		Panel2 p = debug.AddComponent<Panel2>();
 		GameObject modes = Obj("Modes", debug);
 		ToggleGroup group = modes.AddComponent<ToggleGroup>();
 		p.Normal = Mode(modes, group, "Normal", p);

@@ -55,7 +55,7 @@ public static partial class GameScene
 
 		GameObject replay = f.NextObjectRetryLevel = Panel(s, "Replay");
 		Label(replay, "Title", "[RetryLevel]");
-		Panel_ReplayLevel r = s.Replay = replay.AddComponent<Panel_ReplayLevel>();
+		Panel_ReplayLevel r = replay.AddComponent<Panel_ReplayLevel>();
 		r.NextObjectBack = gameOver;
 		r.NextObjectRetryLevel = s.Panel("Quiz");
 		r.continueButton = Btn(replay, "Back", "[Back]", r.PanelButtonPressed);

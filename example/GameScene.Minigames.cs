@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 // The minigame panels: the intro (tagged "panel", GeneralData.panelMinigame), the course's
 // minigame (DAPR conversations or the Equality feed, after --minigame) and the review tabs.

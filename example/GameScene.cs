@@ -99,10 +99,10 @@ public static partial class GameScene
 		s.General.courseDataLoader = s.Loader;
 		s.General.buttonAudio = audio;
 
-		s.Quiz = Root(s, "QuizQuestionsData").AddComponent<QuizQuestionsData>();
-		s.Game = Root(s, "ComplianceGame").AddComponent<ComplianceGame>();
+		Root(s, "QuizQuestionsData").AddComponent<QuizQuestionsData>();
+		Root(s, "ComplianceGame").AddComponent<ComplianceGame>();
 		s.Videos = Root(s, "TopicVideoManagerMP4").AddComponent<TopicVideoManagerMP4>();
-		s.MinigameQuestions = Root(s, "MinigameQuestionsData").AddComponent<MinigameQuestionsData>();
+		Root(s, "MinigameQuestionsData").AddComponent<MinigameQuestionsData>();
 		Root(s, "OneSignal").AddComponent<oneSignalWrapper>();
 
 		GameObject anim = Root(s, "TopicVideoManager");
@@ -161,7 +161,7 @@ public static partial class GameScene
 		s.ServerError = error.AddComponent<simpleServerError>();
 		s.ServerError.messageText = Tmp(error, "Message", string.Empty);
 		Btn(error, "Retry", "[Retry]", s.ServerError.OnRetry);
-		s.ServerError.cancelButton = Btn(error, "Cancel", "[Cancel]", s.ServerError.OnCancel);
+		Btn(error, "Cancel", "[Cancel]", s.ServerError.OnCancel);
 		s.Loading.serverErrorScreen = s.ServerError;
 
 		GameObject internalError = Panel(s, "InternalError");

@@ -31,9 +31,6 @@ public class Scene
 	public GameObject Canvas;
 	public GeneralData General;
 	public CourseDataLoader Loader;
-	public QuizQuestionsData Quiz;
-	public ComplianceGame Game;
-	public MinigameQuestionsData MinigameQuestions;
 	public TopicVideoManagerMP4 Videos;
 	public TopicVideoManager Animations;
 	public CanvasManager CanvasManager;
@@ -48,12 +45,9 @@ public class Scene
 	public Minigame_Equality Equality;
 	public Minigame_AML Aml;
 	public Panel_Failed GameOver;
-	public Panel_ReplayLevel Replay;
 	public Branding_GameOver Branding;
 	public infobox Editor;
 	public reviewpopup EditorPopup;
-	public DebugMenu DebugMenu;
-	public Panel2 DebugPanel;
 
 	public GameObject Panel(string name)
 	{

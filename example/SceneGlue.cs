@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 // Small scene scripts doing what the real scene's animation events, prefab buttons and screens do.
 

@@ -25,15 +25,12 @@ public static class ScoreSystem
 	static readonly Color negative = new Color(0.85f, 0.2f, 0.2f);
 	static readonly Color neutral = new Color(0.85f, 0.85f, 0.85f);
 
-	public static int score { get; private set; }
-
 	/// <summary>
-	/// Sets the running score to the total rebuilt from the saved entries and shows it on the
-	/// header when the scene has one.
+	/// Shows the total rebuilt from the saved entries as the running score on the header when the
+	/// scene has one.
 	/// </summary>
 	public static void ForceScoreAfterLoad(int total)
 	{
-		score = total;
 		if (GeneralData.Instance != null && GeneralData.Instance.headerScore)
 		{
 			TextMeshProUGUI text = GeneralData.Instance.headerScore.GetComponentInChildren<TextMeshProUGUI>();

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
@@ -9,18 +8,13 @@ using TMPro;
 public class simpleServerError : MonoBehaviour
 {
     public TextMeshProUGUI messageText;
-    public Button cancelButton;
 
     Action<bool> callback;
 
-    /// <summary>
-    /// With retryOnly set the cancel button is hidden.
-    /// </summary>
-    public void SetupDialogue(string message, bool retryOnly, Action<bool> callback)
+    public void SetupDialogue(string message, bool flag, Action<bool> callback)
     {
         this.callback = callback;
         messageText.text = message;
-        cancelButton.gameObject.SetActive(!retryOnly);
         gameObject.SetActive(true);
     }
 
