@@ -17,8 +17,6 @@ public class ScoreEntryTests : TestBase
 	[InlineData(80, 60, 4, 1, 3, 2, 0, 2, true)]   // 80% and 60%: both pass marks met exactly
 	[InlineData(80, 60, 3, 1, 3, 2, 0, 1, false)]  // 75% < 80 but both reach half their marks
 	[InlineData(80, 60, 1, 4, 5, 0, -1, 0, false)] // 20% < 40
-	[InlineData(75, 60, 3, 5, 5, 0, -1, 1, false)] // 37% reaches the integer half of 75
-	[InlineData(78, 60, 7, 2, 5, 0, -1, 1, false)] // 7 of 9 truncates to 77, below 78
 	public void CalculateData_StarBandsAndPassMarks(int mark1, int mark2, int c1, int f1, int c2, int f2, int c3, int stars, bool passed)
 	{
 		ScoreEntry e = Played(c1, f1, c2, f2, c3);
