@@ -8,7 +8,6 @@ using static GeneralData;
 // The conversation minigame (Minigame_DAPR) in the scene the example builds, opened at its panel.
 public class DaprTests : TestBase
 {
-	Scene scene;
 	Minigame_DAPR dapr;
 
 	// Online against a closed port of this machine, so results stay queued.
@@ -102,8 +101,8 @@ public class DaprTests : TestBase
 		Assert.Contains("\"nScore\":" + e.GetTotalScore() + ",", queued);
 
 		Assert.True(EngineHost.Click(scene.Find<Button>("Summary/Done")));
-		Assert.False(scene.Panel("Minigame").activeSelf);
-		Assert.True(scene.Panel("GameOver").activeSelf);
+		Assert.False(Active("Minigame"));
+		Assert.True(Active("GameOver"));
 	}
 
 	// One question of two parts: correct then correct gets 100 plus the time bonus, a wrong first
@@ -145,13 +144,12 @@ public class DaprTests : TestBase
 		Assert.Equal(stars, e.numStars);
 	}
 
-	// No debug mode asks 10 (the test above); these ask one, or each question once.
-	[Theory]
-	[InlineData(DebugQuestionMode.OneQuestion, 1)]
-	[InlineData(DebugQuestionMode.AllQuestions, 4)]
-	public void AsksTheDebugModesQuestionCount(DebugQuestionMode mode, int count)
+	// No debug mode asks 10 (the first test) and OneQuestion one (the test above); AllQuestions asks
+	// each question once.
+	[Fact]
+	public void AsksTheDebugModesQuestionCount()
 	{
-		Open(mode);
+		Open(DebugQuestionMode.AllQuestions);
 		Intro();
 		while (!SummaryShown())
 		{
@@ -159,7 +157,7 @@ public class DaprTests : TestBase
 			Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
 			Assert.True(EngineHost.RunUntil(() => Buttons().Any(b => b.interactable) || SummaryShown(), 10f));
 		}
-		Assert.Equal("0 / " + count, dapr.summary.correctText.text);
+		Assert.Equal("0 / 4", dapr.summary.correctText.text);
 		Assert.Equal(0, savedData.lastPlayedScoresList.Single(x => x.topicID == Data.topicID).numStars);
 	}
 }

@@ -1,54 +1,34 @@
 using System;
 using System.IO;
-using BestHTTP;
-using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
-using static GeneralData;
 
 // The question editor (infobox) against the course server and the export folder, as a user clicks it.
 public class EditorTests : TestBase, IDisposable
 {
 	const string Header = "TOPIC,NUMBER,UNIQUE ID,QUESTION,CORRECT ANSWER,PASS EXPLANATION,INCORRECT 1,EXPLANATION 1,INCORRECT 2,EXPLANATION 2,INCORRECT 3,EXPLANATION 3\n";
 	readonly string cwd = Directory.GetCurrentDirectory();
-	readonly WebApplication app;
-	readonly CourseState server;
-	Scene scene;
 
 	public EditorTests()
 	{
-		(app, _, server) = CourseServerHost.Start();
+		StartServer();
 		// Export and import use Output/<mnemonic>/ under the working folder.
 		Directory.SetCurrentDirectory(Application.persistentDataPath);
 		Start();
-		// A signed-in player, through the game's own calls.
-		localOnlySavedData.UserEmailAddress = "ed@example.com";
-		Assert.True(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
-		localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor("ed@example.com");
-		Assert.True(DecodePinCodeResponse(Answer(SendPinCode).DataAsText));
+		SignIn();
 	}
 
 	void IDisposable.Dispose()
 	{
 		Directory.SetCurrentDirectory(cwd);
-		app.DisposeAsync().AsTask().Wait();
 		Dispose();
 	}
 
 	void Start()
 	{
 		EngineHost.Init(Application.persistentDataPath);
-		scene = GameScene.Build(new SceneOptions { Server = server.Url, FirstPanel = "Editor" });
+		scene = GameScene.Build(new SceneOptions { Server = url, FirstPanel = "Editor" });
 		EngineHost.Frame(0.1f);
-	}
-
-	static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
-	{
-		HTTPResponse answer = null;
-		send((request, response) => answer = response);
-		Assert.True(EngineHost.RunUntil(() => answer != null, 30f));
-		return answer;
 	}
 
 	string Popup

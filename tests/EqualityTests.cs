@@ -7,12 +7,10 @@ using Xunit;
 // posts 1, 3 and 5 are to accept, 2 and 4 to ignore.
 public class EqualityTests : TestBase
 {
-	readonly Scene scene;
-
 	public EqualityTests()
 	{
 		scene = GameScene.Build(new SceneOptions { Offline = true, Minigame = "MinigameEquality" });
-		Assert.True(EngineHost.RunUntil(() => scene.Panel("Main").activeSelf, 10.0f));
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 10.0f));
 		Assert.True(scene.Click("Main/Minigame"));
 		EngineHost.Frame(0.1f);
 		Assert.True(scene.Click("MinigameIntro/Play"));
@@ -74,8 +72,8 @@ public class EqualityTests : TestBase
 		Assert.Equal("4 / 5", scene.Equality.summary.correctText.text);
 		Assert.True(scene.Click("Summary/Done"));
 		EngineHost.Frame(0.1f);
-		Assert.True(scene.Panel("GameOver").activeSelf);
-		Assert.False(scene.Panel("Minigame").activeSelf);
+		Assert.True(Active("GameOver"));
+		Assert.False(Active("Minigame"));
 
 		GeneralData.ScoreEntry best = GeneralData.savedData.scoresList.Single(e => e.topicID == 9);
 		Assert.Equal(4, best.correctAnswers[0]);

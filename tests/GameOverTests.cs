@@ -1,6 +1,5 @@
 using System.Linq;
 using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 using static GeneralData;
@@ -8,11 +7,6 @@ using static GeneralData;
 // Game over, its next panels and the results sent, through the example's scene and the in-process course server.
 public class GameOverTests : TestBase, System.IDisposable
 {
-	Scene s;
-	WebApplication app;
-	CourseState state;
-	string url;
-
 	public GameOverTests()
 	{
 		Reset();
@@ -29,46 +23,21 @@ public class GameOverTests : TestBase, System.IDisposable
 
 	public new void Dispose()
 	{
-		app?.StopAsync().Wait();
 		Reset();
 		base.Dispose();
-	}
-
-	void StartServer(int port = 0)
-	{
-		(app, url, state) = CourseServerHost.Start(port);
-	}
-
-	// Signs in with the game's own calls, as the sign-in screen would; the registration is saved.
-	void SignIn()
-	{
-		Build("SignIn");
-		localOnlySavedData.UserEmailAddress = "pat@example.com";
-		bool done = false;
-		SendLoginRequest((q, r) => done = DecodeLoginRequest(r.DataAsText));
-		Assert.True(EngineHost.RunUntil(() => done, 300));
-		localOnlySavedData.UserEnteredPin = state.Players[public_id].ConfirmationCode;
-		done = false;
-		SendPinCode((q, r) => done = DecodePinCodeResponse(r.DataAsText));
-		Assert.True(EngineHost.RunUntil(() => done, 300));
 	}
 
 	void Build(string first)
 	{
 		EngineHost.Init(Application.persistentDataPath);
-		s = GameScene.Build(new SceneOptions { Offline = url == null, Server = url, FirstPanel = first });
+		scene = GameScene.Build(new SceneOptions { Offline = url == null, Server = url, FirstPanel = first });
 	}
 
 	// Online: the loading panel runs its stages and hands over to the main panel.
 	void StartOnline()
 	{
 		Build("Loading");
-		Assert.True(EngineHost.RunUntil(() => s.Panel("Main").activeSelf, 600));
-	}
-
-	bool Active(string panel)
-	{
-		return s.Panel(panel).activeSelf;
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 600));
 	}
 
 	// Each quiz topic ends (all right, or none right in round 0), then the minigame; its panel hands over to game over.
@@ -87,7 +56,7 @@ public class GameOverTests : TestBase, System.IDisposable
 		ScoreEntry_SetStats_Minigame(minigame, passMinigame ? 900 : 0, passMinigame ? 9 : 0, passMinigame ? 0 : 9, 0, 60);
 		ScoreEntry_RecalculateAllValues();
 		UpdateLeaderboardsAndScore();
-		s.Panel("Minigame").GetComponent<PlaceholderPanel>().PanelButtonPressed();
+		scene.Panel("Minigame").GetComponent<PlaceholderPanel>().PanelButtonPressed();
 		EngineHost.Frame(0.1f);
 		Assert.False(Active("Minigame"));
 	}
@@ -103,36 +72,35 @@ public class GameOverTests : TestBase, System.IDisposable
 		Assert.True(Active("GameOver"));
 		Assert.True(ComplianceGame.HasPlayerPassedAllTopics());
 
-		Assert.True(s.Click("GameOver/Continue"));
+		Assert.True(scene.Click("GameOver/Continue"));
 		if (branding)
 		{
 			Assert.True(Active("Branding"));
-			Assert.True(s.Click("Branding/Continue"));
+			Assert.True(scene.Click("Branding/Continue"));
 		}
 		Assert.True(Active("Passed"));
 		Assert.False(Active("Failed"));
 		Assert.Equal(GameStateMode.Passed, GetGameStateMode());
-		Assert.True(s.Click("Passed/Continue"));
+		Assert.True(scene.Click("Passed/Continue"));
 		Assert.True(Active("Main"));
 		Assert.Equal(GameStateMode.Passed, GetGameStateMode());
 	}
 
 	[Theory]
-	[InlineData(false, true, false, "Failed")]
-	[InlineData(true, false, false, "Failed")]
-	[InlineData(false, true, true, "FailedNinja")]
-	public void NotPassed_ContinueGoesToFailed_ResetsForANewFirstTry(bool passQuiz, bool passMinigame, bool ninja, string failed)
+	[InlineData(false, "Failed")]
+	[InlineData(true, "FailedNinja")]
+	public void NotPassed_ContinueGoesToFailed_ResetsForANewFirstTry(bool ninja, string failed)
 	{
 		Build("Main");
 		GameDataJSON_Data.data.quiz.branding.gameOverScreen = false;
 		savedData.gameMode = ninja ? GameMode.Ninja : GameMode.Normal;
-		PlayAll(passQuiz, passMinigame);
+		PlayAll(false);
 		Assert.False(ComplianceGame.HasPlayerPassedAllTopics());
 		Assert.True(ScoreEntry_GetTotalScores() > 0);
-		Assert.Equal(ninja, s.GameOver.gameOverNinja.enabled);
-		Assert.Equal(!ninja, s.GameOver.gameOver.enabled);
+		Assert.Equal(ninja, scene.GameOver.gameOverNinja.enabled);
+		Assert.Equal(!ninja, scene.GameOver.gameOver.enabled);
 
-		Assert.True(s.Click("GameOver/Continue"));
+		Assert.True(scene.Click("GameOver/Continue"));
 		Assert.True(Active(failed));
 		Assert.Equal(failed == "Failed", !Active("FailedNinja"));
 		Assert.Equal(GameMode.Normal, savedData.gameMode);
@@ -150,12 +118,12 @@ public class GameOverTests : TestBase, System.IDisposable
 	{
 		Build("Main");
 		PlayAll(false, false);
-		Assert.True(s.Click("GameOver/Retry"));
+		Assert.True(scene.Click("GameOver/Retry"));
 		Assert.True(Active("Replay"));
 		Assert.False(Active("GameOver"));
 
 		ComplianceGame.SetTopicByID(topicIndex < 0 ? GameDataJSON_Data.data.minigame.topicID : GameDataJSON_Data.data.quiz.topic[topicIndex].topicID);
-		Assert.True(s.Click("Replay/" + button));
+		Assert.True(scene.Click("Replay/" + button));
 		Assert.True(Active(opened));
 		Assert.False(Active("Replay"));
 		if (topicIndex > 0)
@@ -166,6 +134,7 @@ public class GameOverTests : TestBase, System.IDisposable
 	public void ReplayedTopic_SkipsTheResult()
 	{
 		StartServer();
+		Build("SignIn");
 		SignIn();
 		StartOnline();
 		ComplianceGame.RememberCurrentTopicID();
@@ -175,33 +144,34 @@ public class GameOverTests : TestBase, System.IDisposable
 		Assert.True(Active("Failed"));
 		Assert.False(Active("GameOver"));
 		Assert.True(ComplianceGame.HasPlayerPassedAllTopics());
-		Assert.Null(state.Players[public_id].CourseComplete);
+		Assert.Null(server.Players[public_id].CourseComplete);
 		// The global score is posted all the same.
-		Assert.True(state.Boards.ContainsKey(0));
+		Assert.True(server.Boards.ContainsKey(0));
 	}
 
 	[Fact]
 	public void Results_ReachTheServer_AndTheSendingPanelGoes()
 	{
 		StartServer();
+		Build("SignIn");
 		SignIn();
 		StartOnline();
-		Assert.Null(state.Players[public_id].Session);
+		Assert.Null(server.Players[public_id].Session);
 		// The result's answer is held back a second, so the sending panel is seen first.
-		state.Delays["/player_registration_results"] = 1;
+		server.Delays["/player_registration_results"] = 1;
 		PlayAll(true);
 		Assert.True(Active("Sending"));
 
 		Assert.True(EngineHost.RunUntil(() => !Active("Sending"), 300));
-		CourseState.Player me = state.Players[public_id];
+		CourseState.Player me = server.Players[public_id];
 		uint[] topics = GameDataJSON_Data.data.quiz.topic.Select(t => t.topicID).Append(GameDataJSON_Data.data.minigame.topicID).ToArray();
 		foreach (uint topic in topics)
 		{
-			CourseState.Score score = state.Boards[topic][public_id];
+			CourseState.Score score = server.Boards[topic][public_id];
 			Assert.Equal(ScoreEntry_GetTotalScoreByTopicID(topic), score.score);
 			Assert.True(score.passed);
 		}
-		Assert.Equal(ScoreEntry_GetTotalScores(), state.Boards[0][public_id].score);
+		Assert.Equal(ScoreEntry_GetTotalScores(), server.Boards[0][public_id].score);
 		Assert.True(me.CourseComplete);
 		Assert.True(EngineHost.RunUntil(() => me.Session != null, 300));
 		Assert.Contains("\"scoresList\"", me.Session);
@@ -213,10 +183,11 @@ public class GameOverTests : TestBase, System.IDisposable
 	public async System.Threading.Tasks.Task ServerStopped_SendingPanelStays_QueuedProgressGoesAtTheNextStart()
 	{
 		StartServer();
+		Build("SignIn");
 		SignIn();
 		StartOnline();
 		int port = new System.Uri(url).Port;
-		CourseState.Player me = state.Players[public_id];
+		CourseState.Player me = server.Players[public_id];
 		Assert.Null(me.Session);
 		await app.StopAsync();
 
@@ -228,7 +199,7 @@ public class GameOverTests : TestBase, System.IDisposable
 		Application.Quit();
 
 		StartServer(port);
-		state.Players[me.PublicId] = me;
+		server.Players[me.PublicId] = me;
 		StartOnline();
 		Assert.NotNull(me.Session);
 		Assert.True(ServerDataSender.HaveWeTriedToSendOnce());

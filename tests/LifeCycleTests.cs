@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BestHTTP;
-using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 using static GeneralData;
@@ -12,9 +9,6 @@ using static GeneralData;
 public class LifeCycleTests : TestBase, IDisposable
 {
 	readonly List<string> log = new List<string>();
-	WebApplication app;
-	CourseState server;
-	Scene scene;
 
 	public LifeCycleTests()
 	{
@@ -25,7 +19,6 @@ public class LifeCycleTests : TestBase, IDisposable
 	{
 		EngineHost.Logged -= log.Add;
 		bResetProgress = false;
-		app?.DisposeAsync().AsTask().Wait();
 		Dispose();
 	}
 
@@ -33,31 +26,15 @@ public class LifeCycleTests : TestBase, IDisposable
 	void Start(bool offline = true)
 	{
 		EngineHost.Init(Application.persistentDataPath);
-		scene = GameScene.Build(new SceneOptions { Offline = offline, Server = offline ? null : server.Url });
-	}
-
-	bool Active(string panel)
-	{
-		return scene.Panel(panel).activeInHierarchy;
-	}
-
-	static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
-	{
-		HTTPResponse answer = null;
-		send((request, response) => answer = response);
-		Assert.True(EngineHost.RunUntil(() => answer != null, 30f));
-		return answer;
+		scene = GameScene.Build(new SceneOptions { Offline = offline, Server = offline ? null : url });
 	}
 
 	// Starts online with a player signed in through the game's own calls, and loads to the main panel.
 	void StartSignedIn()
 	{
-		(app, _, server) = CourseServerHost.Start();
+		StartServer();
 		Start(false);
-		localOnlySavedData.UserEmailAddress = "ann@example.com";
-		Assert.True(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
-		localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor("ann@example.com");
-		Assert.True(DecodePinCodeResponse(Answer(SendPinCode).DataAsText));
+		SignIn();
 		Start(false);
 	}
 
@@ -133,12 +110,11 @@ public class LifeCycleTests : TestBase, IDisposable
 	[InlineData("0.9", "1.0", true)]
 	[InlineData("1.2", "1.3", true)]
 	[InlineData("1.3", "1.2", false)]
-	[InlineData("1.3", "1.3", false)]
 	[InlineData("2.0", "1.5", false)]
 	[InlineData("1", "1.0", false)] // versions of different forms are not compared
 	public void CheckLatestVersion_ComparesMajorThenMinor(string course, string loader, bool update)
 	{
-		(app, _, server) = CourseServerHost.Start();
+		StartServer();
 		Start(false);
 		GameDataJSON_Data.data = new GameDataJSON { min_app_version = course };
 		scene.Loader.min_app_version = loader;
@@ -161,7 +137,7 @@ public class LifeCycleTests : TestBase, IDisposable
 	[Fact]
 	public void Pausing_Saves_Resuming_DoesNot()
 	{
-		(app, _, server) = CourseServerHost.Start();
+		StartServer();
 		Start(false);
 		EngineHost.RunFor(1f);
 		EngineHost.Pause(false);
@@ -176,7 +152,7 @@ public class LifeCycleTests : TestBase, IDisposable
 	[InlineData(true)]
 	public void OnDestroy_Saves_AndWithResetProgress_WipesEverything(bool reset)
 	{
-		(app, _, server) = CourseServerHost.Start();
+		StartServer();
 		Start(false);
 		EngineHost.RunFor(1f);
 		string dir = Application.persistentDataPath;

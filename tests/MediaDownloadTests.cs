@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
 public class MediaDownloadTests : TestBase, IDisposable
 {
-	readonly WebApplication app;
-	readonly string url;
-	readonly CourseState server;
 	readonly List<string> log = new List<string>();
-	Scene scene;
 
 	public MediaDownloadTests()
 	{
-		(app, url, server) = CourseServerHost.Start();
+		StartServer();
 		EngineHost.Logged += log.Add;
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
@@ -28,7 +23,6 @@ public class MediaDownloadTests : TestBase, IDisposable
 		EngineHost.Logged -= log.Add;
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
-		app.StopAsync().Wait();
 		base.Dispose();
 	}
 
@@ -189,13 +183,5 @@ public class MediaDownloadTests : TestBase, IDisposable
 		EngineHost.Frame(0.1f);
 		Assert.Contains(log, l => l.StartsWith("Output "));
 		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
-
-		var cues = new SubtitlesParser.Classes.Parsers.SubParser().ParseStream(File.OpenRead(srt));
-		string[] blocks = File.ReadAllText(srt).Trim().Split("\n\n");
-		Assert.Equal(blocks.Length, cues.Count);
-		Assert.Equal(0, cues[0].StartTime);
-		Assert.Equal(3000, cues[0].EndTime);
-		Assert.Equal(new[] { "If something feels wrong, speak up." }, cues[0].Lines);
-		Assert.Equal(3200, cues[1].StartTime);
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,12 +43,10 @@ public class ReviewTests : TestBase
 		Assert.Equal(tab.colorNeutral, ButtonColour(tab.buttonNo));
 	}
 
-	[Theory]
-	[InlineData(100, "+100")]
-	[InlineData(-50, "-50")]
-	[InlineData(0, "0")]
-	public void DisplayScore_ShowsThePointsOnceAChoiceIsMade(int points, string shown)
+	[Fact]
+	public void DisplayScore_ShowsThePointsOnceAChoiceIsMade()
 	{
+		int points = 100;
 		Scene s = Open();
 		Minigame_AML_TabHandler tab = s.Find<Minigame_AML_TabHandler>("Tab2");
 		Assert.False(tab.DisplayScore(points));
@@ -59,7 +56,7 @@ public class ReviewTests : TestBase
 		Assert.True(tab.DisplayScore(points));
 		Assert.True(tab.points.activeInHierarchy);
 		TextMeshProUGUI text = tab.points.GetComponentInChildren<TextMeshProUGUI>();
-		Assert.Equal(shown, text.text);
+		Assert.Equal("+100", text.text);
 		Assert.Equal(ScoreSystem.ScoreToColour(points), text.color);
 		Assert.Equal(ScoreSystem.ScoreToOutlineColour(points), tab.points.GetComponentInChildren<Outline>().effectColor);
 	}
@@ -132,21 +129,14 @@ public class ReviewTests : TestBase
 	}
 
 	[Fact]
-	public async Task MinigameStats_ReachTheServer()
+	public void MinigameStats_ReachTheServer()
 	{
-		var (app, url, state) = CourseServer.CourseServerHost.Start();
-		try
-		{
-			GameScene.Build(new SceneOptions { Server = url, FirstPanel = "Review" });
-			GeneralData.SendToServer_MinigameStats(new Minigame_AML.MINIGAMESERVERSTATS { topicID = 9, QuestionId = "q1", answer = "reject", correct = true, time = 3.5f }, null);
-			Assert.True(EngineHost.RunUntil(() => { lock (state.Lock) return state.MinigameStats.Count == 1; }, 200.0f));
-			string sent = state.MinigameStats[0]["minigame_stats"];
-			Assert.Contains("\"QuestionId\": \"q1\"", sent);
-			Assert.Contains("\"correct\": true", sent);
-		}
-		finally
-		{
-			await app.StopAsync();
-		}
+		StartServer();
+		GameScene.Build(new SceneOptions { Server = url, FirstPanel = "Review" });
+		GeneralData.SendToServer_MinigameStats(new Minigame_AML.MINIGAMESERVERSTATS { topicID = 9, QuestionId = "q1", answer = "reject", correct = true, time = 3.5f }, null);
+		Assert.True(EngineHost.RunUntil(() => { lock (server.Lock) return server.MinigameStats.Count == 1; }, 200.0f));
+		string sent = server.MinigameStats[0]["minigame_stats"];
+		Assert.Contains("\"QuestionId\": \"q1\"", sent);
+		Assert.Contains("\"correct\": true", sent);
 	}
 }

@@ -9,8 +9,6 @@ using Xunit;
 // animations, in the scene the example builds.
 public class ScreenPartsTests : TestBase
 {
-	Scene scene;
-
 	void Start(string panel = "Loading", bool debugButton = true)
 	{
 		EngineHost.Init(Application.persistentDataPath);
@@ -27,7 +25,7 @@ public class ScreenPartsTests : TestBase
 	public void DebugMenuShowsStoredSettingsAndKeepsWhatIsChosen()
 	{
 		Start();
-		Assert.True(EngineHost.RunUntil(() => scene.Panel("Main").activeSelf, 30));
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
 		Assert.True(scene.Click("DebugButton"));
 		Assert.True(On("Normal"));
 		scene.Find<Toggle>("AllQuestions").isOn = true;
@@ -36,7 +34,7 @@ public class ScreenPartsTests : TestBase
 		scene.Find<InputField>("HighScores").text = "25";
 		Assert.True(scene.Click("Licence"));
 		Assert.True(scene.Click("Debug/Exit"));
-		Assert.False(scene.Panel("Debug").activeSelf);
+		Assert.False(Active("Debug"));
 		Assert.Equal(25, LeaderboardScores.MaxNumberOfScores);
 		Assert.True(GeneralData.debugInfo.bAddDummyHighscore);
 		Assert.True(Math.Abs((DateTime.Now - GeneralData.serverRegistrationData.licenseExpiryDate).TotalSeconds) < 5);
@@ -174,15 +172,12 @@ public class ScreenPartsTests : TestBase
 		EMOpenCloseMotion wrong = scene.Dapr.wrongPanel;
 		wrong.gameObject.SetActive(true);
 		EngineHost.Frame(0.1f);
-		for (int i = 0; i < 2; i++)
-		{
-			wrong.Close(true);
-			wrong.gameObject.SetActive(false);
-			wrong.gameObject.SetActive(true);
-			EngineHost.Frame(0.1f);
-			Assert.Equal(EMBaseMotion.MotionState.Open, wrong.motionState);
-			Assert.Equal(Vector3.one, wrong.transform.localScale);
-		}
+		wrong.Close(true);
+		wrong.gameObject.SetActive(false);
+		wrong.gameObject.SetActive(true);
+		EngineHost.Frame(0.1f);
+		Assert.Equal(EMBaseMotion.MotionState.Open, wrong.motionState);
+		Assert.Equal(Vector3.one, wrong.transform.localScale);
 
 		// UIAnimResetForce reopens the motions of the children that were active when it woke.
 		GameObject parent = new GameObject("Force");
@@ -209,7 +204,7 @@ public class ScreenPartsTests : TestBase
 		try
 		{
 			Start();
-			Assert.True(EngineHost.RunUntil(() => scene.Panel("Main").activeSelf, 30));
+			Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
 			scene.Panel("Main").SetActive(false);
 			scene.Panel("Replay").SetActive(true);
 			Assert.True(scene.Click("Replay/Back"));

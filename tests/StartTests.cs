@@ -2,28 +2,16 @@ using System;
 using System.Linq;
 using BestHTTP;
 using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 using static GeneralData;
 
 // Starting the game offline and online against the course server stand-in, and signing in.
-public class StartTests : TestBase, IDisposable
+public class StartTests : TestBase
 {
-	readonly WebApplication app;
-	readonly string url;
-	readonly CourseState server;
-	Scene scene;
-
 	public StartTests()
 	{
-		(app, url, server) = CourseServerHost.Start();
-	}
-
-	void IDisposable.Dispose()
-	{
-		app.DisposeAsync().AsTask().Wait();
-		Dispose();
+		StartServer();
 	}
 
 	// Starts (or restarts, keeping the saved data) the game, online unless offline.
@@ -31,31 +19,6 @@ public class StartTests : TestBase, IDisposable
 	{
 		EngineHost.Init(dir);
 		scene = GameScene.Build(new SceneOptions { Offline = offline, Server = offline ? null : url });
-	}
-
-	bool Active(string panel)
-	{
-		return scene.Panel(panel).activeInHierarchy;
-	}
-
-	// Sends the request and runs frames until its answer has been handled.
-	static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
-	{
-		HTTPResponse answer = null;
-		bool done = false;
-		send((request, response) => { answer = response; done = true; });
-		Assert.True(EngineHost.RunUntil(() => done, 200f));
-		return answer;
-	}
-
-	void SignIn(string email = "ann@example.com")
-	{
-		localOnlySavedData.UserEmailAddress = email;
-		Assert.True(DecodeLoginRequest(Answer(SendLoginRequest).DataAsText));
-		localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor(email);
-		HTTPResponse answer = Answer(SendPinCode);
-		Assert.Equal(201, answer.StatusCode);
-		Assert.True(DecodePinCodeResponse(answer.DataAsText));
 	}
 
 	[Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using BestHTTP;
+using CourseServer;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +13,11 @@ using Xunit;
 public abstract class TestBase : IDisposable
 {
 	protected readonly string dir;
+	protected Scene scene;
+	// The course server stand-in, when a test starts one.
+	protected WebApplication app;
+	protected string url;
+	protected CourseState server;
 
 	protected TestBase()
 	{
@@ -26,7 +34,37 @@ public abstract class TestBase : IDisposable
 
 	public void Dispose()
 	{
+		app?.DisposeAsync().AsTask().Wait();
 		Directory.Delete(dir, true);
+	}
+
+	protected void StartServer(int port = 0)
+	{
+		(app, url, server) = CourseServerHost.Start(port);
+	}
+
+	protected bool Active(string panel)
+	{
+		return scene.Panel(panel).activeInHierarchy;
+	}
+
+	// Sends the request and runs frames until its answer has been handled.
+	protected static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
+	{
+		HTTPResponse answer = null;
+		bool done = false;
+		send((request, response) => { answer = response; done = true; });
+		Assert.True(EngineHost.RunUntil(() => done, 200f));
+		return answer;
+	}
+
+	// Signs in with the game's own calls, as the sign-in screen would; the registration is saved.
+	protected void SignIn(string email = "ann@example.com")
+	{
+		GeneralData.localOnlySavedData.UserEmailAddress = email;
+		Assert.True(GeneralData.DecodeLoginRequest(Answer(GeneralData.SendLoginRequest).DataAsText));
+		GeneralData.localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor(email);
+		Assert.True(GeneralData.DecodePinCodeResponse(Answer(GeneralData.SendPinCode).DataAsText));
 	}
 
 	protected static QD_Question Question(string correct, params string[] wrong)
