@@ -105,42 +105,29 @@ public class DaprTests : TestBase
 		Assert.True(Active("GameOver"));
 	}
 
-	// One question of two parts: correct then correct gets 100 plus the time bonus, a wrong first
-	// part 0 with its explanation, a wrong later part 50 (neutral: no failure, so 3 stars).
+	// One question of two parts (a correct one is the first test's): a wrong first part gets 0 with
+	// its explanation, a wrong later part 50 (neutral: no failure, so 3 stars).
 	[Theory]
-	[InlineData(true, true, 100, 3)]
-	[InlineData(false, false, 0, 0)]
-	[InlineData(true, false, 50, 3)]
-	public void ScoresEachPart(bool first, bool second, int points, int stars)
+	[InlineData(false, 0, 0)]
+	[InlineData(true, 50, 3)]
+	public void ScoresAWrongPart(bool first, int points, int stars)
 	{
 		Open(DebugQuestionMode.OneQuestion);
 		MinigameQuestionDAPR q = AskNext(2);
 		Intro();
 		Answer(first);
-		int bonus = 0;
 		if (first)
 		{
 			Assert.True(EngineHost.RunUntil(() => dapr.speechBubble[0].speechText.text == q.part[1].question, 5f));
-			EngineHost.RunFor(3f);
-			Answer(second);
-			// the countdown stops at the answer
-			bonus = dapr.countDown.GetCountDownScore();
-			Assert.InRange(bonus, 1, 49);
+			Answer(false);
 		}
-		if (second)
-		{
-			Assert.Equal(1, dapr.correctParent.transform.childCount);
-		}
-		else
-		{
-			Assert.Equal(q.part[first ? 1 : 0].wrong[0].explain, dapr.wrongPanelText.text);
-			Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
-		}
+		Assert.Equal(q.part[first ? 1 : 0].wrong[0].explain, dapr.wrongPanelText.text);
+		Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
 		Assert.True(EngineHost.RunUntil(SummaryShown, 10f));
 
 		ScoreEntry e = savedData.lastPlayedScoresList.Single(x => x.topicID == Data.topicID);
-		Assert.Equal(points + (second ? bonus : 0), e.roundScores[0]);
-		Assert.Equal((second ? 1 : 0) + " / 1", dapr.summary.correctText.text);
+		Assert.Equal(points, e.roundScores[0]);
+		Assert.Equal("0 / 1", dapr.summary.correctText.text);
 		Assert.Equal(stars, e.numStars);
 	}
 

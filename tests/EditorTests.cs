@@ -113,14 +113,13 @@ public class EditorTests : TestBase, IDisposable
 		Assert.Equal(QuizQuestionsData.Serialize(GameDataJSON_Data.data.quiz), File.ReadAllText("Output/cmp/questions.json.txt"));
 	}
 
-	[Theory]
-	[InlineData("OpenCSV", "questions.csv", ",")]
-	[InlineData("OpenText", "questions.txt", "\t")]
-	public void Import_ReplacesTheQuizAfterBothConfirmations(string button, string file, string delimiter)
+	// The CSV import is Import_Rows below.
+	[Fact]
+	public void ImportText_ReplacesTheQuizAfterBothConfirmations()
 	{
 		Directory.CreateDirectory("Output/cmp");
-		File.WriteAllText("Output/cmp/" + file, (Header + "Gifts,1,,Cash?,No,Never,Yes,No,,,,\n").Replace(",", delimiter));
-		Click("Questions imported from Output/cmp/" + file, button, "ReviewPopup/OK", "ReviewPopup/OK");
+		File.WriteAllText("Output/cmp/questions.txt", (Header + "Gifts,1,,Cash?,No,Never,Yes,No,,,,\n").Replace(",", "\t"));
+		Click("Questions imported from Output/cmp/questions.txt", "OpenText", "ReviewPopup/OK", "ReviewPopup/OK");
 		QD_Topic topic = Assert.Single(GameDataJSON_Data.data.quiz.topic);
 		Assert.Equal("Cash?", topic.round[0].questionGroup[0].question[0].question);
 	}
