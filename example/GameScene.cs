@@ -12,8 +12,10 @@ using TMPro;
 /// </summary>
 public static partial class GameScene
 {
-	// The host that the bundled course's media URLs are written with; Build points them at URL_HEADER.
-	public const string PlaceholderHost = "https://api.course-server.example";
+	// The bundled course (a Resources name); the host its media URLs are written with, which Build
+	// points at URL_HEADER.
+	const string Course = "ComplianceCourse";
+	const string PlaceholderHost = "https://api.course-server.example";
 
 	static partial void BuildMinigames(Scene s, SceneOptions o);
 	static partial void BuildGameOver(Scene s, SceneOptions o);
@@ -76,11 +78,11 @@ public static partial class GameScene
 	{
 		GameObject gd = Root(s, "GeneralData");
 		CourseData course = ScriptableObject.CreateInstance<CourseData>();
-		course.name = o.Course;
+		course.name = Course;
 		// Only the course's media URLs carry the placeholder host.
-		string json = Resources.Load<TextAsset>(o.Course).text.Replace(PlaceholderHost, GeneralData.URL_HEADER);
+		string json = Resources.Load<TextAsset>(Course).text.Replace(PlaceholderHost, GeneralData.URL_HEADER);
 		course.json = new TextAsset(json);
-		course.json.name = o.Course;
+		course.json.name = Course;
 		course.minigameJson = Resources.Load<TextAsset>(o.Minigame);
 		course.headerColor = new Color(0.12f, 0.35f, 0.6f, 1.0f);
 		course.minigameName = o.Minigame == "MinigameEquality" ? "Social feed" : "Conversations";

@@ -16,8 +16,7 @@ public class SceneOptions
 	// The panel active first (a name of Scene.Panels).
 	public string FirstPanel = "Loading";
 	public bool DebugButton;
-	// Resources names of the course and of its minigame's JSON.
-	public string Course = "ComplianceCourse";
+	// The Resources name of the course's minigame JSON.
 	public string Minigame = "MinigameDAPR";
 }
 
@@ -56,17 +55,10 @@ public class Scene
 
 	/// <summary>
 	/// A component by its object's name or the end of its path ("Main/Play"); visible ones first,
-	/// then active ones. "Accept#2" is the second visible one of that name.
+	/// then active ones.
 	/// </summary>
 	public T Find<T>(string nameOrPath) where T : Component
 	{
-		int nth = 1;
-		int hash = nameOrPath.LastIndexOf('#');
-		if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out int n))
-		{
-			nth = n;
-			nameOrPath = nameOrPath.Substring(0, hash);
-		}
 		T active = null;
 		T found = null;
 		foreach (GameObject root in Roots)
@@ -78,7 +70,7 @@ public class Scene
 				string path = PathOf(c.transform);
 				if (path != nameOrPath && !path.EndsWith("/" + nameOrPath, StringComparison.OrdinalIgnoreCase) && !string.Equals(c.gameObject.name, nameOrPath, StringComparison.OrdinalIgnoreCase))
 					continue;
-				if (c.gameObject.activeInHierarchy && !Hidden(c.transform) && --nth == 0)
+				if (c.gameObject.activeInHierarchy && !Hidden(c.transform))
 					return c;
 				if (c.gameObject.activeInHierarchy && active == null)
 					active = c;
