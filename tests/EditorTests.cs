@@ -1,10 +1,9 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The question editor (infobox) against the course server and the export folder, as a user clicks it.
-public class EditorTests : TestBase, IDisposable
+public class EditorTests : TestBase
 {
 	const string Header = "TOPIC,NUMBER,UNIQUE ID,QUESTION,CORRECT ANSWER,PASS EXPLANATION,INCORRECT 1,EXPLANATION 1,INCORRECT 2,EXPLANATION 2,INCORRECT 3,EXPLANATION 3\n";
 	readonly string cwd = Directory.GetCurrentDirectory();
@@ -18,10 +17,10 @@ public class EditorTests : TestBase, IDisposable
 		SignIn();
 	}
 
-	void IDisposable.Dispose()
+	public override void Dispose()
 	{
 		Directory.SetCurrentDirectory(cwd);
-		Dispose();
+		base.Dispose();
 	}
 
 	void Start()

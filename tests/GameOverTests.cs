@@ -5,7 +5,7 @@ using Xunit;
 using static GeneralData;
 
 // Game over, its next panels and the results sent, through the example's scene and the in-process course server.
-public class GameOverTests : TestBase, System.IDisposable
+public class GameOverTests : TestBase
 {
 	public GameOverTests()
 	{
@@ -21,7 +21,7 @@ public class GameOverTests : TestBase, System.IDisposable
 		ComplianceGame.RememberTopicID(uint.MaxValue);
 	}
 
-	public new void Dispose()
+	public override void Dispose()
 	{
 		Reset();
 		base.Dispose();

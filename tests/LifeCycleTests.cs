@@ -1,25 +1,15 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 using static GeneralData;
 
 // Quit, logout, the update check, the self test, saving on pause and destroy, push notifications.
-public class LifeCycleTests : TestBase, IDisposable
+public class LifeCycleTests : TestBase
 {
-	readonly List<string> log = new List<string>();
-
-	public LifeCycleTests()
+	public override void Dispose()
 	{
-		EngineHost.Logged += log.Add;
-	}
-
-	void IDisposable.Dispose()
-	{
-		EngineHost.Logged -= log.Add;
 		bResetProgress = false;
-		Dispose();
+		base.Dispose();
 	}
 
 	// Builds the scene (again, keeping the saved data on a restart), offline or against the server.

@@ -6,21 +6,17 @@ using CourseServer;
 using UnityEngine;
 using Xunit;
 
-public class MediaDownloadTests : TestBase, IDisposable
+public class MediaDownloadTests : TestBase
 {
-	readonly List<string> log = new List<string>();
-
 	public MediaDownloadTests()
 	{
 		StartServer();
-		EngineHost.Logged += log.Add;
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
 	}
 
-	public new void Dispose()
+	public override void Dispose()
 	{
-		EngineHost.Logged -= log.Add;
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
 		base.Dispose();

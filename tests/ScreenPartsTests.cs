@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,11 +82,8 @@ public class ScreenPartsTests : TestBase
 		Assert.Equal("Done", tmp.text);
 		Assert.Equal(" [Done]", spaced.text);
 
-		List<string> log = new List<string>();
-		EngineHost.Logged += log.Add;
 		Assert.Equal("Try again", translate.ConvertLanguageString("Retry"));
 		Assert.Equal("<LanguageError>", translate.ConvertLanguageString("NoSuchKey"));
-		EngineHost.Logged -= log.Add;
 		Assert.Contains("Error: Missing Translation NoSuchKey", log);
 	}
 
@@ -199,20 +195,11 @@ public class ScreenPartsTests : TestBase
 	[Fact]
 	public void LogTellsEachPanelShownAndHidden()
 	{
-		List<string> log = new List<string>();
-		EngineHost.Logged += log.Add;
-		try
-		{
-			Start();
-			Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
-			scene.Panel("Main").SetActive(false);
-			scene.Panel("Replay").SetActive(true);
-			Assert.True(scene.Click("Replay/Back"));
-		}
-		finally
-		{
-			EngineHost.Logged -= log.Add;
-		}
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
+		scene.Panel("Main").SetActive(false);
+		scene.Panel("Replay").SetActive(true);
+		Assert.True(scene.Click("Replay/Back"));
 		string[] expected =
 		{
 			"Analytics start: Panel / Loading", "Analytics end: Panel / Loading", "Analytics start: Panel / Main",

@@ -13,6 +13,8 @@ using Xunit;
 public abstract class TestBase : IDisposable
 {
 	protected readonly string dir;
+	// Every Debug line logged during the test.
+	protected readonly List<string> log = new List<string>();
 	protected Scene scene;
 	// The course server stand-in, when a test starts one.
 	protected WebApplication app;
@@ -23,6 +25,7 @@ public abstract class TestBase : IDisposable
 	{
 		dir = Directory.CreateTempSubdirectory("gametest").FullName;
 		EngineHost.Init(dir);
+		EngineHost.Logged += log.Add;
 		GeneralData.savedData = new GeneralData.GeneralData_SavedData();
 		GeneralData.debugInfo = new GeneralData.DebugInfo();
 		GeneralData.SalesVersion = false;
@@ -32,8 +35,9 @@ public abstract class TestBase : IDisposable
 		GameDataJSON_Data.data = null;
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
+		EngineHost.Logged -= log.Add;
 		app?.DisposeAsync().AsTask().Wait();
 		Directory.Delete(dir, true);
 	}
