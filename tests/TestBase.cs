@@ -63,11 +63,11 @@ public abstract class TestBase : IDisposable
 	}
 
 	// Signs in with the game's own calls, as the sign-in screen would; the registration is saved.
-	protected void SignIn(string email = "ann@example.com")
+	protected void SignIn()
 	{
-		GeneralData.localOnlySavedData.UserEmailAddress = email;
+		GeneralData.localOnlySavedData.UserEmailAddress = "ann@example.com";
 		Assert.True(GeneralData.DecodeLoginRequest(Answer(GeneralData.SendLoginRequest).DataAsText));
-		GeneralData.localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor(email);
+		GeneralData.localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor("ann@example.com");
 		Assert.True(GeneralData.DecodePinCodeResponse(Answer(GeneralData.SendPinCode).DataAsText));
 	}
 
