@@ -8,7 +8,6 @@ using static GeneralData;
 // The conversation minigame (Minigame_DAPR) in the scene the example builds, opened at its panel.
 public class DaprTests : TestBase
 {
-	Scene scene;
 	Minigame_DAPR dapr;
 
 	// Online against a closed port of this machine, so results stay queued.
@@ -102,56 +101,42 @@ public class DaprTests : TestBase
 		Assert.Contains("\"nScore\":" + e.GetTotalScore() + ",", queued);
 
 		Assert.True(EngineHost.Click(scene.Find<Button>("Summary/Done")));
-		Assert.False(scene.Panel("Minigame").activeSelf);
-		Assert.True(scene.Panel("GameOver").activeSelf);
+		Assert.False(Active("Minigame"));
+		Assert.True(Active("GameOver"));
 	}
 
-	// One question of two parts: correct then correct gets 100 plus the time bonus, a wrong first
-	// part 0 with its explanation, a wrong later part 50 (neutral: no failure, so 3 stars).
+	// One question of two parts (a correct one is the first test's): a wrong first part gets 0 with
+	// its explanation, a wrong later part 50 (neutral: no failure, so 3 stars).
 	[Theory]
-	[InlineData(true, true, 100, 3)]
-	[InlineData(false, false, 0, 0)]
-	[InlineData(true, false, 50, 3)]
-	public void ScoresEachPart(bool first, bool second, int points, int stars)
+	[InlineData(false, 0, 0)]
+	[InlineData(true, 50, 3)]
+	public void ScoresAWrongPart(bool first, int points, int stars)
 	{
 		Open(DebugQuestionMode.OneQuestion);
 		MinigameQuestionDAPR q = AskNext(2);
 		Intro();
 		Answer(first);
-		int bonus = 0;
 		if (first)
 		{
 			Assert.True(EngineHost.RunUntil(() => dapr.speechBubble[0].speechText.text == q.part[1].question, 5f));
-			EngineHost.RunFor(3f);
-			Answer(second);
-			// the countdown stops at the answer
-			bonus = dapr.countDown.GetCountDownScore();
-			Assert.InRange(bonus, 1, 49);
+			Answer(false);
 		}
-		if (second)
-		{
-			Assert.Equal(1, dapr.correctParent.transform.childCount);
-		}
-		else
-		{
-			Assert.Equal(q.part[first ? 1 : 0].wrong[0].explain, dapr.wrongPanelText.text);
-			Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
-		}
+		Assert.Equal(q.part[first ? 1 : 0].wrong[0].explain, dapr.wrongPanelText.text);
+		Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
 		Assert.True(EngineHost.RunUntil(SummaryShown, 10f));
 
 		ScoreEntry e = savedData.lastPlayedScoresList.Single(x => x.topicID == Data.topicID);
-		Assert.Equal(points + (second ? bonus : 0), e.roundScores[0]);
-		Assert.Equal((second ? 1 : 0) + " / 1", dapr.summary.correctText.text);
+		Assert.Equal(points, e.roundScores[0]);
+		Assert.Equal("0 / 1", dapr.summary.correctText.text);
 		Assert.Equal(stars, e.numStars);
 	}
 
-	// No debug mode asks 10 (the test above); these ask one, or each question once.
-	[Theory]
-	[InlineData(DebugQuestionMode.OneQuestion, 1)]
-	[InlineData(DebugQuestionMode.AllQuestions, 4)]
-	public void AsksTheDebugModesQuestionCount(DebugQuestionMode mode, int count)
+	// No debug mode asks 10 (the first test) and OneQuestion one (the test above); AllQuestions asks
+	// each question once.
+	[Fact]
+	public void AsksTheDebugModesQuestionCount()
 	{
-		Open(mode);
+		Open(DebugQuestionMode.AllQuestions);
 		Intro();
 		while (!SummaryShown())
 		{
@@ -159,7 +144,7 @@ public class DaprTests : TestBase
 			Assert.True(EngineHost.Click(scene.Find<Button>("Wrong/Continue")));
 			Assert.True(EngineHost.RunUntil(() => Buttons().Any(b => b.interactable) || SummaryShown(), 10f));
 		}
-		Assert.Equal("0 / " + count, dapr.summary.correctText.text);
+		Assert.Equal("0 / 4", dapr.summary.correctText.text);
 		Assert.Equal(0, savedData.lastPlayedScoresList.Single(x => x.topicID == Data.topicID).numStars);
 	}
 }

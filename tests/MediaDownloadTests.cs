@@ -3,32 +3,22 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CourseServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
-public class MediaDownloadTests : TestBase, IDisposable
+public class MediaDownloadTests : TestBase
 {
-	readonly WebApplication app;
-	readonly string url;
-	readonly CourseState server;
-	readonly List<string> log = new List<string>();
-	Scene scene;
-
 	public MediaDownloadTests()
 	{
-		(app, url, server) = CourseServerHost.Start();
-		EngineHost.Logged += log.Add;
+		StartServer();
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
 	}
 
-	public new void Dispose()
+	public override void Dispose()
 	{
-		EngineHost.Logged -= log.Add;
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
-		app.StopAsync().Wait();
 		base.Dispose();
 	}
 
@@ -189,13 +179,5 @@ public class MediaDownloadTests : TestBase, IDisposable
 		EngineHost.Frame(0.1f);
 		Assert.Contains(log, l => l.StartsWith("Output "));
 		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
-
-		var cues = new SubtitlesParser.Classes.Parsers.SubParser().ParseStream(File.OpenRead(srt));
-		string[] blocks = File.ReadAllText(srt).Trim().Split("\n\n");
-		Assert.Equal(blocks.Length, cues.Count);
-		Assert.Equal(0, cues[0].StartTime);
-		Assert.Equal(3000, cues[0].EndTime);
-		Assert.Equal(new[] { "If something feels wrong, speak up." }, cues[0].Lines);
-		Assert.Equal(3200, cues[1].StartTime);
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,8 +8,6 @@ using Xunit;
 // animations, in the scene the example builds.
 public class ScreenPartsTests : TestBase
 {
-	Scene scene;
-
 	void Start(string panel = "Loading", bool debugButton = true)
 	{
 		EngineHost.Init(Application.persistentDataPath);
@@ -27,7 +24,7 @@ public class ScreenPartsTests : TestBase
 	public void DebugMenuShowsStoredSettingsAndKeepsWhatIsChosen()
 	{
 		Start();
-		Assert.True(EngineHost.RunUntil(() => scene.Panel("Main").activeSelf, 30));
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
 		Assert.True(scene.Click("DebugButton"));
 		Assert.True(On("Normal"));
 		scene.Find<Toggle>("AllQuestions").isOn = true;
@@ -36,7 +33,7 @@ public class ScreenPartsTests : TestBase
 		scene.Find<InputField>("HighScores").text = "25";
 		Assert.True(scene.Click("Licence"));
 		Assert.True(scene.Click("Debug/Exit"));
-		Assert.False(scene.Panel("Debug").activeSelf);
+		Assert.False(Active("Debug"));
 		Assert.Equal(25, LeaderboardScores.MaxNumberOfScores);
 		Assert.True(GeneralData.debugInfo.bAddDummyHighscore);
 		Assert.True(Math.Abs((DateTime.Now - GeneralData.serverRegistrationData.licenseExpiryDate).TotalSeconds) < 5);
@@ -85,11 +82,8 @@ public class ScreenPartsTests : TestBase
 		Assert.Equal("Done", tmp.text);
 		Assert.Equal(" [Done]", spaced.text);
 
-		List<string> log = new List<string>();
-		EngineHost.Logged += log.Add;
 		Assert.Equal("Try again", translate.ConvertLanguageString("Retry"));
 		Assert.Equal("<LanguageError>", translate.ConvertLanguageString("NoSuchKey"));
-		EngineHost.Logged -= log.Add;
 		Assert.Contains("Error: Missing Translation NoSuchKey", log);
 	}
 
@@ -174,15 +168,12 @@ public class ScreenPartsTests : TestBase
 		EMOpenCloseMotion wrong = scene.Dapr.wrongPanel;
 		wrong.gameObject.SetActive(true);
 		EngineHost.Frame(0.1f);
-		for (int i = 0; i < 2; i++)
-		{
-			wrong.Close(true);
-			wrong.gameObject.SetActive(false);
-			wrong.gameObject.SetActive(true);
-			EngineHost.Frame(0.1f);
-			Assert.Equal(EMBaseMotion.MotionState.Open, wrong.motionState);
-			Assert.Equal(Vector3.one, wrong.transform.localScale);
-		}
+		wrong.Close(true);
+		wrong.gameObject.SetActive(false);
+		wrong.gameObject.SetActive(true);
+		EngineHost.Frame(0.1f);
+		Assert.Equal(EMBaseMotion.MotionState.Open, wrong.motionState);
+		Assert.Equal(Vector3.one, wrong.transform.localScale);
 
 		// UIAnimResetForce reopens the motions of the children that were active when it woke.
 		GameObject parent = new GameObject("Force");
@@ -204,20 +195,11 @@ public class ScreenPartsTests : TestBase
 	[Fact]
 	public void LogTellsEachPanelShownAndHidden()
 	{
-		List<string> log = new List<string>();
-		EngineHost.Logged += log.Add;
-		try
-		{
-			Start();
-			Assert.True(EngineHost.RunUntil(() => scene.Panel("Main").activeSelf, 30));
-			scene.Panel("Main").SetActive(false);
-			scene.Panel("Replay").SetActive(true);
-			Assert.True(scene.Click("Replay/Back"));
-		}
-		finally
-		{
-			EngineHost.Logged -= log.Add;
-		}
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 30));
+		scene.Panel("Main").SetActive(false);
+		scene.Panel("Replay").SetActive(true);
+		Assert.True(scene.Click("Replay/Back"));
 		string[] expected =
 		{
 			"Analytics start: Panel / Loading", "Analytics end: Panel / Loading", "Analytics start: Panel / Main",

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using BestHTTP;
+using CourseServer;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +13,19 @@ using Xunit;
 public abstract class TestBase : IDisposable
 {
 	protected readonly string dir;
+	// Every Debug line logged during the test.
+	protected readonly List<string> log = new List<string>();
+	protected Scene scene;
+	// The course server stand-in, when a test starts one.
+	protected WebApplication app;
+	protected string url;
+	protected CourseState server;
 
 	protected TestBase()
 	{
 		dir = Directory.CreateTempSubdirectory("gametest").FullName;
 		EngineHost.Init(dir);
+		EngineHost.Logged += log.Add;
 		GeneralData.savedData = new GeneralData.GeneralData_SavedData();
 		GeneralData.debugInfo = new GeneralData.DebugInfo();
 		GeneralData.SalesVersion = false;
@@ -24,9 +35,40 @@ public abstract class TestBase : IDisposable
 		GameDataJSON_Data.data = null;
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
+		EngineHost.Logged -= log.Add;
+		app?.DisposeAsync().AsTask().Wait();
 		Directory.Delete(dir, true);
+	}
+
+	protected void StartServer(int port = 0)
+	{
+		(app, url, server) = CourseServerHost.Start(port);
+	}
+
+	protected bool Active(string panel)
+	{
+		return scene.Panel(panel).activeInHierarchy;
+	}
+
+	// Sends the request and runs frames until its answer has been handled.
+	protected static HTTPResponse Answer(Action<OnRequestFinishedDelegate> send)
+	{
+		HTTPResponse answer = null;
+		bool done = false;
+		send((request, response) => { answer = response; done = true; });
+		Assert.True(EngineHost.RunUntil(() => done, 200f));
+		return answer;
+	}
+
+	// Signs in with the game's own calls, as the sign-in screen would; the registration is saved.
+	protected void SignIn()
+	{
+		GeneralData.localOnlySavedData.UserEmailAddress = "ann@example.com";
+		Assert.True(GeneralData.DecodeLoginRequest(Answer(GeneralData.SendLoginRequest).DataAsText));
+		GeneralData.localOnlySavedData.UserEnteredPin = server.ConfirmationCodeFor("ann@example.com");
+		Assert.True(GeneralData.DecodePinCodeResponse(Answer(GeneralData.SendPinCode).DataAsText));
 	}
 
 	protected static QD_Question Question(string correct, params string[] wrong)
