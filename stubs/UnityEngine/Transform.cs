@@ -16,11 +16,6 @@ namespace UnityEngine
             get { return parentTransform; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public void SetParent(Transform p)
         {
             SetParent(p, true);
