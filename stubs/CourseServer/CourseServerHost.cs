@@ -22,9 +22,9 @@ namespace CourseServer
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly string[] UrlFields = { "video_download_url", "video_download_HQ_url", "video_stream_url", "subtitles_url" };
 
-        // Listens on http://127.0.0.1:<port> (0 = a free port) with the first course JSON FindCourse finds;
+        // Listens on http://127.0.0.1:<port> (0 = a free port) with courseFile, or the first course JSON FindCourse finds;
         // mediaRoot null = the "media" folder beside the course file, if there is one.
-        public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null)
+        public static (WebApplication app, string url, CourseState state) Start(int port = 0, string mediaRoot = null, string courseFile = null)
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
@@ -59,7 +59,7 @@ namespace CourseServer
             MapRoutes(app, state);
             app.Start();
             state.Url = app.Urls.First().TrimEnd('/');
-            LoadCourse(state, FindCourse());
+            LoadCourse(state, courseFile ?? FindCourse());
             // Without a media folder named, the course's own "media" folder beside it serves.
             if (mediaRoot == null && state.CourseFile != null && Directory.Exists(Path.Combine(Path.GetDirectoryName(state.CourseFile), "media")))
             {
