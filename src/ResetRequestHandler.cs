@@ -36,7 +36,6 @@ public static class ResetRequestHandler
 		UV.Url url = GeneralData.resetSettingsURL;
 		url.AddField("uid", GeneralData.UniqueID);
 		HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Get, OnResetAnswer);
-		request.Tag = GeneralData.UniqueID;
 		request.DisableCache = true;
 		request.Send();
 	}
