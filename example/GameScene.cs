@@ -135,7 +135,7 @@ public static partial class GameScene
 		s.Header.LogOut_Button = Btn(header, "HeaderLogOut", "[Logout]", g.Logout_OnClick).gameObject;
 		s.Header.progressUpdata = Label(header, "ProgressUpdate", "[Sending]").gameObject;
 
-		// The loading panel; the sign-in screen is not in the commit, an empty panel stands for it.
+		// The loading panel; the sign-in screen is not in the commit, two fields stand for it.
 		GameObject loading = Panel(s, "Loading");
 		Label(loading, "Title", "[Loading]");
 		s.Loading = loading.AddComponent<GetProgressFromServer>();
@@ -144,6 +144,22 @@ public static partial class GameScene
 		GameObject signIn = Panel(s, "SignIn");
 		Label(signIn, "Title", "[SignIn]");
 		g.signInPanel = signIn;
+		// Two fields stand for the missing screen: the email, then the code the server mails.
+		Field(signIn, "Email").onEndEdit.AddListener(text =>
+		{
+			GeneralData.localOnlySavedData.UserEmailAddress = text;
+			GeneralData.SendLoginRequest((request, response) => GeneralData.DecodeLoginRequest(response.DataAsText));
+		});
+		Field(signIn, "Code").onEndEdit.AddListener(text =>
+		{
+			GeneralData.localOnlySavedData.UserEnteredPin = text;
+			GeneralData.SendPinCode((request, response) =>
+			{
+				if (response.StatusCode == 201 && GeneralData.DecodePinCodeResponse(response.DataAsText))
+					Go(signIn, loading)();
+			});
+		});
+
 		GameObject main = Panel(s, "Main");
 		g.panelContinueWelcome = main;
 		s.Loading.nextPanel = main;

@@ -165,7 +165,6 @@ public class GetProgressFromServer : SimplePanel {
                         // A 404 is treated as logged out; the next Update then sends the user to
                         // sign-in.
                         GeneralData.LoggedIn = false;
-                        ExitThisPanel();
                         break;
                     default:
                         GeneralData.ReportFail(request, response);

@@ -3,6 +3,7 @@ using System.Linq;
 using BestHTTP;
 using CourseServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static GeneralData;
 
@@ -149,16 +150,55 @@ public class StartTests : TestBase
 	}
 
 	[Fact]
-	public void Online_SessionUnknown_LogsOut()
+	public void Online_SessionUnknown_GoesToSignIn_SigningInAgainLoads()
 	{
 		CourseState.Player player = SignedInWithUnsentScore();
 		server.Players.Remove(player.PublicId);
 		Start();
-		Assert.True(EngineHost.RunUntil(() => !Active("Loading"), 200f));
+		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 200f));
+		Assert.False(Active("Main"));
 		Assert.False(LoggedIn);
+		TypeEmail();
+		Type("Code", server.ConfirmationCodeFor("ann@example.com"));
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+	}
+
+	// The example's sign-in fields stand for the missing sign-in screen.
+	[Fact]
+	public void SignInFields_AWrongCodeStays_TheRightOneLoads_TheNextStartGoesStraightToMain()
+	{
+		Start();
+		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 10f));
+		TypeEmail();
+		Type("Code", "000000");
+		// A second for the server's answer, then a frame to run its callback.
+		System.Threading.Thread.Sleep(1000);
+		EngineHost.Frame(0.1f);
+		Assert.True(Active("SignIn"));
+		Assert.False(LoggedIn);
+		Type("Code", server.ConfirmationCodeFor("ann@example.com"));
+		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
+		Assert.False(Active("SignIn"));
+
 		Application.Quit();
 		Start();
-		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 200f));
+		Assert.True(EngineHost.RunUntil(() => Active("Main") || Active("SignIn"), 200f));
+		Assert.True(Active("Main"));
+	}
+
+	// Types into a field and ends the edit, as the example's `type` command does.
+	void Type(string field, string text)
+	{
+		InputField f = scene.Find<InputField>(field);
+		f.text = text;
+		f.onEndEdit.Invoke(text);
+	}
+
+	// Types the email and waits until the registration's answer is decoded.
+	void TypeEmail()
+	{
+		Type("Email", "ann@example.com");
+		Assert.True(EngineHost.RunUntil(() => server.FindByEmail("ann@example.com") != null && public_id == server.FindByEmail("ann@example.com").PublicId, 10f));
 	}
 
 	[Theory]
