@@ -2967,7 +2967,7 @@ public class GeneralData : MonoBehaviour
 			{
 				int indexA1 = int.Parse(versionTexts1[0]);
 				int indexA2 = int.Parse(versionTexts2[0]);
-				if (indexA1 < indexA2)
+				if (indexA1 > indexA2)
 				{
 					Instance.updateVersion.SetActive(true);
 					return true;
@@ -2976,7 +2976,7 @@ public class GeneralData : MonoBehaviour
 				{
 					int indexB1 = int.Parse(versionTexts1[1]);
 					int indexB2 = int.Parse(versionTexts2[1]);
-					if (indexB1 < indexB2)
+					if (indexB1 > indexB2)
 					{
 						Instance.updateVersion.SetActive(true);
 						return true;

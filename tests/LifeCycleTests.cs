@@ -82,12 +82,12 @@ public class LifeCycleTests : TestBase
 	}
 
 	[Fact]
-	public void ACourseForAnotherAppVersion_OpensTheUpdateScreen_GetLatestVersionOpensTheStoreAndQuits()
+	public void ACourseForANewerAppVersion_OpensTheUpdateScreen_GetLatestVersionOpensTheStoreAndQuits()
 	{
 		StartSignedIn();
 		lock (server.Lock)
 		{
-			server.Course["min_app_version"] = "0.9";
+			server.Course["min_app_version"] = "1.1";
 		}
 		Assert.True(EngineHost.RunUntil(() => Active("UpdateVersion"), 30f));
 		Assert.True(scene.Click("UpdateVersion/Update"));
@@ -97,10 +97,10 @@ public class LifeCycleTests : TestBase
 
 	// The course's min_app_version (the data's) against the app's (the course loader's), both as major.minor.
 	[Theory]
-	[InlineData("0.9", "1.0", true)]
-	[InlineData("1.2", "1.3", true)]
-	[InlineData("1.3", "1.2", false)]
-	[InlineData("2.0", "1.5", false)]
+	[InlineData("0.9", "1.0", false)]
+	[InlineData("1.2", "1.2", false)]
+	[InlineData("1.3", "1.2", true)]
+	[InlineData("2.0", "1.5", true)]
 	[InlineData("1", "1.0", false)] // versions of different forms are not compared
 	public void CheckLatestVersion_ComparesMajorThenMinor(string course, string loader, bool update)
 	{
