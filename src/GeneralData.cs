@@ -2496,9 +2496,8 @@ public class GeneralData : MonoBehaviour
 	public static void UpdateHandler_GotResult(uint uTopicID)
 	{
 
-		// Marks the entry as answered, whatever the outcome, so a failed send is not reported as
-		// unsent again until it is requeued.
-		sentScores[uTopicID].bSent = true;
+		// Marks the entry as tried, whatever the outcome; only UpdateHandler_SentOK marks it sent.
+		sentScores[uTopicID].bRetried = true;
 	}
 
 	/// <summary>

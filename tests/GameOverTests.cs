@@ -180,7 +180,7 @@ public class GameOverTests : TestBase
 	}
 
 	[Fact]
-	public async System.Threading.Tasks.Task ServerStopped_SendingPanelStays_QueuedProgressGoesAtTheNextStart()
+	public async System.Threading.Tasks.Task ServerStopped_SendingPanelStays_QueuedScoresAndProgressGoAtTheNextStart()
 	{
 		StartServer();
 		Build("SignIn");
@@ -192,8 +192,9 @@ public class GameOverTests : TestBase
 		await app.StopAsync();
 
 		PlayAll(true);
-		Assert.True(EngineHost.RunUntil(() => !UpdateHandler_IsThereUnsentData(), 300));
+		Assert.True(EngineHost.RunUntil(UpdateHandler_HaveAllRetried, 300));
 		EngineHost.RunFor(2);
+		Assert.True(UpdateHandler_IsThereUnsentData());
 		Assert.True(Active("Sending"));
 		Assert.False(PassFail_SentOK());
 		Application.Quit();
@@ -202,6 +203,9 @@ public class GameOverTests : TestBase
 		server.Players[me.PublicId] = me;
 		StartOnline();
 		Assert.NotNull(me.Session);
+		Assert.Equal(ScoreEntry_GetTotalScores(), server.Boards[0][me.PublicId].score);
+		Assert.Equal(ScoreEntry_GetTotalScoreByTopicID(GameDataJSON_Data.data.minigame.topicID), server.Boards[GameDataJSON_Data.data.minigame.topicID][me.PublicId].score);
+		Assert.False(UpdateHandler_IsThereUnsentData());
 		Assert.True(ServerDataSender.HaveWeTriedToSendOnce());
 		Assert.True(UpdateHandler_HaveAllRetried());
 	}
