@@ -198,7 +198,7 @@ public class StartTests : TestBase
 	void TypeEmail()
 	{
 		Type("Email", "ann@example.com");
-		Assert.True(EngineHost.RunUntil(() => server.FindByEmail("ann@example.com") != null && public_id == server.FindByEmail("ann@example.com").PublicId, 10f));
+		Assert.True(EngineHost.RunUntil(() => public_id != null && public_id == server.FindByEmail("ann@example.com")?.PublicId, 10f));
 	}
 
 	[Theory]
