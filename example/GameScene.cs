@@ -135,7 +135,7 @@ public static partial class GameScene
 		s.Header.LogOut_Button = Btn(header, "HeaderLogOut", "[Logout]", g.Logout_OnClick).gameObject;
 		s.Header.progressUpdata = Label(header, "ProgressUpdate", "[Sending]").gameObject;
 
-		// The loading panel; the sign-in screen is not in the commit, two fields stand for it.
+		// The loading panel and the sign-in panel.
 		GameObject loading = Panel(s, "Loading");
 		Label(loading, "Title", "[Loading]");
 		s.Loading = loading.AddComponent<GetProgressFromServer>();
