@@ -106,9 +106,7 @@ public static class Program
 					Console.WriteLine(b == null ? "> no button " + arg : EngineHost.Click(b) ? "> clicked " + Scene.PathOf(b.transform) : "> not clickable " + arg);
 					break;
 				case "type":
-					InputField f = scene.Find<InputField>(w[1]);
-					f.text = w.Length > 2 ? w[2] : string.Empty;
-					f.onEndEdit.Invoke(f.text);
+					scene.Type(w[1], w.Length > 2 ? w[2] : string.Empty);
 					break;
 				case "toggle":
 					scene.Find<Toggle>(w[1]).isOn = w[2] == "on";

@@ -86,6 +86,14 @@ public class Scene
 		return EngineHost.Click(Find<Button>(nameOrPath));
 	}
 
+	// Types into a field and ends the edit.
+	public void Type(string nameOrPath, string text)
+	{
+		InputField f = Find<InputField>(nameOrPath);
+		f.text = text;
+		f.onEndEdit.Invoke(text);
+	}
+
 	public static string PathOf(Transform t)
 	{
 		string path = t.gameObject.name;

@@ -3,7 +3,6 @@ using System.Linq;
 using BestHTTP;
 using CourseServer;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static GeneralData;
 
@@ -159,7 +158,7 @@ public class StartTests : TestBase
 		Assert.False(Active("Main"));
 		Assert.False(LoggedIn);
 		TypeEmail();
-		Type("Code", server.ConfirmationCodeFor("ann@example.com"));
+		scene.Type("Code", server.ConfirmationCodeFor("ann@example.com"));
 		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
 	}
 
@@ -170,13 +169,13 @@ public class StartTests : TestBase
 		Start();
 		Assert.True(EngineHost.RunUntil(() => Active("SignIn"), 10f));
 		TypeEmail();
-		Type("Code", "000000");
+		scene.Type("Code", "000000");
 		// A second for the server's answer, then a frame to run its callback.
 		System.Threading.Thread.Sleep(1000);
 		EngineHost.Frame(0.1f);
 		Assert.True(Active("SignIn"));
 		Assert.False(LoggedIn);
-		Type("Code", server.ConfirmationCodeFor("ann@example.com"));
+		scene.Type("Code", server.ConfirmationCodeFor("ann@example.com"));
 		Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));
 		Assert.False(Active("SignIn"));
 
@@ -186,18 +185,10 @@ public class StartTests : TestBase
 		Assert.True(Active("Main"));
 	}
 
-	// Types into a field and ends the edit, as the example's `type` command does.
-	void Type(string field, string text)
-	{
-		InputField f = scene.Find<InputField>(field);
-		f.text = text;
-		f.onEndEdit.Invoke(text);
-	}
-
 	// Types the email and waits until the registration's answer is decoded.
 	void TypeEmail()
 	{
-		Type("Email", "ann@example.com");
+		scene.Type("Email", "ann@example.com");
 		Assert.True(EngineHost.RunUntil(() => public_id != null && public_id == server.FindByEmail("ann@example.com")?.PublicId, 10f));
 	}
 
