@@ -63,7 +63,7 @@ public static partial class GameScene
 		speech.bubble.Close(true);
 		d.speechBubble = new[] { speech };
 
-		d.answers = new EMOpenCloseMotion[2];
+		d.answers = new EMOpenCloseMotion[3];
 		for (int i = 0; i < d.answers.Length; i++)
 		{
 			int answer = i;

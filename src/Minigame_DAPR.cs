@@ -37,7 +37,7 @@ public class Minigame_DAPR : MonoBehaviour
     /// Maps answer slots to buttons: slot 0 holds the correct answer, slot i+1 holds part.wrong[i].
     /// ShowCorrect shuffles it, so its length caps how many wrong answers can be shown.
     /// </summary>
-    int[] answerIndex = { 0, 1 };
+    int[] answerIndex = { 0, 1, 2 };
     int questionsToAsk = 4;
 
     MinigameQuestionDAPR currentQuestion;
@@ -430,8 +430,7 @@ public class Minigame_DAPR : MonoBehaviour
             DisableAnswers();
             speechBubble[0].bubble.OpenClose(false);
 
-            // answerIndex[2] only exists when answerIndex has three entries. If the button matches
-            // no wrong slot, the previous text stays.
+            // If the button matches no wrong slot, the previous text stays.
             if (answer == answerIndex[1])
                 wrongPanelText.text = part.wrong[0].explain;
             else if (answer == answerIndex[2])

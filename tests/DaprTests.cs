@@ -131,6 +131,20 @@ public class DaprTests : TestBase
 		Assert.Equal(stars, e.numStars);
 	}
 
+	// A part with two wrong answers shows three buttons, and the second wrong one has its own
+	// explanation.
+	[Fact]
+	public void ShowsAndExplainsASecondWrongAnswer()
+	{
+		Open(DebugQuestionMode.OneQuestion);
+		MinigameQuestionDAPRConversation part = AskNext(1).part[0];
+		part.wrong.Add(new Answer_Explain { answer = "Maybe later.", explain = "Later is still no." });
+		Intro();
+		Assert.True(EngineHost.RunUntil(() => Buttons().Count(b => b.interactable) == 3, 10f));
+		Assert.True(EngineHost.Click(Buttons().First(b => b.GetComponentInChildren<TextMeshProUGUI>().text == "Maybe later.")));
+		Assert.Equal("Later is still no.", dapr.wrongPanelText.text);
+	}
+
 	// No debug mode asks 10 (the first test) and OneQuestion one (the test above); AllQuestions asks
 	// each question once.
 	[Fact]
