@@ -42,8 +42,7 @@ public class Minigame_Equality_Data : Minigame_data_base
 
         textAsset = (TextAsset)Resources.Load(GeneralData.Instance.courseDataLoader.courseData.minigameJson.name, typeof(TextAsset));
 
-        // Returns null for a missing or empty asset, which LoadJSON treats as a reason to try
-        // again.
+        // Returns null for a missing or empty asset, which LoadJSON hands on.
         if (textAsset == null)
         {
             return null;
@@ -64,16 +63,16 @@ public class Minigame_Equality_Data : Minigame_data_base
     }
 
     /// <summary>
-    /// Retries until LoadJSONEx succeeds. The call never returns if the asset stays missing or
-    /// empty.
+    /// Tries LoadJSONEx once, so a missing or empty asset gives null: trying again in the same
+    /// call could not find it either.
     /// </summary>
     public Minigame_Equality_Data LoadJSON()
     {
         nLoadStage = 0;
 
         Minigame_Equality_Data p;
-       while ((p = LoadJSONEx(ref nLoadStage)) == null)
-            ;
+       if ((p = LoadJSONEx(ref nLoadStage)) == null)
+            return null;
 
         return p;
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -109,9 +110,12 @@ public class ReviewTests : TestBase
 		Assert.Equal(dapr.GetQuestion().part[0].question, fcac.GetQuestion().part[0].question);
 		Minigame_Equality_Data eq = Load<Minigame_Equality_Data>(s, "MinigameEquality", d => d.LoadJSON());
 		Assert.True(eq.NumberOfQuestions > 0 && eq.GetQuestion().messageText.Length > 0);
-		// A course whose minigame JSON is not there: nothing to load yet (LoadJSON tries again).
+		// A course whose minigame JSON is not there: nothing to load, and LoadJSON returns null
+		// rather than trying for ever.
 		s.Loader.courseData.minigameJson = new TextAsset(string.Empty) { name = "NoSuchMinigame" };
 		Assert.Null(new Minigame_Equality_Data().LoadJSONEx(ref stage));
+		Task<Minigame_Equality_Data> load = Task.Run(() => new Minigame_Equality_Data().LoadJSON());
+		Assert.True(load.Wait(5000) && load.Result == null);
 
 		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "MinigameAMLTest.json");
 		File.WriteAllText(file, "{\"topicID\":7,\"questions\":[{\"QuestionId\":\"q1\",\"Name\":\"A. Client\",\"CorrectResult\":\"reject\","
