@@ -25,8 +25,9 @@ public class Panel_ReplayLevel : IntroPanel
 	new void OnEnable()
 	{
 		base.OnEnable();
-		// Buttons disabled by a previous press stay off after re-enabling, except the continue
-		// button, which is switched back on.
+		// Buttons disabled by a previous press are switched back on, and the continue button
+		// even where it is not a child.
+		EnableAllButtons(true);
 		if (continueButton != null)
 			continueButton.enabled = true;
 	}

@@ -209,6 +209,16 @@ public class ScreenPartsTests : TestBase
 		Assert.Equal(expected, log.FindAll(l => l.StartsWith("Analytics")).ToArray());
 	}
 
+	// Back leaves the replay panel with its buttons off; shown again from game over, retry works.
+	[Fact]
+	public void ReplayPanelRetryWorksWhenShownAgain()
+	{
+		Start("Replay");
+		Assert.True(scene.Click("Replay/Back"));
+		Assert.True(scene.Click("GameOver/Retry"));
+		Assert.True(scene.Click("Replay/Retry"));
+	}
+
 	[Fact]
 	public void TopicAnimationsStartHiddenAndRotate()
 	{
