@@ -28,8 +28,7 @@ public class Minigame_AML_TabHandler : MonoBehaviour
     // When the reject button is pushed
     public void OnClickedToggle()
     {
-        // Both toggles check rejectIcon, so a tab without a reject icon ignores accept and reject
-        // clicks alike.
+        // Each toggle checks its own icon, so a tab without a reject icon ignores reject clicks.
         if (rejectIcon != null)
         {
             // Reject and accept are never both true: turning reject on clears accept, and turning
@@ -86,7 +85,7 @@ public class Minigame_AML_TabHandler : MonoBehaviour
     // When the accept button is pushed
     public void OnClickedToggleGood()
     {
-        if(rejectIcon != null)
+        if(acceptIcon != null)
         {
             accept = !accept;
             if (accept)

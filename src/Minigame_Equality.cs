@@ -271,8 +271,8 @@ public class Minigame_Equality : MonoBehaviour
     /// </summary>
     public void Equality_ReportButton(Minigame_MediaPanel panel)
     {
-        MoveToNextPanel(panel, false);
         countDown.StopCountDown();
+        MoveToNextPanel(panel, false);
         questionsToAsk--;
         if (wrongAnswers + correctAnswers >= questionsToAsk)
             Trigger_AllAnswered_Dialog();

@@ -399,12 +399,12 @@ public class QuizQuestionsData : MonoBehaviour
         Round r = qt.round[round];
         int nIndex = QuizQuestionsData.GetQuestionGroupIndex();
         QuestionGroup qg = r.questionGroup[nIndex];
-        // Resets an out-of-range alternative index to 0 and logs the count so the group can still
-        // be used.
+        // Logs an out-of-range alternative index with the count, then resets it to 0 so the group
+        // can still be used.
         if (QuizQuestionsData.indexIntoQuizQuestionGroup >= qg.question.Count)
         {
-            QuizQuestionsData.indexIntoQuizQuestionGroup = 0;
             Debug.LogError("indexIntoQuizQuestionGroup=" + QuizQuestionsData.indexIntoQuizQuestionGroup + " qg.question.Count = " + qg.question.Count);
+            QuizQuestionsData.indexIntoQuizQuestionGroup = 0;
         }
         return qg;
     }

@@ -67,6 +67,11 @@ public class Tutorial : MonoBehaviour
             answerHighlight.SetActive(false);
         }
 
+        if (decisionHighlight)
+        {
+            decisionHighlight.SetActive(false);
+        }
+
         // Awake runs only once, so later activations go straight to Update.
         this.gameObject.SetActive(false);
     }
@@ -250,6 +255,13 @@ public class Tutorial : MonoBehaviour
             if (state != displayState.start && overlays[(int)state - 1] != null)
             {
                 overlays[(int)state - 1].SetActive(false);
+            }
+
+            // With no answer object the answer step is skipped, so the question step's overlay is
+            // hidden here.
+            if (state == displayState.showDecision && answer == null && overlays[(int)displayState.showQuestion] != null)
+            {
+                overlays[(int)displayState.showQuestion].SetActive(false);
             }
 
             if (overlays[(int)state] != null && !forceOn)
