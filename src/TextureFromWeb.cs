@@ -56,7 +56,8 @@ public class TextureFromWeb
 			// A 16x16 placeholder; LoadImage resizes it to the decoded image.
 			texture = new Texture2D(16, 16, TextureFormat.ARGB32, false);
 			Debug.Log("url " + url);
-			string justFilename = Path.GetFileName (url);
+			// The url's hash goes before its file name, so two urls never share a cached file.
+			string justFilename = BitConverter.ToString(MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(url))).Replace("-", "") + "_" + Path.GetFileName (url);
 			Debug.Log("justFilename " + justFilename);
 			string localName = Application.persistentDataPath + "/" + justFilename;
 			Debug.Log("localName " + localName);
@@ -142,7 +143,7 @@ public class TextureFromWeb
 			break;
 		}
 		
-		if (completed != null) completed(true, texture);
+		if (completed != null) completed(!bError, texture);
 		
 	}
 }

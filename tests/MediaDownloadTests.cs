@@ -157,7 +157,7 @@ public class MediaDownloadTests : TestBase
 		Assert.True(EngineHost.RunUntil(() => ok != null, 100));
 		Assert.True(web.IsTextureLoaded());
 		Assert.Equal(4, web.texture.width);
-		Assert.Equal(Media.Get(server, "course_logo.png"), File.ReadAllBytes(Saved("course_logo.png")));
+		Assert.Equal(Media.Get(server, "course_logo.png"), File.ReadAllBytes(Directory.GetFiles(Application.persistentDataPath, "*_course_logo.png").Single()));
 
 		// The server has it no more: the second load is from the device.
 		server.MissingMedia.Add("course_logo.png");
@@ -166,6 +166,27 @@ public class MediaDownloadTests : TestBase
 		Assert.True(ok);
 		Assert.True(cached.IsTextureLoaded());
 		Assert.Contains("loaded from speedy local cache.", log);
+	}
+
+	[Fact]
+	public void LoadTexture_ReportsAFailedDownload()
+	{
+		server.MissingMedia.Add("course_logo.png");
+		bool? ok = null;
+		new TextureFromWeb().LoadTexture(url + "/media/course_logo.png", (b, tex) => ok = b);
+		Assert.True(EngineHost.RunUntil(() => ok != null, 100));
+		Assert.False(ok);
+	}
+
+	[Fact]
+	public void LoadTexture_SameNameAtAnotherUrl_IsFetched()
+	{
+		int loads = 0;
+		new TextureFromWeb().LoadTexture(url + "/media/a/logo.png", (b, tex) => loads++);
+		Assert.True(EngineHost.RunUntil(() => loads == 1, 100));
+		new TextureFromWeb().LoadTexture(url + "/media/b/logo.png", (b, tex) => loads++);
+		Assert.True(EngineHost.RunUntil(() => loads == 2, 100));
+		Assert.DoesNotContain("loaded from speedy local cache.", log);
 	}
 
 	[Fact]
