@@ -22,6 +22,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         public long downloadedBytes;
         [NonSerialized]
         public long downloadedLength;
+        // The topic's videos sent in this download whose request has not ended yet.
+        [NonSerialized]
+        public int videosLeft;
 
         /// <summary>
         /// Mirrors the server media assets for this topic. Index i in localMedia, localFilenames,
@@ -640,23 +643,26 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                     topicAnimationsData.topicAnimations[topicAnimationIndex].ForceStubtitleDownload();
 
                     topicAnimationsData.topicAnimations[topicAnimationIndex].progress = new float[topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length];
-                    // The state is overwritten on each pass, so only the last asset's duplicate
-                    // check decides whether the whole topic is fetched.
+                    // Each asset that is no duplicate is fetched and counted; the topic is
+                    // Downloaded at once only when every asset is a duplicate.
+                    topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft = 0;
                     for (int nameCount = 0; nameCount < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; ++nameCount)
                     {
                         if (IsDuplicate(topicAnimationIndex, nameCount))
                         {
-                            topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
+                            if (topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft == 0)
+                                topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
                         }
                         else
                         {
                             topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
+                            ++topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft;
                         }
                     }
 
                     for (int countName = 0; countName < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; ++countName)
                     {
-                        if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Downloading)
+                        if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Downloading && IsDuplicate(topicAnimationIndex, countName) == false)
                         {
                             int nCurrentCallbackCount = videoCallbackCount;
                             // Gives the first callback 2.5 s. After that, each VideoPartDownloaded
@@ -668,6 +674,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                             Debug.Log("Downloading video from " + topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia[countName].video_url);
                             topicAnimationsData.topicAnimations[topicAnimationIndex].progress[countName] = 0;
                             topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
+                            // The fragments are appended, so a file left by an earlier download goes first.
+                            DeleteLocalFile(topicAnimationsData.topicAnimations[topicAnimationIndex].localFilenames[countName]);
 
                             request.Tag = new downloadVideoData(topicAnimationIndex, countName);
 
@@ -809,8 +817,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
 
     /// <summary>
     /// The total uses the server's length for the first asset only, falling back to the reported
-    /// length when that is 0. For example, assets of 30 MB and 20 MB in one topic still add 30 MB
-    /// to the total.
+    /// length when that is 0 or the topic has no asset. For example, assets of 30 MB and 20 MB in
+    /// one topic still add 30 MB to the total.
     /// </summary>
     void CalcDownedAmounts()
     {
@@ -819,7 +827,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         for (int topicAnimationIndex = 0; topicAnimationIndex < (GameDataJSON_Data.data.quiz.topic.Count); ++topicAnimationIndex)
         {
             downloadedAmount += (topicAnimationsData.topicAnimations[topicAnimationIndex].downloadedBytes);
-            if (GameDataJSON_Data.data.quiz.topic[topicAnimationIndex].mediaAssets[0].video_url_length != 0)
+            if (GameDataJSON_Data.data.quiz.topic[topicAnimationIndex].mediaAssets.Length > 0 && GameDataJSON_Data.data.quiz.topic[topicAnimationIndex].mediaAssets[0].video_url_length != 0)
             {
                 downloadLength += (GameDataJSON_Data.data.quiz.topic[topicAnimationIndex].mediaAssets[0].video_url_length);
             }
@@ -892,13 +900,13 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
             case HTTPRequestStates.Processing:
             case HTTPRequestStates.Finished:
                 List<byte[]> fragments = resp.GetStreamedFragments();
-                if (fragments != null)
+                if (fragments != null && resp.IsSuccess)
                 {
                     // Write out the fragments to the disk.
                     try
                     {
-                        // Append mode builds the file across callbacks. Any existing file has to
-                        // be deleted before the first fragment is written.
+                        // Append mode builds the file across callbacks. Any existing file is
+                        // deleted before the request is sent.
                         using (FileStream fs = new FileStream(TopicAnimation.GetFullPathFromFilename(topicAnimationsData.topicAnimations[data.topicAnimationIndex].localFilenames[data.countName]), FileMode.Append))
                         {
                             foreach (var frag in fragments)
@@ -923,7 +931,15 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
 
                 if (resp.IsStreamingFinished)
                 {
-                    topicAnimationsData.topicAnimations[data.topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
+                    // An error status is no video; the topic is Downloaded when its last video
+                    // ends and none failed.
+                    if (resp.IsSuccess == false)
+                    {
+                        lastError = "An Error occured (Code:" + resp.StatusCode + ")";
+                        topicAnimationsData.topicAnimations[data.topicAnimationIndex].videoDownloadState = DownloadState.Error;
+                    }
+                    else if (--topicAnimationsData.topicAnimations[data.topicAnimationIndex].videosLeft == 0 && topicAnimationsData.topicAnimations[data.topicAnimationIndex].videoDownloadState == DownloadState.Downloading)
+                        topicAnimationsData.topicAnimations[data.topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
                     videoCallbackCount++;
                 }
                 break;

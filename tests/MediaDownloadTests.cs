@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using CourseServer;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,7 @@ public class MediaDownloadTests : TestBase
 	{
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+		GeneralData.bForceVideoLoad = false;
 		base.Dispose();
 	}
 
@@ -111,6 +113,50 @@ public class MediaDownloadTests : TestBase
 	}
 
 	[Fact]
+	public void ForcedReload_ReplacesTheFiles()
+	{
+		Start();
+		Download();
+		GeneralData.bForceVideoLoad = true;
+		Assert.Equal((true, false), Download());
+		Assert.Equal(Media.Get(server, "anti_bribery.mp4"), File.ReadAllBytes(Saved("anti_bribery.mp4")));
+	}
+
+	// The first topic has no asset; the second has its video twice: it is fetched once and the bar rises to 1.
+	[Fact]
+	public void TopicsWithNoOrARepeatedAsset()
+	{
+		lock (server.Lock)
+		{
+			server.Course["quiz"]["topic"][0]["mediaAssets"] = new JsonArray();
+			JsonArray assets = server.Course["quiz"]["topic"][1]["mediaAssets"].AsArray();
+			assets.Add(assets[0].DeepClone());
+		}
+		Start();
+		List<float> bar = new List<float>();
+		Assert.Equal((true, false), Download(bar));
+		Assert.Equal(Media.Get(server, "anti_bribery.mp4"), File.ReadAllBytes(Saved("anti_bribery.mp4")));
+		Assert.Equal(1.0f, bar.Last());
+	}
+
+	// The topic's first video is still coming when its second ends, and then times out.
+	[Fact]
+	public void TopicWithAVideoStillComing_IsNotDone()
+	{
+		lock (server.Lock)
+		{
+			JsonArray assets = server.Course["quiz"]["topic"][0]["mediaAssets"].AsArray();
+			JsonNode late = assets[0].DeepClone();
+			late["video_download_url"] = url + "/media/late.mp4";
+			assets.Insert(0, late);
+		}
+		server.Delays["/media/late.mp4"] = 3;
+		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(2);
+		Start();
+		Assert.Equal((false, false), Download());
+	}
+
+	[Fact]
 	public void Subtitle404_CountsAsNone()
 	{
 		server.MissingMedia.Add("speaking_up.srt");
@@ -130,6 +176,15 @@ public class MediaDownloadTests : TestBase
 		Start();
 		Assert.Equal((false, false), Download());
 		Assert.Contains("timed out", scene.Videos.GetLastError());
+	}
+
+	[Fact]
+	public void VideoMissingOnTheServer_ReportsFailure()
+	{
+		server.MissingMedia.Add("anti_bribery.mp4");
+		Start();
+		Assert.Equal((false, false), Download());
+		Assert.False(File.Exists(Saved("anti_bribery.mp4")));
 	}
 
 	[Fact]
