@@ -520,13 +520,15 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                 }
             }
 
-            if (topicAnimationsData.topicAnimations[count].CompareServerSubtitle(GameDataJSON_Data.data.quiz.topic[count].mediaAssets) == false
-                || topicAnimationsData.topicAnimations[count].localFilenamesSubtitles.Length != nameCount 
+            bool subtitlesChanged = topicAnimationsData.topicAnimations[count].CompareServerSubtitle(GameDataJSON_Data.data.quiz.topic[count].mediaAssets) == false
+                || topicAnimationsData.topicAnimations[count].localFilenamesSubtitles.Length != nameCount;
+            if (subtitlesChanged
                 || SubtitleFilesExist(topicAnimationsData.topicAnimations[count]) == false)
             {
-                // A subtitle recorded as 404 is left alone. Otherwise the missing file would fail
-                // SubtitleFilesExist and cause a refetch on every launch.
-                if (topicAnimationsData.topicAnimations[count].subtitleDownloadState != DownloadState.FileNotFound)
+                // A subtitle recorded as 404 is left alone while the server names the same ones.
+                // Otherwise the missing file would fail SubtitleFilesExist and cause a refetch on
+                // every launch.
+                if (subtitlesChanged || topicAnimationsData.topicAnimations[count].subtitleDownloadState != DownloadState.FileNotFound)
                 {
                     DeleteLocal_Subtitle_FilesForTopic(topicAnimationsData.topicAnimations[count]);
                     topicAnimationsData.topicAnimations[count].localFilenamesSubtitles = new string[nameCount];
@@ -757,14 +759,14 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         {
             // The request finished without any problem.
             case HTTPRequestStates.Finished:
-                // BestHTTP reports Finished for any HTTP status. Only 404 is treated specially;
-                // other error codes still get their body written as subtitle text.
+                // BestHTTP reports Finished for any HTTP status. A 404 means no subtitles; any
+                // other error status is an error.
                 if (response.StatusCode == 404)
                 { 
                     //File not found, NOT an error
                     topicAnimationsData.topicAnimations[thedata.topicAnimationIndex].subtitleDownloadState = DownloadState.FileNotFound;
                 }
-                else
+                else if (response.IsSuccess)
                 {
 
                     // CreateText overwrites, so unlike videos a retry starts from an empty file.
@@ -772,6 +774,11 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                     writer.Write(response.DataAsText);
                     writer.Dispose();
                     topicAnimationsData.topicAnimations[thedata.topicAnimationIndex].subtitleDownloadState = DownloadState.Downloaded;
+                }
+                else
+                {
+                    lastError = "An Error occured (Code:" + response.StatusCode + ")";
+                    topicAnimationsData.topicAnimations[thedata.topicAnimationIndex].subtitleDownloadState = DownloadState.Error;
                 }
                 break;
 
@@ -969,7 +976,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
     {
         for (int topicAnimationIndex = 0; topicAnimationIndex < (GameDataJSON_Data.data.quiz.topic.Count); ++topicAnimationIndex)
         {
-            if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Error)
+            if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Error
+                || topicAnimationsData.topicAnimations[topicAnimationIndex].subtitleDownloadState == DownloadState.Error)
                 return true;
 
         }

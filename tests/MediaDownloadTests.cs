@@ -166,6 +166,24 @@ public class MediaDownloadTests : TestBase
 		Start();
 		Assert.Equal((true, false), Download());
 		Assert.Equal(0, Fetches("Download subtitles at"));
+
+		// The server names other subtitles for the topic: they are fetched.
+		lock (server.Lock)
+		{
+			server.Course["quiz"]["topic"][2]["mediaAssets"][0]["subtitles_url"] = url + "/media/speaking_up_v2.srt";
+		}
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.Equal(1, Fetches("Download subtitles at"));
+	}
+
+	[Fact]
+	public void Subtitle500_ReportsFailure()
+	{
+		server.BrokenMedia.Add("speaking_up.srt");
+		Start();
+		Assert.Equal((false, false), Download());
+		Assert.False(File.Exists(Saved("speaking_up.srt")));
 	}
 
 	[Fact]

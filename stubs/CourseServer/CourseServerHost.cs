@@ -286,6 +286,13 @@ namespace CourseServer
 
             app.MapGet("/media/{*name}", (string name) =>
             {
+                lock (state.Lock)
+                {
+                    if (state.BrokenMedia.Contains(name))
+                    {
+                        return Error(500, "Server error");
+                    }
+                }
                 byte[] data = Media.Get(state, name);
                 return data == null ? Error(404, "No such file") : Results.Bytes(data);
             });
