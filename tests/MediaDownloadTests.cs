@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using CourseServer;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,7 @@ public class MediaDownloadTests : TestBase
 	{
 		EngineHost.InternetReachable = true;
 		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(60);
+		GeneralData.bForceVideoLoad = false;
 		base.Dispose();
 	}
 
@@ -111,6 +113,50 @@ public class MediaDownloadTests : TestBase
 	}
 
 	[Fact]
+	public void ForcedReload_ReplacesTheFiles()
+	{
+		Start();
+		Download();
+		GeneralData.bForceVideoLoad = true;
+		Assert.Equal((true, false), Download());
+		Assert.Equal(Media.Get(server, "anti_bribery.mp4"), File.ReadAllBytes(Saved("anti_bribery.mp4")));
+	}
+
+	// The first topic has no asset; the second has its video twice: it is fetched once and the bar rises to 1.
+	[Fact]
+	public void TopicsWithNoOrARepeatedAsset()
+	{
+		lock (server.Lock)
+		{
+			server.Course["quiz"]["topic"][0]["mediaAssets"] = new JsonArray();
+			JsonArray assets = server.Course["quiz"]["topic"][1]["mediaAssets"].AsArray();
+			assets.Add(assets[0].DeepClone());
+		}
+		Start();
+		List<float> bar = new List<float>();
+		Assert.Equal((true, false), Download(bar));
+		Assert.Equal(Media.Get(server, "anti_bribery.mp4"), File.ReadAllBytes(Saved("anti_bribery.mp4")));
+		Assert.Equal(1.0f, bar.Last());
+	}
+
+	// The topic's first video is still coming when its second ends, and then times out.
+	[Fact]
+	public void TopicWithAVideoStillComing_IsNotDone()
+	{
+		lock (server.Lock)
+		{
+			JsonArray assets = server.Course["quiz"]["topic"][0]["mediaAssets"].AsArray();
+			JsonNode late = assets[0].DeepClone();
+			late["video_download_url"] = url + "/media/late.mp4";
+			assets.Insert(0, late);
+		}
+		server.Delays["/media/late.mp4"] = 3;
+		BestHTTP.HTTPManager.RequestTimeout = TimeSpan.FromSeconds(2);
+		Start();
+		Assert.Equal((false, false), Download());
+	}
+
+	[Fact]
 	public void Subtitle404_CountsAsNone()
 	{
 		server.MissingMedia.Add("speaking_up.srt");
@@ -120,6 +166,24 @@ public class MediaDownloadTests : TestBase
 		Start();
 		Assert.Equal((true, false), Download());
 		Assert.Equal(0, Fetches("Download subtitles at"));
+
+		// The server names other subtitles for the topic: they are fetched.
+		lock (server.Lock)
+		{
+			server.Course["quiz"]["topic"][2]["mediaAssets"][0]["subtitles_url"] = url + "/media/speaking_up_v2.srt";
+		}
+		Start();
+		Assert.Equal((true, false), Download());
+		Assert.Equal(1, Fetches("Download subtitles at"));
+	}
+
+	[Fact]
+	public void Subtitle500_ReportsFailure()
+	{
+		server.BrokenMedia.Add("speaking_up.srt");
+		Start();
+		Assert.Equal((false, false), Download());
+		Assert.False(File.Exists(Saved("speaking_up.srt")));
 	}
 
 	[Fact]
@@ -130,6 +194,15 @@ public class MediaDownloadTests : TestBase
 		Start();
 		Assert.Equal((false, false), Download());
 		Assert.Contains("timed out", scene.Videos.GetLastError());
+	}
+
+	[Fact]
+	public void VideoMissingOnTheServer_ReportsFailure()
+	{
+		server.MissingMedia.Add("anti_bribery.mp4");
+		Start();
+		Assert.Equal((false, false), Download());
+		Assert.False(File.Exists(Saved("anti_bribery.mp4")));
 	}
 
 	[Fact]
@@ -157,7 +230,7 @@ public class MediaDownloadTests : TestBase
 		Assert.True(EngineHost.RunUntil(() => ok != null, 100));
 		Assert.True(web.IsTextureLoaded());
 		Assert.Equal(4, web.texture.width);
-		Assert.Equal(Media.Get(server, "course_logo.png"), File.ReadAllBytes(Saved("course_logo.png")));
+		Assert.Equal(Media.Get(server, "course_logo.png"), File.ReadAllBytes(Directory.GetFiles(Application.persistentDataPath, "*_course_logo.png").Single()));
 
 		// The server has it no more: the second load is from the device.
 		server.MissingMedia.Add("course_logo.png");
@@ -166,6 +239,27 @@ public class MediaDownloadTests : TestBase
 		Assert.True(ok);
 		Assert.True(cached.IsTextureLoaded());
 		Assert.Contains("loaded from speedy local cache.", log);
+	}
+
+	[Fact]
+	public void LoadTexture_ReportsAFailedDownload()
+	{
+		server.MissingMedia.Add("course_logo.png");
+		bool? ok = null;
+		new TextureFromWeb().LoadTexture(url + "/media/course_logo.png", (b, tex) => ok = b);
+		Assert.True(EngineHost.RunUntil(() => ok != null, 100));
+		Assert.False(ok);
+	}
+
+	[Fact]
+	public void LoadTexture_SameNameAtAnotherUrl_IsFetched()
+	{
+		int loads = 0;
+		new TextureFromWeb().LoadTexture(url + "/media/a/logo.png", (b, tex) => loads++);
+		Assert.True(EngineHost.RunUntil(() => loads == 1, 100));
+		new TextureFromWeb().LoadTexture(url + "/media/b/logo.png", (b, tex) => loads++);
+		Assert.True(EngineHost.RunUntil(() => loads == 2, 100));
+		Assert.DoesNotContain("loaded from speedy local cache.", log);
 	}
 
 	[Fact]
