@@ -168,9 +168,9 @@ public class GetProgressFromServer : SimplePanel {
                         break;
                     default:
                         GeneralData.ReportFail(request, response);
-                        // Other status codes log the failure and schedule another fetch 0.75
-                        // seconds later, with no limit on attempts.
-                        TryGettingtheData();
+                        // Other status codes log the failure and show the error dialog, whose
+                        // callback either retries or exits.
+                        ErrorMessage(response.Message + " (Code : " + response.StatusCode + ")");
                         break;
                 }
                 break;

@@ -180,7 +180,7 @@ public class MediaDownloadTests : TestBase
 	[Fact]
 	public void Subtitle500_ReportsFailure()
 	{
-		server.BrokenMedia.Add("speaking_up.srt");
+		server.Failures["/media/speaking_up.srt"] = 500;
 		Start();
 		Assert.Equal((false, false), Download());
 		Assert.False(File.Exists(Saved("speaking_up.srt")));

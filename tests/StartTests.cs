@@ -192,20 +192,26 @@ public class StartTests : TestBase
 		Assert.True(EngineHost.RunUntil(() => public_id != null && public_id == server.FindByEmail("ann@example.com")?.PublicId, 10f));
 	}
 
+	// A time-out or an error status for the progress: the error dialog, whose Retry or Cancel goes on.
 	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void Online_SessionTimesOut_ErrorDialogRetriesOrGoesOn(bool retry)
+	[InlineData(true, 0, "timed out")]
+	[InlineData(false, 0, "timed out")]
+	[InlineData(true, 500, "(Code : 500)")]
+	public void Online_SessionFails_ErrorDialogRetriesOrGoesOn(bool retry, int status, string message)
 	{
 		CourseState.Player player = SignedInWithUnsentScore();
 		HTTPManager.RequestTimeout = TimeSpan.FromSeconds(1);
-		server.Delays["/session"] = 3;
+		if (status == 0)
+			server.Delays["/session"] = 3;
+		else
+			server.Failures["/session"] = status;
 		try
 		{
 			Start();
 			Assert.True(EngineHost.RunUntil(() => Active("ServerError"), 400f));
-			Assert.Contains("timed out", scene.ServerError.messageText.text);
+			Assert.Contains(message, scene.ServerError.messageText.text);
 			server.Delays.Clear();
+			server.Failures.Clear();
 			player.Session = NewerSession;
 			Assert.True(scene.Click(retry ? "Retry" : "Cancel"));
 			Assert.True(EngineHost.RunUntil(() => Active("Main"), 200f));

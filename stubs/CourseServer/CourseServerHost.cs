@@ -37,9 +37,11 @@ namespace CourseServer
             {
                 await ready.Task;
                 double delay = 0;
+                int failure = 0;
                 lock (state.Lock)
                 {
                     delay = state.Delays.Where(d => context.Request.Path.StartsWithSegments(d.Key)).Select(d => d.Value).DefaultIfEmpty(0).Max();
+                    failure = state.Failures.Where(f => context.Request.Path.StartsWithSegments(f.Key)).Select(f => f.Value).DefaultIfEmpty(0).Max();
                 }
                 if (delay > 0)
                 {
@@ -53,7 +55,14 @@ namespace CourseServer
                         return;
                     }
                 }
-                await next(context);
+                if (failure > 0)
+                {
+                    context.Response.StatusCode = failure;
+                }
+                else
+                {
+                    await next(context);
+                }
                 Console.WriteLine(context.Request.Method + " " + context.Request.Path + context.Request.QueryString + " -> " + context.Response.StatusCode);
             });
             MapRoutes(app, state);
@@ -286,13 +295,6 @@ namespace CourseServer
 
             app.MapGet("/media/{*name}", (string name) =>
             {
-                lock (state.Lock)
-                {
-                    if (state.BrokenMedia.Contains(name))
-                    {
-                        return Error(500, "Server error");
-                    }
-                }
                 byte[] data = Media.Get(state, name);
                 return data == null ? Error(404, "No such file") : Results.Bytes(data);
             });

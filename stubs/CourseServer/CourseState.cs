@@ -50,11 +50,11 @@ namespace CourseServer
         // Device id -> id of the reset waiting for it.
         public readonly Dictionary<string, int> Resets = new Dictionary<string, int>();
 
-        // Test switches: when the course opens, answers held back per path prefix, media answered 404 or 500.
+        // Test switches: when the course opens, answers held back or failed with a status per path prefix, media answered 404.
         public DateTime? CourseStartsAt;
         public readonly Dictionary<string, double> Delays = new Dictionary<string, double>();
+        public readonly Dictionary<string, int> Failures = new Dictionary<string, int>();
         public readonly HashSet<string> MissingMedia = new HashSet<string>();
-        public readonly HashSet<string> BrokenMedia = new HashSet<string>();
 
         public string MediaRoot;
         public string Url;
