@@ -699,7 +699,7 @@ public class GeneralData : MonoBehaviour
 		Test(quitDialog != null, "quitDialog ==null, will cause issues on android and pc if we try to quit");
 		Test(logoutDialog != null, "logoutDialog ==null, will cause issues on WebGL and pc if we try to logout");
 		Test(courseDataLoader != null, "courseDataLoader==null, will cause issues running this");
-		Test(this.courseDataLoader.tag != "EditorOnly", "courseDataLoader tag is editor only - won't work on device");
+		Test(courseDataLoader == null || this.courseDataLoader.tag != "EditorOnly", "courseDataLoader tag is editor only - won't work on device");
 
 		Test(CanvasManager.Instance.firstPanel != null, "CanvasManager.Instance.firstPanel==null, wont run");
 		Test(CanvasManager.Instance.panelHeaderBar != null, "CanvasManager.Instance.panelHeaderBar ==null, score will not work");
@@ -929,7 +929,7 @@ public class GeneralData : MonoBehaviour
 			}
 			else
 			{
-				SendToServer_ErrorCode = 200;
+				SendToServer_ErrorCode = -1;
 				PassFail_SentError(SendToServer_ErrorCode, "Unknown error");
 			}
 
@@ -2801,7 +2801,7 @@ public class GeneralData : MonoBehaviour
 		QuizQuestionsData.SaveData();
 
 		WriteServerResponseData();
-		// Failures while saving the leaderboards, minigame data and send queue are swallowed, so
+		// Failures while saving the leaderboards, minigame data and send queue are logged, so
 		// an error here does not stop the save that follows.
 		try
 		{
@@ -2814,7 +2814,7 @@ public class GeneralData : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			
+			Debug.LogException(e);
 		}
 	}
 
@@ -3018,14 +3018,14 @@ public class GeneralData : MonoBehaviour
 	{
 		Debug.Log("SavePersistentGameData " + from);
 		// Each step is wrapped separately, so PlayerPrefs.Save still runs if building the data
-		// throws.
+		// throws; a failure is logged.
 		try
 		{
 			SavePersistentGameData();
 		}
 		catch (System.Exception ex)
 		{
-
+			Debug.LogException(ex);
 		}
 
 		try
@@ -3034,7 +3034,7 @@ public class GeneralData : MonoBehaviour
 		}
 		catch (System.Exception ex)
 		{
-
+			Debug.LogException(ex);
 		}
 	}
 

@@ -197,6 +197,7 @@ public class GameOverTests : TestBase
 		Assert.True(UpdateHandler_IsThereUnsentData());
 		Assert.True(Active("Sending"));
 		Assert.False(PassFail_SentOK());
+		Assert.True(PassFail_IsError());
 		Application.Quit();
 
 		StartServer(port);
