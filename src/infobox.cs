@@ -81,9 +81,8 @@ public class infobox : MonoBehaviour
     /// </summary>
     private void OnPinVerifyRequestFinished(HTTPRequest request, HTTPResponse response)
     {
-        // Reads response.DataAsText before the state is checked, so a request that failed without
-        // a response will throw here.
-        Debug.Log("OnPinVerifyRequestFinished Finished " + response.DataAsText);
+        // A request that failed has no response, so its text is only read when there is one.
+        Debug.Log("OnPinVerifyRequestFinished Finished " + (response != null ? response.DataAsText : request.State.ToString()));
 
         switch (request.State)
         {
@@ -173,8 +172,8 @@ public class infobox : MonoBehaviour
 
     /// <summary>
     /// For 200 and 304 the body is decoded into the local questions. For 204 the local data is kept
-    /// as it is. Any other status, and any request state other than Finished, shows no new popup,
-    /// so the "Getting Data From Server" message stays up with no buttons.
+    /// as it is. Any other status, and any request state other than Finished, replaces the
+    /// "Getting Data From Server" message with a failure that has an OK button.
     /// </summary>
     public void OnGetLatestQuestions_Finished(HTTPRequest request, HTTPResponse response)
     {
@@ -211,10 +210,15 @@ public class infobox : MonoBehaviour
                             popupDialog.SetOK("Failed to get data from the server");
                         }
                     }
+                    else
+                    {
+                        popupDialog.SetOK("Failed to get data from the server (Code : " + response.StatusCode + ")");
+                    }
 
                     break;
                 }
             default:
+                popupDialog.SetOK("Failed to get data from the server (" + request.State + ")");
                 break;
         }
     }
@@ -244,8 +248,8 @@ public class infobox : MonoBehaviour
 
     /// <summary>
     /// Each known failure status gets its own message. Any other status shows the code and
-    /// response.Message. Request states other than Finished are only logged, which leaves the
-    /// no-button "Sending data to Server" popup on screen.
+    /// response.Message. Request states other than Finished are logged and replace the no-button
+    /// "Sending data to Server" popup with a failure that has an OK button.
     /// </summary>
     public void OnSendLatestQuestions_Finished(HTTPRequest request, HTTPResponse response)
     {
@@ -299,6 +303,7 @@ public class infobox : MonoBehaviour
                 }
             default:
                 Debug.LogError("OnSendLatestQuestions_Finished " + request.State.ToString());
+                popupDialog.SetOK("Failed to send data to the server (" + request.State + ")");
                 break;
         }
     }

@@ -13,12 +13,11 @@ public class oneSignalWrapper : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs for each received notification; it only logs, and a payload with a null title would
-    /// throw here.
+    /// Runs for each received notification; it only logs.
     /// </summary>
     private static void HandleNotification(OSNotification notification)
     {
-        Debug.Log("OneSignal Says " + notification.ToString() + " : " + notification.payload.title.ToString());
+        Debug.Log("OneSignal Says " + notification.ToString() + " : " + notification.payload.title);
         Debug.LogWarning ("OneSignal code required");
     }
 

@@ -86,6 +86,21 @@ public class EditorTests : TestBase
 		Assert.Equal(server.Version, GameDataJSON_Data.data.version);
 	}
 
+	// A failed get or send replaces the waiting popup with a failure the user can close.
+	[Theory]
+	[InlineData(500, "Failed to get data from the server (Code : 500)", "Get")]
+	[InlineData(0, "Failed to get data from the server (Error)", "Get")]
+	[InlineData(0, "Failed to send data to the server (Error)", "Send", "ReviewPopup/OK")]
+	public void GetOrSend_Failing_SaysSo(int status, string popup, params string[] buttons)
+	{
+		if (status == 0)
+			app.StopAsync().Wait();
+		else
+			server.Failures["/questions"] = status;
+		Click(popup, buttons);
+		Assert.True(scene.Click("ReviewPopup/OK"));
+	}
+
 	[Fact]
 	public void SaveLocally_IsLoadedAtTheNextStart()
 	{
