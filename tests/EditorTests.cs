@@ -91,10 +91,10 @@ public class EditorTests : TestBase
 	[InlineData(500, "Failed to get data from the server (Code : 500)", "Get")]
 	[InlineData(0, "Failed to get data from the server (Error)", "Get")]
 	[InlineData(0, "Failed to send data to the server (Error)", "Send", "ReviewPopup/OK")]
-	public void GetOrSend_Failing_SaysSo(int status, string popup, params string[] buttons)
+	public async System.Threading.Tasks.Task GetOrSend_Failing_SaysSo(int status, string popup, params string[] buttons)
 	{
 		if (status == 0)
-			app.StopAsync().Wait();
+			await app.StopAsync();
 		else
 			server.Failures["/questions"] = status;
 		Click(popup, buttons);

@@ -99,7 +99,7 @@ public class ReviewTests : TestBase
 	}
 
 	[Fact]
-	public void LoadJSONEx_FillsTheQuestionsFromTheCoursesMinigameJson()
+	public async Task LoadJSONEx_FillsTheQuestionsFromTheCoursesMinigameJson()
 	{
 		Scene s = Open();
 		int stage = 0;
@@ -115,7 +115,8 @@ public class ReviewTests : TestBase
 		s.Loader.courseData.minigameJson = new TextAsset(string.Empty) { name = "NoSuchMinigame" };
 		Assert.Null(new Minigame_Equality_Data().LoadJSONEx(ref stage));
 		Task<Minigame_Equality_Data> load = Task.Run(() => new Minigame_Equality_Data().LoadJSON());
-		Assert.True(load.Wait(5000) && load.Result == null);
+		Assert.True(await Task.WhenAny(load, Task.Delay(5000)) == load);
+		Assert.Null(await load);
 
 		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "MinigameAMLTest.json");
 		File.WriteAllText(file, "{\"topicID\":7,\"questions\":[{\"QuestionId\":\"q1\",\"Name\":\"A. Client\",\"CorrectResult\":\"reject\","
