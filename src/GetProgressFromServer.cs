@@ -186,8 +186,8 @@ public class GetProgressFromServer : SimplePanel {
                 break;
             default:
                 GeneralData.ReportFail(request, response);
-                // Other failed states retry on the next Update, without the 0.75 second delay.
-                bTriedToGetData = false;
+                // Other failed states show the error dialog too.
+                ErrorMessage(request.Exception != null ? request.Exception.Message : request.State.ToString());
                 break;
         }
     }

@@ -192,19 +192,22 @@ public class StartTests : TestBase
 		Assert.True(EngineHost.RunUntil(() => public_id != null && public_id == server.FindByEmail("ann@example.com")?.PublicId, 10f));
 	}
 
-	// A time-out or an error status for the progress: the error dialog, whose Retry or Cancel goes on.
+	// A time-out, an error status or no server for the progress: the error dialog, whose Retry or Cancel goes on.
 	[Theory]
 	[InlineData(true, 0, "timed out")]
 	[InlineData(false, 0, "timed out")]
 	[InlineData(true, 500, "(Code : 500)")]
-	public void Online_SessionFails_ErrorDialogRetriesOrGoesOn(bool retry, int status, string message)
+	[InlineData(false, -1, "refused")]
+	public async System.Threading.Tasks.Task Online_SessionFails_ErrorDialogRetriesOrGoesOn(bool retry, int status, string message)
 	{
 		CourseState.Player player = SignedInWithUnsentScore();
 		HTTPManager.RequestTimeout = TimeSpan.FromSeconds(1);
 		if (status == 0)
 			server.Delays["/session"] = 3;
-		else
+		else if (status > 0)
 			server.Failures["/session"] = status;
+		else
+			await app.StopAsync();
 		try
 		{
 			Start();
