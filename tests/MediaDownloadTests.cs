@@ -178,15 +178,6 @@ public class MediaDownloadTests : TestBase
 	}
 
 	[Fact]
-	public void Subtitle500_ReportsFailure()
-	{
-		server.Failures["/media/speaking_up.srt"] = 500;
-		Start();
-		Assert.Equal((false, false), Download());
-		Assert.False(File.Exists(Saved("speaking_up.srt")));
-	}
-
-	[Fact]
 	public void VideoThatFails_ReportsFailure()
 	{
 		server.Delays["/media/anti_bribery.mp4"] = 5;
@@ -196,13 +187,16 @@ public class MediaDownloadTests : TestBase
 		Assert.Contains("timed out", scene.Videos.GetLastError());
 	}
 
-	[Fact]
-	public void VideoMissingOnTheServer_ReportsFailure()
+	// An error status for a subtitle (other than 404) or a video: a failure, and no file saved.
+	[Theory]
+	[InlineData("speaking_up.srt", 500)]
+	[InlineData("anti_bribery.mp4", 404)]
+	public void ErrorStatus_ReportsFailure(string file, int status)
 	{
-		server.MissingMedia.Add("anti_bribery.mp4");
+		server.Failures["/media/" + file] = status;
 		Start();
 		Assert.Equal((false, false), Download());
-		Assert.False(File.Exists(Saved("anti_bribery.mp4")));
+		Assert.False(File.Exists(Saved(file)));
 	}
 
 	[Fact]
