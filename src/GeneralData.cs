@@ -1382,9 +1382,9 @@ public class GeneralData : MonoBehaviour
 		if (request != null)
 		{
 			// The upload is marked inactive and dated with the local time.
-			string rndQdata = QuizQuestionsData.Serialize(GameDataJSON_Data.data.quiz);
+			string quizData = QuizQuestionsData.Serialize(GameDataJSON_Data.data.quiz);
 			request.AddField("question[id]", GameDataJSON_Data.data.id.ToString());
-			request.AddField("question[quiz]", rndQdata);
+			request.AddField("question[quiz]", quizData);
 			request.AddField("question[active]", "false");
 			request.AddField("question[description]", System.DateTime.Now.ToString());
 			request.Send();
@@ -1949,20 +1949,20 @@ public class GeneralData : MonoBehaviour
 		// Works in hundredths of a second. For example, 3725.5 s gives 372550, which is 1 hour, 2
 		// minutes, 5 seconds and 50 hundredths, shown as "01:02:05.50". The hours part appears
 		// only when it is non-zero.
-		int l_milliseconds = (int)(elapsed * 100);
-		int hours = l_milliseconds / (100 * 60 * 60);
-		int minutes = (l_milliseconds / (100 * 60)) % 60;
-		int seconds = (l_milliseconds % (100 * 60)) / 100;
-		l_milliseconds %= 100;
+		int hundredths = (int)(elapsed * 100);
+		int hours = hundredths / (100 * 60 * 60);
+		int minutes = (hundredths / (100 * 60)) % 60;
+		int seconds = (hundredths % (100 * 60)) / 100;
+		hundredths %= 100;
 
 		if (hours > 0)
 		{
 			return String.Format("{0:00}:{1:00}:{2:00}.{3:00}",
-								  hours, minutes, seconds, l_milliseconds);
+								  hours, minutes, seconds, hundredths);
 
 		}
 
-		return String.Format("{0:00}:{1:00}.{2:00}",  minutes, seconds, l_milliseconds);
+		return String.Format("{0:00}:{1:00}.{2:00}",  minutes, seconds, hundredths);
 	}
 
 	public static int ScoreEntry_CalculateRealTotalScore()
@@ -2062,16 +2062,16 @@ public class GeneralData : MonoBehaviour
 		}
 	}
 
-	public static void ScoreEntry_GetWrongAndTimeoutAnswersForRound(int topicIndex, out int[] wrondandtimeout)
+	public static void ScoreEntry_GetWrongAndTimeoutAnswersForRound(int topicIndex, out int[] wrongAndTimeout)
 	{
 
 		if (topicIndex < scoresList.Count)
 		{
-			scoresList[topicIndex].GetWrongAndTimeoutAnswersForRounds(out wrondandtimeout);
+			scoresList[topicIndex].GetWrongAndTimeoutAnswersForRounds(out wrongAndTimeout);
 		}
 		else
 		{
-			wrondandtimeout = new int[3];
+			wrongAndTimeout = new int[3];
 		}
 	}
 
@@ -2320,8 +2320,7 @@ public class GeneralData : MonoBehaviour
 
 		// courseStartDate is set from course_starts_in minutes when the can't-start response is
 		// decoded, so this countdown is measured from that moment.
-		TimeSpan remaining = courseStartDate - System.DateTime.Now;
-		return remaining;
+		return courseStartDate - System.DateTime.Now;
 		
 	}
 
@@ -2411,10 +2410,10 @@ public class GeneralData : MonoBehaviour
 			ScoreEntry_UpdateToLastIfBetter(topicID);
 			Leaderboards.GetLeaderboardFromTopicID(topicID);
 			int score = ScoreEntry_GetTotalScoreByTopicID(topicID);
-			float tim = ScoreEntry_GetTotalTimeByTopicID(topicID);
+			float time = ScoreEntry_GetTotalTimeByTopicID(topicID);
 			// Uses the best stored score and time for the topic, not the latest attempt.
-			Leaderboards.AddMyScore(topicID, score, tim);
-			ServerDataSender.Add_Leaderboard(topicID, score, tim);
+			Leaderboards.AddMyScore(topicID, score, time);
+			ServerDataSender.Add_Leaderboard(topicID, score, time);
 		}
        catch (Exception e)
         {
@@ -2504,7 +2503,7 @@ public class GeneralData : MonoBehaviour
 	/// Replaces any earlier queued entry for the same topic. Only the latest result per topic is
 	/// kept, then sent.
 	/// </summary>
-	public static void UpdateHandle_SendActualData(sendData data)
+	public static void UpdateHandler_SendActualData(sendData data)
 	{
 		sentScores[data.uTopicID] = data;
 		sentScores[data.uTopicID].bSent = false;
@@ -2574,7 +2573,7 @@ public class GeneralData : MonoBehaviour
 
 		foreach (sendData data in actualData)
 		{
-			UpdateHandle_SendActualData(data);
+			UpdateHandler_SendActualData(data);
 		}
 
 	}
@@ -2647,9 +2646,7 @@ public class GeneralData : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-		float deltaTime = Time.deltaTime;
-
-		PlayTime_playtime += deltaTime;
+		PlayTime_playtime += Time.deltaTime;
 
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
@@ -2959,23 +2956,23 @@ public class GeneralData : MonoBehaviour
 			// int.Parse throws on a part that is not numeric. The update panel opens when the data
 			// requires a higher version.
 			char[] delimiters = new char[] { '.' };
-			string[] versionTexts1 = GameDataJSON_Data.data.min_app_version.Split(delimiters);
-			string[] versionTexts2 = Instance.courseDataLoader.min_app_version.Split(delimiters);
+			string[] requiredVersion = GameDataJSON_Data.data.min_app_version.Split(delimiters);
+			string[] appVersion = Instance.courseDataLoader.min_app_version.Split(delimiters);
 
-			if (versionTexts1.Length == versionTexts2.Length)
+			if (requiredVersion.Length == appVersion.Length)
 			{
-				int indexA1 = int.Parse(versionTexts1[0]);
-				int indexA2 = int.Parse(versionTexts2[0]);
-				if (indexA1 > indexA2)
+				int requiredMajor = int.Parse(requiredVersion[0]);
+				int appMajor = int.Parse(appVersion[0]);
+				if (requiredMajor > appMajor)
 				{
 					Instance.updateVersion.SetActive(true);
 					return true;
 				}
-				else if (indexA1 == indexA2)
+				else if (requiredMajor == appMajor)
 				{
-					int indexB1 = int.Parse(versionTexts1[1]);
-					int indexB2 = int.Parse(versionTexts2[1]);
-					if (indexB1 > indexB2)
+					int requiredMinor = int.Parse(requiredVersion[1]);
+					int appMinor = int.Parse(appVersion[1]);
+					if (requiredMinor > appMinor)
 					{
 						Instance.updateVersion.SetActive(true);
 						return true;

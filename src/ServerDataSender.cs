@@ -58,7 +58,7 @@ public static class ServerDataSender
 			data = new GeneralData.sendData(topicID, score, (int)time, GeneralData.ScoreEntry_IsPassed_BytopicID(topicID), GeneralData.IsNinjaMode(),
 				GeneralData.GetScoreEntryStars_BytopicID(topicID), GeneralData.GetExtraTopicDataJSON(topicID));
 		}
-		GeneralData.UpdateHandle_SendActualData(data);
+		GeneralData.UpdateHandler_SendActualData(data);
 		if (!GeneralData.DontAccessInternet())
 		{
 			GeneralData.UpdateHandler_Save();
