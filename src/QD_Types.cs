@@ -36,8 +36,8 @@ public class Round
 	public int CountRequiredQuestions()
 	{
 		int i = 0;
-		foreach (QuestionGroup comp in questionGroup) {
-			if(comp.requiredQuestion) i++;
+		foreach (QuestionGroup group in questionGroup) {
+			if(group.requiredQuestion) i++;
 		}
 		return i;
 	}
@@ -48,8 +48,8 @@ public class Round
 	public int CountQuestionsIncludingAlts()
 	{
 		int i = 0;
-		foreach (QuestionGroup comp in questionGroup) {
-			i += comp.question.Count;
+		foreach (QuestionGroup group in questionGroup) {
+			i += group.question.Count;
 		}
 		return i;
 	}

@@ -450,8 +450,7 @@ public class QuizQuestionsData : MonoBehaviour
 
     public string GetDontKnowText()
     {
-        QD_Question question = GetCurrentQuestion();
-        return question.correct.explain;
+        return GetCurrentQuestion().correct.explain;
     }
 
     public string GetCorrectAnswerText()
@@ -585,11 +584,10 @@ public class QuizQuestionsData : MonoBehaviour
     {
         int indexIndex = getIndexIndex(question);
         int lastIndexOfMashup = indexMashup[indexIndex].Length - 1;
-        int removeAt = index;
 
         int tmp = indexMashup[indexIndex][lastIndexOfMashup];
-        indexMashup[indexIndex][lastIndexOfMashup] = indexMashup[indexIndex][removeAt];
-        indexMashup[indexIndex][removeAt] = tmp;
+        indexMashup[indexIndex][lastIndexOfMashup] = indexMashup[indexIndex][index];
+        indexMashup[indexIndex][index] = tmp;
     }
 
     public void ReshuffleIndexSoSomeAnswersAtBottom(QD_Question question)
@@ -675,10 +673,10 @@ public class QuizQuestionsData : MonoBehaviour
 
     public int GetIndexOfCorrectAnswer(QD_Question question)
     {
-        int index = getIndexIndex(question);
-        for (int a = 0; a < indexMashup[index].Length; a++)
+        int indexIndex = getIndexIndex(question);
+        for (int a = 0; a < indexMashup[indexIndex].Length; a++)
         {
-            if (indexMashup[index][a] == 0)
+            if (indexMashup[indexIndex][a] == 0)
             {
                 return a;
             }
