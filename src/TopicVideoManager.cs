@@ -30,8 +30,7 @@ public class TopicVideoManager : MonoBehaviour {
 			DEBUG_videoTopicIndex = 0;
 		}
 
-		TopicAnimation retVal = topicAnimations[DEBUG_videoTopicIndex];
-		return retVal;
+		return topicAnimations[DEBUG_videoTopicIndex];
 	}
 
 	void Awake()

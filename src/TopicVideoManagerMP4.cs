@@ -119,10 +119,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         /// </summary>
         public bool NeedToDownloadSubtitles()
         {
-            bool state = subtitleDownloadState != DownloadState.Downloaded 
+            return subtitleDownloadState != DownloadState.Downloaded 
                 && subtitleDownloadState != DownloadState.FileNotFound;
-
-            return state;
         }
        
         public bool NeedToDownloadData()
@@ -135,7 +133,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         /// Setting Uninitialised makes NeedToDownloadSubtitles true again, so subtitles are fetched
         /// after every fresh video download.
         /// </summary>
-        public void ForceStubtitleDownload()
+        public void ForceSubtitleDownload()
         {
             subtitleDownloadState = DownloadState.Uninitialised;
         }
@@ -240,11 +238,11 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         topicAnimationsData = playerPrefsLoadSave.Load<TopicAnimations>("TopicAnimationsData_bin", true);
         if (topicAnimationsData == null)
         {
-            string s = playerPrefsLoadSave.Load<string>("TopicAnimationsData", false);
-            if (s != null)
-                Debug.Log(s);
+            string json = playerPrefsLoadSave.Load<string>("TopicAnimationsData", false);
+            if (json != null)
+                Debug.Log(json);
 
-            topicAnimationsData = JsonUtility.FromJson<TopicAnimations>(s);
+            topicAnimationsData = JsonUtility.FromJson<TopicAnimations>(json);
             if (topicAnimationsData == null)
             {
                 Debug.Log("Failed to convert json - topicAnimationsData is null");
@@ -386,14 +384,14 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
     {
         //Delete ALL Files called .mp4
         var videoFiles = System.IO.Directory.GetFiles(Application.persistentDataPath);
-        foreach (string str in videoFiles)
+        foreach (string filePath in videoFiles)
         {
-            string ext = System.IO.Path.GetExtension(str);
-            Debug.Log("filename : "+ str + " Ext:"  +ext);
+            string ext = System.IO.Path.GetExtension(filePath);
+            Debug.Log("filename : "+ filePath + " Ext:"  +ext);
             if (ext == ".mp4")
             {
                 //Delete file
-                File.Delete(str);
+                File.Delete(filePath);
             }
         }
 
@@ -506,17 +504,17 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                 DeleteLocal_Video_FilesForTopic(topicAnimationsData.topicAnimations[count]);
                 topicAnimationsData.topicAnimations[count].localFilenames = new string[nameCount];
                 topicAnimationsData.topicAnimations[count].progress = new float[nameCount];
-                for (int nameCount2 = 0; nameCount2 < nameCount; ++nameCount2)
+                for (int nameIndex = 0; nameIndex < nameCount; ++nameIndex)
                 {
-                    Debug.Log("Count = " + count + " nameCount =" + nameCount2);
-                    string url = GameDataJSON_Data.data.quiz.topic[count].mediaAssets[nameCount2].video_url;
+                    Debug.Log("Count = " + count + " nameCount =" + nameIndex);
+                    string url = GameDataJSON_Data.data.quiz.topic[count].mediaAssets[nameIndex].video_url;
                     Debug.Log("URL = " + url);
                     string localFilename = URLtoLocalFilename(url);
                     // Removes any leftover file with the new name. Downloads open the file with
                     // FileMode.Append, so stale bytes would corrupt the new file.
                     DeleteLocalFile(localFilename);
-                    topicAnimationsData.topicAnimations[count].localFilenames[nameCount2] = localFilename;
-                    topicAnimationsData.topicAnimations[count].progress[nameCount2] = 0;
+                    topicAnimationsData.topicAnimations[count].localFilenames[nameIndex] = localFilename;
+                    topicAnimationsData.topicAnimations[count].progress[nameIndex] = 0;
                 }
             }
 
@@ -536,15 +534,15 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                     // the video branch did not already size it.
                     if (topicAnimationsData.topicAnimations[count].progress.Length != nameCount)
                         topicAnimationsData.topicAnimations[count].progress = new float[nameCount];
-                    for (int nameCount2 = 0; nameCount2 < nameCount; ++nameCount2)
+                    for (int nameIndex = 0; nameIndex < nameCount; ++nameIndex)
                     {
-                        Debug.Log("Count = " + count + " nameCount =" + nameCount2);
-                        string url = GameDataJSON_Data.data.quiz.topic[count].mediaAssets[nameCount2].subtitles_url;
+                        Debug.Log("Count = " + count + " nameCount =" + nameIndex);
+                        string url = GameDataJSON_Data.data.quiz.topic[count].mediaAssets[nameIndex].subtitles_url;
                         Debug.Log("URL = " + url);
                         string localFilename = URLtoLocalFilename(url);
                         DeleteLocalFile(localFilename);
-                        topicAnimationsData.topicAnimations[count].localFilenamesSubtitles[nameCount2] = localFilename;
-                        topicAnimationsData.topicAnimations[count].progress[nameCount2] = 0;
+                        topicAnimationsData.topicAnimations[count].localFilenamesSubtitles[nameIndex] = localFilename;
+                        topicAnimationsData.topicAnimations[count].progress[nameIndex] = 0;
                     }
                 }
             }
@@ -558,17 +556,17 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
     /// True when the same video_url appears earlier, either in any earlier topic or earlier in this
     /// topic. Since the file name comes from the URL, that file is already being fetched.
     /// </summary>
-    bool IsDuplicate(int currentTopicCount, int currentSectioCount)
+    bool IsDuplicate(int currentTopicIndex, int currentAssetIndex)
     {
-        for (int count = 0; count <= currentTopicCount; ++count)
+        for (int count = 0; count <= currentTopicIndex; ++count)
         {
             if (topicAnimationsData.topicAnimations[count].localMedia.Length > 0)
             {
                 for (int name = 0; name < topicAnimationsData.topicAnimations[count].localMedia.Length; ++name)
                 {
-                    if (count == currentTopicCount && name >= currentSectioCount)
+                    if (count == currentTopicIndex && name >= currentAssetIndex)
                         return false;
-                    if (topicAnimationsData.topicAnimations[count].localMedia[name].video_url == topicAnimationsData.topicAnimations[currentTopicCount].localMedia[currentSectioCount].video_url)
+                    if (topicAnimationsData.topicAnimations[count].localMedia[name].video_url == topicAnimationsData.topicAnimations[currentTopicIndex].localMedia[currentAssetIndex].video_url)
                     {
                         return true;
                     }
@@ -584,16 +582,16 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         // When forced, every topic counts, whatever its saved state.
         if (GeneralData.bForceVideoLoad)
             return topicAnimationsData.topicAnimations.Length;
-        int state = 0;
+        int topicsToDownload = 0;
         for (int count = 0; count < GameDataJSON_Data.data.quiz.topic.Count; ++count)
         {
             if (topicAnimationsData.topicAnimations.Length <= count || topicAnimationsData.topicAnimations[count].NeedToDownloadData())
             {
-                ++state;
+                ++topicsToDownload;
             }
         }
 
-        return state;
+        return topicsToDownload;
     }
 
     /// <summary>
@@ -642,7 +640,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                 if (topicAnimationsData.topicAnimations[topicAnimationIndex].NeedToDownloadVideo())
                 {
                     Debug.Log("DownloadVideos topic Index=" + topicAnimationIndex);
-                    topicAnimationsData.topicAnimations[topicAnimationIndex].ForceStubtitleDownload();
+                    topicAnimationsData.topicAnimations[topicAnimationIndex].ForceSubtitleDownload();
 
                     topicAnimationsData.topicAnimations[topicAnimationIndex].progress = new float[topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length];
                     // Each asset that is no duplicate is fetched and counted; the topic is
@@ -819,7 +817,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
         topicAnimationsData.topicAnimations[data.topicAnimationIndex].downloadedLength = downloadLength;
 
 
-        CalcDownedAmounts();
+        CalcDownloadedAmounts();
     }
 
     /// <summary>
@@ -827,7 +825,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
     /// length when that is 0 or the topic has no asset. For example, assets of 30 MB and 20 MB in
     /// one topic still add 30 MB to the total.
     /// </summary>
-    void CalcDownedAmounts()
+    void CalcDownloadedAmounts()
     {
         downloadedAmount = 0;
         downloadLength = 0;

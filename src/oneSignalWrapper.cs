@@ -3,7 +3,7 @@ using UnityEngine;
 public class oneSignalWrapper : MonoBehaviour {
     private static OneSignal.NotificationReceived m_HandleNotification;
 
-    private static OneSignal.NotificationOpened handleNotifactionOpened;
+    private static OneSignal.NotificationOpened handleNotificationOpened;
 
     private void Start()
     {
