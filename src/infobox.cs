@@ -464,9 +464,9 @@ public class infobox : MonoBehaviour
             uint nQuestionID;
             if (csvFile[i].ContainsKey("NUMBER"))
             {
-                string nextString = csvFile[i]["NUMBER"].ToString();
+                string numberText = csvFile[i]["NUMBER"].ToString();
                 int parsedQuestionID;
-                if (int.TryParse(nextString, out parsedQuestionID))
+                if (int.TryParse(numberText, out parsedQuestionID))
                 {
                     // A negative NUMBER wraps round when cast to uint. For example -1 becomes
                     // 4294967295.
@@ -490,9 +490,9 @@ public class infobox : MonoBehaviour
 
             if (csvFile[i].ContainsKey("UNIQUE ID"))
             {
-                string nextStr = csvFile[i]["UNIQUE ID"].ToString();
+                string uniqueIDText = csvFile[i]["UNIQUE ID"].ToString();
                 int parsedUniqueID;
-                if (int.TryParse(nextStr, out parsedUniqueID))
+                if (int.TryParse(uniqueIDText, out parsedUniqueID))
                 {
                     question.uniqueID = (uint)parsedUniqueID;
                 }
@@ -514,7 +514,7 @@ public class infobox : MonoBehaviour
             question.correct.explain = (string)csvFile[i]["PASS EXPLANATION"];
 
             // different number of wrong answers for round 1 and 2 ( 1 or 3 )
-            if (roundPos == (int)0)
+            if (roundPos == 0)
             {
                 Answer_Explain wrong = new Answer_Explain();
                 wrong.answer = GetEntryAsString(csvFile, i, "INCORRECT 1");
@@ -546,8 +546,7 @@ public class infobox : MonoBehaviour
         else if (csvFile[row].ContainsKey(entry) == false) { Debug.LogError("Error - csvFile[row].Count " + csvFile[row].Count + " row:" + row + " entry:" + entry); }
         else
         {
-            object val = csvFile[row][entry];
-            return val.ToString();
+            return csvFile[row][entry].ToString();
         }
         return "Error :(";
     }

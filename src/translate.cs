@@ -41,9 +41,9 @@ public class translate : MonoBehaviour
 
     public void CreateAllStrings()
     {
-        Text[] go = this.GetComponentsInChildren<Text>(true);
+        Text[] texts = this.GetComponentsInChildren<Text>(true);
 
-        foreach (Text t in go)
+        foreach (Text t in texts)
         {
 
             string actualText = t.text.Trim();
@@ -68,9 +68,9 @@ public class translate : MonoBehaviour
 
     public void ProcessAllStrings()
     {
-        Text[] go = this.GetComponentsInChildren<Text>(true);
+        Text[] texts = this.GetComponentsInChildren<Text>(true);
 
-        foreach (Text t in go)
+        foreach (Text t in texts)
         {
 
             string actualText = t.text;
@@ -107,12 +107,12 @@ public class translate : MonoBehaviour
                 actualText = actualText.TrimEnd(']').TrimStart('[');
 
                
-                string transultedText;
+                string translatedText;
 
-                if (translationdata.topic.TryGetValue(actualText, out transultedText))
+                if (translationdata.topic.TryGetValue(actualText, out translatedText))
                 {
 
-                    t.text = transultedText;
+                    t.text = translatedText;
 
                 }
 
