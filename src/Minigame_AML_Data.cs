@@ -44,8 +44,7 @@ public class Minigame_AML_Data : Minigame_data_base {
     /// </summary>
     public MinigameQuestion_AML GetQuestion() {
         if (questions.Length > 0) {
-            int r = questionIndexes[questionIndex];
-            return questions[r];
+            return questions[questionIndexes[questionIndex]];
         } else {
             return null;
         }
@@ -63,8 +62,6 @@ public class Minigame_AML_Data : Minigame_data_base {
         // DecodeJSON fills this object in place, which is why the method returns this rather than
         // a new instance.
         DecodeJSON(json);
-
-        json = string.Empty;
 
         return this;
     }

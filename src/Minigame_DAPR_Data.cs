@@ -39,7 +39,7 @@ public class Minigame_DAPR_Data : Minigame_data_base
     public MinigameQuestionDAPR GetQuestion()
     {
         if (questions.Length != 0)
-            return questions[(int)questionIndexes[questionIndex]];
+            return questions[questionIndexes[questionIndex]];
 
         return null;
     }
@@ -62,9 +62,6 @@ public class Minigame_DAPR_Data : Minigame_data_base
         }
 
         DecodeJSON(json);
-
-        // Clears the local copy of the text after decoding.
-        json = string.Empty;
 
         return this;
     }

@@ -70,10 +70,6 @@ public class Minigame_Equality_Data : Minigame_data_base
     {
         nLoadStage = 0;
 
-        Minigame_Equality_Data p;
-       if ((p = LoadJSONEx(ref nLoadStage)) == null)
-            return null;
-
-        return p;
+        return LoadJSONEx(ref nLoadStage);
     }
 }

@@ -37,7 +37,7 @@ public class Minigame_FCAC_Data : Minigame_data_base
     public MinigameQuestionFCAC GetQuestion()
     {
         if (questions.Length != 0)
-            return questions[(int)questionIndexes[questionIndex]];
+            return questions[questionIndexes[questionIndex]];
 
         return null;
     }
@@ -60,8 +60,6 @@ public class Minigame_FCAC_Data : Minigame_data_base
         }
 
         DecodeJSON(json);
-
-        json = string.Empty;
 
         return this;
     }

@@ -119,7 +119,7 @@ public class Minigame_MediaPanel : MonoBehaviour
             personsFace.enabled = true;
         }
 
-        int secondsSincePost = 0;
+        int postAge = 0;
 
         string sinceStr = string.Empty;
 
@@ -130,45 +130,43 @@ public class Minigame_MediaPanel : MonoBehaviour
             case 0:
                 // Range(20,130) gives 20 to 129. Below 59 the text is in seconds; 59 and up
                 // subtract 59, giving 0 to 70, and values below 60 are shown in minutes.
-                secondsSincePost = UnityEngine.Random.Range(20, 130);
+                postAge = UnityEngine.Random.Range(20, 130);
 
                 sinceStr = "1 minute ago";
-                if (secondsSincePost < 59)
+                if (postAge < 59)
                 {
-                    if (secondsSincePost < 2)
-                        secondsSincePost = 2;
+                    if (postAge < 2)
+                        postAge = 2;
 
-                    sinceStr = secondsSincePost.ToString() + " seconds ago";
+                    sinceStr = postAge.ToString() + " seconds ago";
                 }
                 else
                 {
-                    secondsSincePost -= 59;
+                    postAge -= 59;
 
-                    if (secondsSincePost < 60)
+                    if (postAge < 60)
                     {
                         // Clamped to 2 so the text is never 0 or 1 with a plural unit.
-                        if (secondsSincePost < 2)
-                            secondsSincePost = 2;
+                        if (postAge < 2)
+                            postAge = 2;
 
-                        sinceStr = secondsSincePost.ToString() + " minutes ago";
+                        sinceStr = postAge.ToString() + " minutes ago";
                     }
                     else
                     {
                         // The hours case only runs for the higher draws, and the clamp to 2
                         // applies there too.
-                        secondsSincePost -= 59;
-                        if (secondsSincePost < 2)
-                            secondsSincePost = 2;
+                        postAge -= 59;
+                        if (postAge < 2)
+                            postAge = 2;
 
-                        sinceStr = secondsSincePost.ToString() + " hours ago";
+                        sinceStr = postAge.ToString() + " hours ago";
                     }
                 }
                 break;
             case 1:
                 DateTime date = System.DateTime.Now;
-                TimeSpan dt;
-                dt = new TimeSpan(UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 23), UnityEngine.Random.Range(0, 59), UnityEngine.Random.Range(0, 59));
-                date -= dt;
+                date -= new TimeSpan(UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 23), UnityEngine.Random.Range(0, 59), UnityEngine.Random.Range(0, 59));
                 sinceStr = date.ToLongDateString() + " " + date.ToShortTimeString();
                 break;
         }

@@ -202,8 +202,6 @@ public class ScoreBar : MonoBehaviour
 		
 
 		// Draw lines
-		var redSize = red.gameObject.GetComponent<RectTransform>().sizeDelta;
-
 		var position2 = red.transform.position;
 		// Band edges use the same low as the markers, so bands line up with the player positions.
 		// Each band starts where the previous one ends.
