@@ -36,7 +36,7 @@ public static partial class GameScene
 		{
 			if (ComplianceGame.ReplayingTopic())
 			{
-				ComplianceGame.SetTopicByID(ComplianceGame.GetRemeberedTopicID());
+				ComplianceGame.SetTopicByID(ComplianceGame.GetRememberedTopicID());
 				ComplianceGame.RememberTopicID(uint.MaxValue);
 			}
 		});

@@ -71,7 +71,7 @@ public static partial class GameScene
 		MinigameQuestionsData.Instance.CreateQuestionsList();
 		GeneralData.ScoreEntry_RecalculateAllValues();
 		QuizQuestionsData.CalculateNextTopicIndex();
-		ComplianceGame.RecalcualteNextTopicID();
+		ComplianceGame.RecalculateNextTopicID();
 	}
 
 	static void BuildManagers(Scene s, SceneOptions o)
@@ -172,7 +172,7 @@ public static partial class GameScene
 		Btn(main, "Play", "[Continue]", () =>
 		{
 			main.SetActive(false);
-			ComplianceGame.GetPanelFromCurrectTopicID(quiz, g.panelMinigame).SetActive(true);
+			ComplianceGame.GetPanelFromCurrentTopicID(quiz, g.panelMinigame).SetActive(true);
 		});
 
 		GameObject error = Panel(s, "ServerError");

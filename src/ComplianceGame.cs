@@ -49,7 +49,7 @@ public class ComplianceGame : MonoBehaviour
 		}
 	}
 
-	public static void RecalcualteNextTopicID()
+	public static void RecalculateNextTopicID()
 	{
 		topicID = QuizQuestionsData.GetNextTopicID ();
 
@@ -72,7 +72,7 @@ public class ComplianceGame : MonoBehaviour
 		rememberedTopic = topicID;
 	}
 
-	public static uint GetRemeberedTopicID()
+	public static uint GetRememberedTopicID()
 	{
 		return rememberedTopic;
 	}
@@ -88,7 +88,7 @@ public class ComplianceGame : MonoBehaviour
 		ComplianceGame.topicID = topicID;
 	}
 
-	public static GameObject GetPanelFromCurrectTopicID(GameObject quizPanel, GameObject minigamePanel)
+	public static GameObject GetPanelFromCurrentTopicID(GameObject quizPanel, GameObject minigamePanel)
 	{
 		if (QuizQuestionsData.GetTopicFromTopicID (topicID) != null) {
 			QuizQuestionsData.SetTopicByID (topicID);

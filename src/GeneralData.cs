@@ -1164,7 +1164,7 @@ public class GeneralData : MonoBehaviour
 		SetupScoreDataFromTopics();
 		ScoreEntry_RecalculateAllValues();
 		QuizQuestionsData.CalculateNextTopicIndex();
-		ComplianceGame.RecalcualteNextTopicID();
+		ComplianceGame.RecalculateNextTopicID();
 
 		// The avatar is stored by sprite name and mapped back to a sprite after a load.
 		AvatarSprite_global = AvatarNameMapping.Instance.FindSpriteFromName(GeneralData.savedData.avatarSprite);

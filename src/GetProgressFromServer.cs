@@ -226,7 +226,7 @@ public class GetProgressFromServer : SimplePanel {
         MinigameQuestionsData.Instance.CreateQuestionsList();
         GeneralData.ScoreEntry_RecalculateAllValues();
         QuizQuestionsData.CalculateNextTopicIndex();
-        ComplianceGame.RecalcualteNextTopicID();
+        ComplianceGame.RecalculateNextTopicID();
         Leaderboards.Load();
 
         GeneralData.GetScoreDataNow();
@@ -260,7 +260,7 @@ public class GetProgressFromServer : SimplePanel {
                     MinigameQuestionsData.Instance.CreateQuestionsList();
                     GeneralData.ScoreEntry_RecalculateAllValues();
                     QuizQuestionsData.CalculateNextTopicIndex();
-                    ComplianceGame.RecalcualteNextTopicID();
+                    ComplianceGame.RecalculateNextTopicID();
                     // Stage 5 is where the shared path resumes: the cached quiz skips the stepwise
                     // loading of stages 1 to 4.
                     nStage = 5; //go straight to server response data
@@ -290,7 +290,7 @@ public class GetProgressFromServer : SimplePanel {
 
                 GeneralData.ScoreEntry_RecalculateAllValues();
                 QuizQuestionsData.CalculateNextTopicIndex();
-                ComplianceGame.RecalcualteNextTopicID();
+                ComplianceGame.RecalculateNextTopicID();
                 nStage++;
                 break;
             case 5:

@@ -47,7 +47,7 @@ public class Panel_ReplayLevel : IntroPanel
 		GAWrapper.Marker("Panel_ReplayLevel", "RetryLevelButtonPressed");
 		// The retry target depends on the current topic, with the retry object and the minigame
 		// panel passed as choices.
-		nextObject = ComplianceGame.GetPanelFromCurrectTopicID(NextObjectRetryLevel, GeneralData.Instance.panelMinigame);
+		nextObject = ComplianceGame.GetPanelFromCurrentTopicID(NextObjectRetryLevel, GeneralData.Instance.panelMinigame);
 
 
         base.PanelButtonPressed();

@@ -120,7 +120,7 @@ public class QuizQuestionsData : MonoBehaviour
         // SetRound, since SetRound builds questions for topicIndex.
         CalculateNextTopicIndex();
 
-        ComplianceGame.RecalcualteNextTopicID();
+        ComplianceGame.RecalculateNextTopicID();
         SetRound(0);
     }
 
