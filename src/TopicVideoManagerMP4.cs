@@ -648,17 +648,10 @@ public class TopicVideoManagerMP4 : MonoBehaviour {
                     topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft = 0;
                     for (int nameCount = 0; nameCount < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; ++nameCount)
                     {
-                        if (IsDuplicate(topicAnimationIndex, nameCount))
-                        {
-                            if (topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft == 0)
-                                topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
-                        }
-                        else
-                        {
-                            topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
+                        if (IsDuplicate(topicAnimationIndex, nameCount) == false)
                             ++topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft;
-                        }
                     }
+                    topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = topicAnimationsData.topicAnimations[topicAnimationIndex].videosLeft == 0 ? DownloadState.Downloaded : DownloadState.Downloading;
 
                     for (int countName = 0; countName < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; ++countName)
                     {
